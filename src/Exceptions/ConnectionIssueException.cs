@@ -1,0 +1,7 @@
+using System;
+
+namespace Renrador.Mobile.Core.Exceptions
+{
+    public class ConnectionIssueException : Exception
+    { }
+}

@@ -1,0 +1,10 @@
+namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+{
+    /// <summary>
+    /// Reference entered by the user, returned to the caller.
+    /// </summary>
+    public class ManualBankCardTransferPaymentRefResult
+    {
+        public string PaymentReference { get; set; }
+    }
+}

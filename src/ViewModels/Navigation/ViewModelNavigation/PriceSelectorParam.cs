@@ -1,0 +1,11 @@
+namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+{
+    /// <summary>
+    /// PrintTypeId is optional; null leaves the print type unselected.
+    /// </summary>
+    public class PriceSelectorParam
+    {
+        public int CategoryId { get; set; }
+        public int? PrintTypeId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+{
+    /// <summary>
+    /// Named regex captures from the matched in-app URL, including group "0".
+    /// </summary>
+    public class WebBrowserViewModelResult
+    {
+        public Dictionary<string, string> Values { get; set; }
+    }
+}
