@@ -45,6 +45,12 @@ namespace Renrador.Mobile.Core.CustomControls
             }
         }
 
+        public bool IsVisibleRecalc
+        {
+            get => (bool)GetValue(IsVisibleRecalcProperty);
+            set => SetValue(IsVisibleRecalcProperty, value);
+        }
+
         public TappableImageView()
         {
             var gesture = new TapGestureRecognizer

@@ -105,6 +105,8 @@ namespace Renrador.Mobile.Core.Helpers
                 });
         }
 		
-		public static Func<T> ToFunc<T>(Func<T> f) => f;
+		public static Func<T> ToFunc<T>(this Func<T> f) => f;
+
+		public static Task<T> ToFunc<T>(this Task<T> task) => task;
     }
 }

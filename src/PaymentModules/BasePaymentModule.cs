@@ -61,7 +61,7 @@ namespace Renrador.Mobile.Core.PaymentModules
             double rateGrossCost = paymentTypeOrderModel.TotalPrintCost;
 
             // Delivery cost counts toward the fee only when the buyer pays for delivery.
-            if (DeliveryType.PaymentSide == Swagger.PaymentSide.Buyer)
+            if (DeliveryType.PaymentSide == DeliveryTypeViewModelPaymentSide.Client)
             {
                 rateGrossCost += paymentTypeOrderModel.TotalDeliveryCost;
             }

@@ -195,7 +195,7 @@ namespace Renrador.Mobile.Core.Services
                                 // user.
                                 await Task.Delay(1000);
                                 var user = await _serverDataHolder.GetCachedUserAsync();
-                                if(user == null)
+                                if(user != null)
                                 {
                                     await _serverDataHolder.CreateUpdateUserAsync(user);
                                 }

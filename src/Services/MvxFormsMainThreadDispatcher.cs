@@ -1,7 +1,6 @@
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform.Core;
 using MvvmCross.Platform.Platform;
-using MvvmCross.Platform.WeakSubscription;
 using System;
 using Xamarin.Forms;
 

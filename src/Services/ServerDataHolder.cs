@@ -392,7 +392,7 @@ namespace Renrador.Mobile.Core.Services
                 product.Country = normilizedProducts.Countries.FirstOrDefault(f => f.Id == product.CountryId);
                 product.Supplier = normilizedProducts.Suppliers.FirstOrDefault(f => f.Id == product.SupplierId);
 
-                if (product.Categories != null
+                if (product.Categories.Any()
                     && product.PrintType != null
                     && product.Country != null
                     && product.Supplier != null)

@@ -1,7 +1,7 @@
-using System = global::System;
-
 namespace Renrador.Mobile.Core.Swagger
 {
+    using System = global::System;
+
     /// <summary>
     /// Service for retreiving deliveries, delivery locations and delivery addresses.
     /// </summary>

@@ -1,7 +1,7 @@
-using System = global::System;
-
 namespace Renrador.Mobile.Core.Swagger
 {
+    using System = global::System;
+
     /// <summary>
     /// The service responsible for uploading files. The following actions are possible:<br/><br/>POST /api/files - Create file<br/>DELETE /api/files/{id} - Delete file
     /// </summary>

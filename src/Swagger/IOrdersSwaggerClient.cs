@@ -1,7 +1,7 @@
-using System = global::System;
-
 namespace Renrador.Mobile.Core.Swagger
 {
+    using System = global::System;
+
     /// <summary>
     /// Order handling service.
     /// </summary>

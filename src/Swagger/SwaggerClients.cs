@@ -41,6 +41,10 @@ namespace Renrador.Mobile.Core.Swagger
 		Resend = 16,
 		[System.Runtime.Serialization.EnumMember(Value = @"Duplicate")]
 		Duplicate = 17,
+		[System.Runtime.Serialization.EnumMember(Value = @"WaitingForFiles")]
+		WaitingForFiles = 18,
+		[System.Runtime.Serialization.EnumMember(Value = @"OrderHasAllFiles")]
+		OrderHasAllFiles = 19,
 	}
 
 	[System.CodeDom.Compiler.GeneratedCode("NJsonSchema", "9.12.2.0 (Newtonsoft.Json v11.0.0.0)")]

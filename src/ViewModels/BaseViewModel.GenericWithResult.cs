@@ -52,6 +52,14 @@ namespace Renrador.Mobile.Core.ViewModels
             return CloseCompletionSource.Task;
         }
 
+        /// <summary>
+        /// Closes without a result; the waiting caller gets null.
+        /// </summary>
+        protected Task Close()
+        {
+            return Close(null);
+        }
+
         public override void ViewAppearing()
         {
             base.ViewAppearing();

@@ -9,13 +9,12 @@ using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform.Platform;
 using Renrador.Mobile.Core.Exceptions;
 using Renrador.Mobile.Core.Helpers;
-using Renrador.Mobile.Core.Logic;
 using Renrador.Mobile.Core.Model;
 using Renrador.Mobile.Core.PaymentModules;
 using Renrador.Mobile.Core.Services.Interfaces;
 using Renrador.Mobile.Core.Swagger;
 using Renrador.Mobile.Core.ViewModels.Navigation;
-using Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
+using static Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
 using Serilog;
 using Xamarin.Forms;
 
@@ -292,11 +291,11 @@ namespace Renrador.Mobile.Core.ViewModels
         {
             var products = await _serverDataHolder.GetProductsAsync();
 
-            // A single order item whose print format is missing from the product list clears the
+            // A single order item whose product is missing from the product list clears the
             // whole cart, not just that item.
             foreach (var item in _orderManager.GetOrderItems())
             {
-                if (products.FirstOrDefault(r => r.Id == item.PrintOptions.SelectedPrintFormat.Id) == null)
+                if (products.FirstOrDefault(r => r.Id == item.Product.Id) == null)
                 {
                     _orderManager.ClearOrderItems();
                     await _orderManager.SaveOrderMangerStateAsync();
@@ -362,7 +361,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
             switch (result.Status)
             {
-                case PaymentStatus.Ok:
+                case PaymentStatus.Success:
                     // On success, only the items of the paid order are cleared, by its OrderId.
                     _orderManager.ClearOrderItems(orderResult.OrderId);
                     await _orderManager.SaveOrderMangerStateAsync();

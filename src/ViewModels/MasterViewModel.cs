@@ -5,16 +5,11 @@ using Acr.UserDialogs;
 using MvvmCross.Core.Navigation;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform.Platform;
-using Renrador.Mobile.Core.Enums;
 using Renrador.Mobile.Core.Helpers;
 using Renrador.Mobile.Core.Services;
 using Renrador.Mobile.Core.Services.Interfaces;
-using Renrador.Mobile.Core.Shared.Enums;
 using Renrador.Mobile.Core.Swagger;
 using Renrador.Mobile.Core.ViewModels.Navigation;
-using Renrador.Mobile.Core.ViewModels.Orders;
-using Renrador.Mobile.Core.ViewModels.Orders.Payment;
-using Renrador.Mobile.Core.ViewModels.Souvenirs;
 using Xamarin.Forms;
 using static Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
 

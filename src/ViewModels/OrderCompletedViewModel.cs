@@ -3,7 +3,6 @@ using MvvmCross.Core.Navigation;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Core.ViewModels.Hints;
 using Renrador.Mobile.Core.Helpers;
-using Renrador.Mobile.Core.Message;
 using Renrador.Mobile.Core.Model;
 using Renrador.Mobile.Core.Services.Interfaces;
 using Renrador.Mobile.Core.Swagger;

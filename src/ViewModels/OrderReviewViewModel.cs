@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using MvvmCross.Core.Navigation;
 using MvvmCross.Core.ViewModels;
 using Renrador.Mobile.Core.Helpers;
-using Renrador.Mobile.Core.Message;
 using Renrador.Mobile.Core.Model;
 using Renrador.Mobile.Core.Services.Interfaces;
 using Renrador.Mobile.Core.Swagger;
@@ -12,8 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using FFImageLoading;
-using Renrador.Mobile.Core.Extensions;
-using Renrador.Mobile.Core.Views.SubViews;
 using Xamarin.Forms;
 
 namespace Renrador.Mobile.Core.ViewModels

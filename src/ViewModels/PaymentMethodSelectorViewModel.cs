@@ -241,7 +241,7 @@ namespace Renrador.Mobile.Core.ViewModels
                     // Only Ok clears the stored order items; Deferred returns to the root screen
                     // and keeps them; Error shows an alert and leaves the order set so another
                     // method can be chosen.
-                    if (result.Status == PaymentModules.PaymentStatus.Ok)
+                    if (result.Status == PaymentModules.PaymentStatus.Success)
                     {
                         _orderManager.ClearOrderItems(_orderResult.OrderId);
                         await _orderManager.SaveOrderMangerStateAsync();

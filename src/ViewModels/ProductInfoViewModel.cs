@@ -5,18 +5,12 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using MvvmCross.Core.Navigation;
 using MvvmCross.Core.ViewModels;
-using Renrador.Mobile.Core.Errors;
 using Renrador.Mobile.Core.Helpers;
-using Renrador.Mobile.Core.Managers;
-using Renrador.Mobile.Core.Models.Enums;
 using Renrador.Mobile.Core.Services.Interfaces;
 using Renrador.Mobile.Core.Swagger;
-using Renrador.Mobile.Core.ValueConverters;
 using Renrador.Mobile.Core.ViewModels.Interfaces;
 using Renrador.Mobile.Core.ViewModels.Navigation;
-using Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
-using Renrador.Mobile.Core.Views;
-using Renrador.Mobile.Core.Views.Items;
+using static Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
 using Xamarin.Essentials;
 
 namespace Renrador.Mobile.Core.ViewModels

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using MvvmCross.Core.Navigation;
 using MvvmCross.Core.ViewModels;
-using Renrador.Mobile.Core.Constants;
 using Renrador.Mobile.Core.CustomControls;
 using Renrador.Mobile.Core.Helpers;
 using Renrador.Mobile.Core.Services.Interfaces;
@@ -11,7 +10,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
 using Renrador.Mobile.Core.ViewModels.Interfaces;
-using Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
+using static Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
 using Xamarin;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -8,7 +8,7 @@ using Renrador.Mobile.Core.Services.Interfaces;
 using System;
 using System.Windows.Input;
 using Renrador.Mobile.Core.ViewModels.Navigation;
-using Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
+using static Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation;
 using Xamarin;
 using Xamarin.Forms;
 namespace Renrador.Mobile.Core.ViewModels.Navigation

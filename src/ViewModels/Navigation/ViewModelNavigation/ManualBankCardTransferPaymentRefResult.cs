@@ -1,10 +1,13 @@
-namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+namespace Renrador.Mobile.Core.ViewModels.Navigation
 {
-    /// <summary>
-    /// Reference entered by the user, returned to the caller.
-    /// </summary>
-    public class ManualBankCardTransferPaymentRefResult
+    public static partial class ViewModelNavigation
     {
-        public string PaymentReference { get; set; }
+        /// <summary>
+        /// Reference entered by the user, returned to the caller.
+        /// </summary>
+        public class ManualBankCardTransferPaymentRefResult
+        {
+            public string PaymentReference { get; set; }
+        }
     }
 }

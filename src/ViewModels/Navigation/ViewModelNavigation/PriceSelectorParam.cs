@@ -1,11 +1,14 @@
-namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+namespace Renrador.Mobile.Core.ViewModels.Navigation
 {
-    /// <summary>
-    /// PrintTypeId is optional; null leaves the print type unselected.
-    /// </summary>
-    public class PriceSelectorParam
+    public static partial class ViewModelNavigation
     {
-        public int CategoryId { get; set; }
-        public int? PrintTypeId { get; set; }
+        /// <summary>
+        /// PrintTypeId is optional; null leaves the print type unselected.
+        /// </summary>
+        public class PriceSelectorParam
+        {
+            public int CategoryId { get; set; }
+            public int? PrintTypeId { get; set; }
+        }
     }
 }

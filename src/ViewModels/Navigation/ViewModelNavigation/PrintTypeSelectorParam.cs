@@ -1,10 +1,13 @@
-namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+namespace Renrador.Mobile.Core.ViewModels.Navigation
 {
-    /// <summary>
-    /// Category whose print types are offered.
-    /// </summary>
-    public class PrintTypeSelectorParam
+    public static partial class ViewModelNavigation
     {
-        public int CategoryId { get; set; }
+        /// <summary>
+        /// Category whose print types are offered.
+        /// </summary>
+        public class PrintTypeSelectorParam
+        {
+            public int CategoryId { get; set; }
+        }
     }
 }

@@ -1,12 +1,15 @@
-namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+namespace Renrador.Mobile.Core.ViewModels.Navigation
 {
-    /// <summary>
-    /// IsInfo marks an info-only view of the product.
-    /// </summary>
-    public class ProductInfoParam
+    public static partial class ViewModelNavigation
     {
-        public int PrintTypeId { get; set; }
-        public int ProductId { get; set; }
-        public bool IsInfo { get; set; }
+        /// <summary>
+        /// IsInfo marks an info-only view of the product.
+        /// </summary>
+        public class ProductInfoParam
+        {
+            public int PrintTypeId { get; set; }
+            public int ProductId { get; set; }
+            public bool IsInfo { get; set; }
+        }
     }
 }

@@ -1,15 +1,18 @@
 using Renrador.Mobile.Core.Model;
 using Renrador.Mobile.Core.Swagger;
 
-namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+namespace Renrador.Mobile.Core.ViewModels.Navigation
 {
-    /// <summary>
-    /// Carries the product, order item and image file together to one photo screen.
-    /// </summary>
-    public class SelectedPhotoViewModelParam
+    public static partial class ViewModelNavigation
     {
-        public ProductViewModel Product { get; set; }
-        public OrderItemModel CurrentOrderItem { get; set; }
-        public IFileInfo FileInfo { get; set; }
+        /// <summary>
+        /// Carries the product, order item and image file together to one photo screen.
+        /// </summary>
+        public class SelectedPhotoViewModelParam
+        {
+            public ProductViewModel Product { get; set; }
+            public OrderItemModel CurrentOrderItem { get; set; }
+            public IFileInfo FileInfo { get; set; }
+        }
     }
 }

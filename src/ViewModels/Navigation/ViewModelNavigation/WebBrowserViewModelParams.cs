@@ -1,18 +1,21 @@
 using System.Collections.Generic;
 
-namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+namespace Renrador.Mobile.Core.ViewModels.Navigation
 {
-    /// <summary>
-    /// If InAppUrl is null, the default site and API pattern is used.
-    /// </summary>
-    public class WebBrowserViewModelParams
+    public static partial class ViewModelNavigation
     {
-        public string Url { get; set; }
-        public string Title { get; set; }
-        public string InAppUrl { get; set; }
         /// <summary>
-        /// Regexes tried in order; the first with named captures ends browsing.
+        /// If InAppUrl is null, the default site and API pattern is used.
         /// </summary>
-        public List<string> InAppUrlSegments { get; set; }
+        public class WebBrowserViewModelParams
+        {
+            public string Url { get; set; }
+            public string Title { get; set; }
+            public string InAppUrl { get; set; }
+            /// <summary>
+            /// Regexes tried in order; the first with named captures ends browsing.
+            /// </summary>
+            public List<string> InAppUrlSegments { get; set; }
+        }
     }
 }

@@ -1,12 +1,15 @@
 using System.Collections.Generic;
 
-namespace Renrador.Mobile.Core.ViewModels.Navigation.ViewModelNavigation
+namespace Renrador.Mobile.Core.ViewModels.Navigation
 {
-    /// <summary>
-    /// Named regex captures from the matched in-app URL, including group "0".
-    /// </summary>
-    public class WebBrowserViewModelResult
+    public static partial class ViewModelNavigation
     {
-        public Dictionary<string, string> Values { get; set; }
+        /// <summary>
+        /// Named regex captures from the matched in-app URL, including group "0".
+        /// </summary>
+        public class WebBrowserViewModelResult
+        {
+            public Dictionary<string, string> Values { get; set; }
+        }
     }
 }

@@ -1,0 +1,11 @@
+using Renrador.Mobile.Core.Swagger;
+
+namespace Renrador.Mobile.Core.Repositories
+{
+    /// <summary>
+    /// The payment types client with a web cache in front of it.
+    /// </summary>
+    public interface IPaymentTypesCachedRepository : IPaymentTypesSwaggerClient
+    {
+    }
+}
