@@ -47,6 +47,7 @@ namespace Renrador.Mobile.Core.Services
         private const string CategoriesKey = "CategoriesKey";
         private const string PaymentStateKey = "PaymentStateKey";
         private const string BackendApiUrlKey = "BackendApiUrlKey";
+        private const string WebUrlKey = "WebUrlKey";
 
         private MvvmCross.Platform.Platform.IMvxJsonConverter _mvxJsonConverter;
         private MvvmCross.Platform.Platform.IMvxTrace _mvxTrace;
@@ -391,7 +392,7 @@ namespace Renrador.Mobile.Core.Services
         {
             get
             {
-                return "https://photoprint.example";
+                return Preferences.Get(WebUrlKey, "https://photoprint.example");
             }
         }
 

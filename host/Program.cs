@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using MvvmCross;
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Platform;
+using MvvmCross.Platform.Platform;
+using Renrador.Mobile.Core;
+using Renrador.Mobile.Core.Services.Interfaces;
+using Serilog;
+using Xamarin.Forms;
+
+namespace Renrador.Host
+{
+    /// <summary>
+    /// Does the phone's part: starts the Forms platform stand-in, registers the platform services
+    /// the core resolves, points the app at the server, starts the app and prints every page it
+    /// shows. Ends on Enter or at the end of input.
+    /// </summary>
+    public static class Program
+    {
+        public static async Task<int> Main(string[] args)
+        {
+            string Option(string name, string fallback)
+            {
+                var i = Array.IndexOf(args, name);
+                return i >= 0 && i + 1 < args.Length ? args[i + 1] : fallback;
+            }
+
+            var appManager = new AppManager();
+            var closed = new TaskCompletionSource<bool>();
+            appManager.Closed += () => closed.TrySetResult(true);
+
+            await StartAsync(Option("--server", "http://127.0.0.1:5080"), Option("--photos", "photos"),
+                Option("--data", Path.Combine(Path.GetTempPath(), "renrador-host")), appManager, PagePrinter.Print);
+
+            var input = Task.Run(Console.ReadLine);
+            await Task.WhenAny(input, closed.Task);
+            return 0;
+        }
+
+        /// <summary>
+        /// Starts the app as the phone does; the tests start it the same way.
+        /// </summary>
+        public static async Task<App> StartAsync(string server, string photos, string data, AppManager appManager, Action<Page> pagePresented)
+        {
+            var app = Setup(server, photos, data, appManager, pagePresented);
+            await Mvx.Resolve<IMvxAppStart>().Start();
+            return app;
+        }
+
+        /// <summary>
+        /// Everything before the first screen: platform, platform services, settings, App and the
+        /// app core's registrations.
+        /// </summary>
+        public static App Setup(string server, string photos, string data, AppManager appManager, Action<Page> pagePresented)
+        {
+            Xamarin.Forms.Forms.Init();
+            Xamarin.Essentials.Preferences.DataFolder = data;
+            PCLStorage.FileSystem.LocalStoragePath = data;
+            Xamarin.Essentials.Preferences.Set("BackendApiUrlKey", server);
+            Xamarin.Essentials.Preferences.Set("WebUrlKey", server);
+
+            var trace = new MvxSerilogTrace(new LoggerConfiguration().MinimumLevel.Warning().WriteTo.Console().CreateLogger());
+            Mvx.RegisterSingleton<IMvxTrace>(trace);
+            Mvx.RegisterSingleton<ILocalizeService>(new LocalizeService("en-US"));
+            Mvx.RegisterSingleton<IAppManager>(appManager);
+            Mvx.RegisterSingleton<IPhotoEnumerator>(new PhotoFolder(photos));
+            Mvx.RegisterSingleton<INotificationManager>(new NotificationManager());
+            Mvx.RegisterSingleton<IStoreReview>(new StoreReview());
+
+            var app = new App();
+            Xamarin.Forms.Forms.LoadApplication(app);
+            var mvxApp = new MvxApp();
+            var navigationService = MvxFormsSetup.Setup(app, mvxApp, trace);
+            navigationService.PagePresented += pagePresented;
+            mvxApp.Initialize();
+            return app;
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.IO;
+using MvvmCross.Platform;
+using Renrador.Host;
+using SkiaSharp;
+
+namespace Renrador.Mobile.Core.Tests
+{
+    /// <summary>
+    /// Starts the app core the way the host does, in fresh folders, and makes photo files.
+    /// </summary>
+    public static class TestApp
+    {
+        public static string NewFolder() => Directory.CreateTempSubdirectory("renrador-").FullName;
+
+        public static App Setup(string server = "http://127.0.0.1:9", string photos = null)
+        {
+            Mvx.Reset();
+            return Program.Setup(server, photos ?? NewFolder(), NewFolder(), new AppManager(), page => { });
+        }
+
+        public static PhotoFile Photo(string folder, string name, int width, int height)
+        {
+            var path = Path.Combine(folder, name);
+            using (var bitmap = new SKBitmap(width, height))
+            {
+                bitmap.Erase(SKColors.Teal);
+                using (var data = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80))
+                {
+                    File.WriteAllBytes(path, data.ToArray());
+                }
+            }
+
+            return new PhotoFile(path);
+        }
+    }
+}
