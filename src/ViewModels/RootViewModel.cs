@@ -78,6 +78,15 @@ namespace Renrador.Mobile.Core.ViewModels
         }
         
         /// <summary>
+        /// The root page is shown first; the menu and the first screen go into it.
+        /// </summary>
+        public override async void PostStart()
+        {
+            base.PostStart();
+            await NavigateToMainPagesAsync();
+        }
+
+        /// <summary>
         /// Order matters: the master page has to exist before the category selector is pushed into
         /// it.
         /// </summary>
