@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using MvvmCross.Platform;
 using Renrador.Host;
 using SkiaSharp;
@@ -10,12 +12,24 @@ namespace Renrador.Mobile.Core.Tests
     /// </summary>
     public static class TestApp
     {
+        private static readonly Lazy<string> _server = new Lazy<string>(() =>
+        {
+            var server = Renrador.ShopServer.ShopServer.Create(new[] { "--urls", "http://127.0.0.1:0" });
+            server.StartAsync().GetAwaiter().GetResult();
+            return server.Urls.First();
+        });
+
+        /// <summary>
+        /// The shop's server stand-in, started once for all tests on a free port of this machine.
+        /// </summary>
+        public static string Server => _server.Value;
+
         public static string NewFolder() => Directory.CreateTempSubdirectory("renrador-").FullName;
 
         public static App Setup(string server = "http://127.0.0.1:9", string photos = null)
         {
             Mvx.Reset();
-            return Program.Setup(server, photos ?? NewFolder(), NewFolder(), new AppManager(), page => { });
+            return Renrador.Host.Program.Setup(server, photos ?? NewFolder(), NewFolder(), new AppManager(), page => { });
         }
 
         public static PhotoFile Photo(string folder, string name, int width, int height)
