@@ -516,5 +516,86 @@ namespace Renrador.Mobile.Core.CustomControls
                     break;
             }
         }
+
+        /// <summary>
+        /// Pinch zooms the photo between MinScale and MaxScale. In fields mode the whole photo has
+        /// to stay inside the frame, so zoom is refused and NotificationCommand tells the user.
+        /// </summary>
+        private void OnPinchUpdated(object sender, PinchGestureUpdatedEventArgs e)
+        {
+            if (CropWithFields)
+            {
+                if (e.Status == GestureStatus.Started)
+                {
+                    NotificationCommand?.Execute(null);
+                }
+
+                return;
+            }
+
+            switch (e.Status)
+            {
+                case GestureStatus.Started:
+                    startScale = CropScale;
+                    currentScale = CropScale;
+                    break;
+
+                // Scale is the change since the last update, so it is added up relative to the
+                // scale the gesture started with.
+                case GestureStatus.Running:
+                    currentScale += (e.Scale - 1) * startScale;
+                    currentScale = Math.Max(MinScale, Math.Min(currentScale, MaxScale));
+                    Content.Scale = currentScale;
+                    break;
+
+                // Commits the scale, then keeps the offsets within the bounds of the new scale, so
+                // zooming out never leaves the frame edge off the photo.
+                case GestureStatus.Completed:
+                    CropScale = currentScale;
+                    CropXOffset = Math.Min(Math.Max(CropXOffset, StartXPoint * -1), StartXPoint);
+                    CropYOffset = Math.Min(Math.Max(CropYOffset, StartYPoint * -1), StartYPoint);
+                    TranslateToCropOffset();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// A double tap undoes the zoom and the move: it leaves fields mode, whose change callback
+        /// restores the scale, or restores it directly.
+        /// </summary>
+        private void OnTapped(object sender, EventArgs e)
+        {
+            if (CropWithFields)
+            {
+                CropWithFields = false;
+            }
+            else
+            {
+                RestoreScaleValues();
+            }
+        }
+
+        /// <summary>
+        /// Fields mode: the photo is shrunk until all of it fits inside the frame, and centred, so
+        /// the rest of the frame prints as white borders.
+        /// </summary>
+        private void WithFieldsScaleValues()
+        {
+            if (ImageWidth <= 0 || ImageHeight <= 0)
+            {
+                return;
+            }
+
+            var scale = Math.Min(CropWidth / ImageWidth, CropHeight / ImageHeight);
+            Content.ScaleTo(scale, 250, Easing.CubicInOut);
+            CropScale = scale;
+
+            Content.TranslateTo(0.5, 0.5, 250, Easing.CubicInOut);
+            currentScale = scale;
+            Content.TranslationX = 0.5;
+            Content.TranslationY = 0.5;
+            CropXOffset = Content.TranslationX;
+            CropYOffset = Content.TranslationY;
+        }
     }
 }

@@ -1,7 +1,9 @@
 using Renrador.Mobile.Core.Pages.Base;
+using Xamarin.Forms.Xaml;
 
 namespace Renrador.Mobile.Core.Pages
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DeliveryAddressPage : BackButtonBasePage
     {
         public DeliveryAddressPage()

@@ -9,7 +9,6 @@ using FFImageLoading.Forms;
 using Renrador.Mobile.Core.Behaviors;
 using Renrador.Mobile.Core.MarkupExtension;
 using Renrador.Mobile.Core.Model;
-using Renrador.Mobile.Core.Triggers;
 
 namespace Renrador.Mobile.Core.Pages
 {

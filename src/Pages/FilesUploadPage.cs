@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Renrador.Mobile.Core.Resources;
 using Renrador.Mobile.Core.Converters;
-using Renrador.Mobile.Core.Triggers;
 using Renrador.Mobile.Core.Pages.Base;
 using Renrador.Mobile.Core.CustomControls;
 using Renrador.Mobile.Core.Behaviors;

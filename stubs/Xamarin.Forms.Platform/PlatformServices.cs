@@ -69,9 +69,9 @@ namespace Xamarin.Forms
         }
 
         /// <summary>
-        /// No image cache store: only image renderers, which are absent, use it.
+        /// The app's own storage (Forms keeps its image cache there), a folder in the temp directory.
         /// </summary>
-        public IIsolatedStorageFile GetUserStoreForApplication() => null;
+        public IIsolatedStorageFile GetUserStoreForApplication() => new FolderStorage(Path.Combine(Path.GetTempPath(), "renrador-forms-store"));
 
         public void OpenUriAction(Uri uri) => Console.Out.WriteLine("[open-uri] " + uri);
 
