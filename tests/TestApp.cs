@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using System.Linq;
 using MvvmCross.Platform;
 using Renrador.Host;
@@ -30,6 +33,35 @@ namespace Renrador.Mobile.Core.Tests
         {
             Mvx.Reset();
             return Renrador.Host.Program.Setup(server, photos ?? NewFolder(), NewFolder(), new AppManager(), page => { });
+        }
+
+        /// <summary>
+        /// Starts the app as the host does, against the server stand-in; the pages it shows are
+        /// added to the list.
+        /// </summary>
+        public static async Task<List<Xamarin.Forms.Page>> StartAsync(string photos = null, string data = null)
+        {
+            Mvx.Reset();
+            var pages = new List<Xamarin.Forms.Page>();
+            await Renrador.Host.Program.StartAsync(Server, photos ?? NewFolder(), data ?? NewFolder(), new AppManager(), page => { lock (pages) pages.Add(page); });
+            return pages;
+        }
+
+        /// <summary>
+        /// Waits until the app has done what the condition looks for (async work of the view models).
+        /// </summary>
+        public static async Task WaitFor(Func<bool> condition, string what)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (watch.Elapsed > TimeSpan.FromSeconds(15))
+                {
+                    throw new TimeoutException(what);
+                }
+
+                await Task.Delay(50);
+            }
         }
 
         public static PhotoFile Photo(string folder, string name, int width, int height)
