@@ -42,9 +42,56 @@ namespace Renrador.Mobile.Core.Tests
         public static async Task<List<Xamarin.Forms.Page>> StartAsync(string photos = null, string data = null)
         {
             Mvx.Reset();
+            Acr.UserDialogs.UserDialogs.Output = Dialogs = new StringWriter();
+            Acr.UserDialogs.UserDialogs.Answers.Clear();
             var pages = new List<Xamarin.Forms.Page>();
             await Renrador.Host.Program.StartAsync(Server, photos ?? NewFolder(), data ?? NewFolder(), new AppManager(), page => { lock (pages) pages.Add(page); });
             return pages;
+        }
+
+        /// <summary>
+        /// Every dialog, toast and loading text the app showed since it was started.
+        /// </summary>
+        public static StringWriter Dialogs { get; private set; } = new StringWriter();
+
+        /// <summary>
+        /// What the user answers to the next dialogs, in order ("true"/"false" to a confirmation,
+        /// the text of a prompt, the button of an action sheet).
+        /// </summary>
+        public static void Answer(params string[] answers)
+        {
+            foreach (var answer in answers)
+            {
+                Acr.UserDialogs.UserDialogs.Answers.Enqueue(answer);
+            }
+        }
+
+        /// <summary>
+        /// The page the user sees: the top modal page, else the current page of the detail.
+        /// </summary>
+        public static Xamarin.Forms.Page Top
+        {
+            get
+            {
+                var main = Xamarin.Forms.Application.Current.MainPage;
+                var modal = main.Navigation.ModalStack.LastOrDefault();
+                if (modal != null)
+                {
+                    return modal is Xamarin.Forms.NavigationPage modalNavigation ? modalNavigation.CurrentPage : modal;
+                }
+
+                var detail = main is Xamarin.Forms.MasterDetailPage masterDetail ? masterDetail.Detail : main;
+                return detail is Xamarin.Forms.NavigationPage navigation ? navigation.CurrentPage : detail;
+            }
+        }
+
+        /// <summary>
+        /// Waits until the user sees a page of that type and returns its view model.
+        /// </summary>
+        public static async Task<TViewModel> WaitForPage<TPage, TViewModel>() where TPage : Xamarin.Forms.Page
+        {
+            await WaitFor(() => Top is TPage, typeof(TPage).Name);
+            return (TViewModel)Top.BindingContext;
         }
 
         /// <summary>
