@@ -329,14 +329,14 @@ namespace Renrador.Mobile.Core.ViewModels
             if (shortfallFileIds == null)
                 return;
 
-            var transFilesToReupload = _orderManager.GetOrderItems().SelectMany(s => s.Files).Where(w => shortfallFileIds.Any(a => a == w.CompositeId));
+            var transFilesToReupload = _orderManager.GetOrderItems(CurrentOrderId).SelectMany(s => s.Files).Where(w => shortfallFileIds.Any(a => a == w.CompositeId));
             foreach (var transFile in transFilesToReupload)
             {
                 try
                 {
                     // The owning item is looked up to decide whether the original file must be
                     // uploaded.
-                    var item = _orderManager.GetOrderItems().First(w => w.Files.Any(f => f.CompositeId == transFile.CompositeId));
+                    var item = _orderManager.GetOrderItems(CurrentOrderId).First(w => w.Files.Any(f => f.CompositeId == transFile.CompositeId));
                     await _fileUploadManager.UploadAsync(transFile, item.Product.IsOriginalFileRequired, CancellationToken.None);
                 }
                 catch (Exception)
