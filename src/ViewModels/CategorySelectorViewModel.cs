@@ -373,9 +373,11 @@ namespace Renrador.Mobile.Core.ViewModels
                     // On error, the pending payment is kept retryable for another hour from now.
                     // For example, a failure at 14:00 keeps the approve option visible until
                     // 15:00.
-                    if (_appSettings.PaymentState != null)
+                    var paymentState = _appSettings.PaymentState;
+                    if (paymentState != null)
                     {
-                        _appSettings.PaymentState.Expired = DateTime.Now.AddHours(1);
+                        paymentState.Expired = DateTime.Now.AddHours(1);
+                        _appSettings.PaymentState = paymentState;
                     }
 
                     break;
