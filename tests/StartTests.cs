@@ -15,7 +15,7 @@ namespace Renrador.Mobile.Core.Tests
             var pages = await TestApp.StartAsync();
             await TestApp.WaitFor(() => pages.OfType<CategorySelectorPage>().Any(), "category page");
             var categories = (CategorySelectorViewModel)pages.OfType<CategorySelectorPage>().Single().BindingContext;
-            await TestApp.WaitFor(() => CategorySelectorViewModel.Loaded && categories.SelectedDeliveryCountry?.Code == "UA", "categories of the country");
+            await TestApp.WaitFor(() => categories.SelectedDeliveryCountry?.Code == "UA" && categories.Categories.Count == 4 && !categories.IsBusy, "categories of the country");
 
             var root = (MasterDetailPage)Application.Current.MainPage;
             Assert.IsType<RootPage>(root);
