@@ -34,7 +34,7 @@ namespace Renrador.Host
             appManager.Closed += () => closed.TrySetResult(true);
 
             await StartAsync(Option("--server", "http://127.0.0.1:5080"), Option("--photos", "photos"),
-                Option("--data", Path.Combine(Path.GetTempPath(), "renrador-host")), appManager, PagePrinter.Print);
+                Option("--data", Path.Combine(Path.GetTempPath(), "renrador-host")), appManager, PagePrinter.Print, Option("--link", null));
 
             var input = Task.Run(Console.ReadLine);
             await Task.WhenAny(input, closed.Task);
@@ -42,11 +42,13 @@ namespace Renrador.Host
         }
 
         /// <summary>
-        /// Starts the app as the phone does; the tests start it the same way.
+        /// Starts the app as the phone does, opened with the app link if one is given (the phone
+        /// saves it as the last deep link); the tests start it the same way.
         /// </summary>
-        public static async Task<App> StartAsync(string server, string photos, string data, AppManager appManager, Action<Page> pagePresented)
+        public static async Task<App> StartAsync(string server, string photos, string data, AppManager appManager, Action<Page> pagePresented, string link = null)
         {
             var app = Setup(server, photos, data, appManager, pagePresented);
+            Mvx.Resolve<IAppSettings>().LastDeepLink = link;
             await Mvx.Resolve<IMvxAppStart>().Start();
             return app;
         }
