@@ -1,5 +1,7 @@
 using MvvmCross.Forms.Views;
 using MvvmCross.Forms.Views.Attributes;
+using MvvmCross.Platform;
+using Renrador.Mobile.Core.Services;
 
 namespace Renrador.Mobile.Core.Pages
 {
@@ -11,5 +13,10 @@ namespace Renrador.Mobile.Core.Pages
     [MvxMasterDetailPagePresentation(MasterDetailPosition.Root, WrapInNavigationPage = false)]
     public class RootPage : MvxMasterDetailPage
     {
+        public RootPage()
+        {
+            // The menu refreshes its totals when the drawer opens.
+            IsPresentedChanged += (sender, e) => Mvx.Resolve<DrawerManager>().SetPresentedChanged(IsPresented);
+        }
     }
 }
