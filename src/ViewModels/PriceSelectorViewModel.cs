@@ -90,6 +90,9 @@ namespace Renrador.Mobile.Core.ViewModels
 			_mvxTrace = mvxTrace;
 			_orderManager = orderManager;
 			CommonNavigation = commonNavigation;
+			// The web page fallback's locale; a deep link's Init replaces it with the link's.
+			_countryCode = localizeService.CurrentRegionInfo.TwoLetterISORegionName.ToLower();
+			_languageCode = localizeService.CurrentCultureInfo.TwoLetterISOLanguageName.ToLower();
 		}
 
 		/// <summary>
