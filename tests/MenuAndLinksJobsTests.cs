@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using MvvmCross.Core.Navigation;
+using MvvmCross.Platform;
+using Renrador.Host;
+using Renrador.Mobile.Core.Model;
+using Renrador.Mobile.Core.Pages;
+using Renrador.Mobile.Core.Services.Interfaces;
+using Renrador.Mobile.Core.ViewModels;
+using Renrador.Mobile.Core.ViewModels.Navigation;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Renrador.Mobile.Core.Tests
+{
+    /// <summary>
+    /// Issue 11: the side menu, the app links the app is opened with and the in-app web pages.
+    /// </summary>
+    public class MenuAndLinksJobsTests
+    {
+        [Fact]
+        public async Task J24_SideMenu_OrdersWithTheCartTotal_GoesBackToTheCatalogue_OpensPagesMailAndLinks()
+        {
+            var root = await StartAsync();
+            var menu = root.Master;
+            var master = (MasterViewModel)menu.BindingContext;
+            await TestApp.WaitFor(() => master.IosAppStoreUrl != null, "the store links");
+            Assert.Null(MenuItem(menu, "Place order"));
+            Assert.Null(MenuItem(menu, "My order"));
+
+            var settings = Mvx.Resolve<IAppSettings>();
+            Mvx.Resolve<IOrderManager>().AddOrderItem(new OrderItemModel { Product = (await Mvx.Resolve<IServerDataHolder>().GetProductsAsync()).First(), Count = 2 });
+            settings.LastOrderId = 42;
+            root.IsPresented = true;
+            Tap(menu, "Place order (9,00 грн.)");
+            await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>();
+            Assert.False(root.IsPresented);
+
+            root.IsPresented = true;
+            Tap(menu, "Add another item");
+            await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
+            Assert.Contains("[confirm] Go back to the catalogue to add another item? Your order is kept.", TestApp.Dialogs.ToString());
+            root.IsPresented = true;
+            Assert.Null(MenuItem(menu, "Add another item"));
+
+            Tap(menu, "About us");
+            Assert.Equal(TestApp.Server + "/ua/en/about", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
+            await Back();
+            Tap(menu, "Delivery and payment");
+            Assert.Equal(TestApp.Server + "/ua/en/deliveries", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
+            await Back();
+            Tap(menu, "My order");
+            Assert.Equal($"{TestApp.Server}/ua/en/orders/42/{settings.UserId}", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
+
+            var console = await ConsoleOf(() =>
+            {
+                Tap(menu, "Write to support");
+                TapLink(menu, "https://www.facebook.com/ExampleShop");
+                TapLink(menu, "https://apps.example/US/app/renrador");
+            });
+            Assert.Contains("[email] to support@photoshop-app.example: Renrador support request 42 | ", console);
+            Assert.Contains("[open-uri] https://www.facebook.com/ExampleShop", console);
+            Assert.Contains("[open-uri] https://apps.example/US/app/renrador", console);
+        }
+
+        [Fact]
+        public async Task J25_ASavedAppLink_OpensItsScreen_AndAnUnknownOneItsWebPage()
+        {
+            var web = TestApp.Server + "/ua/en";
+
+            await StartAsync(web + "/prices/1");
+            var printTypes = await TestApp.WaitForPage<PrintTypeSelectorPage, PrintTypeSelectorViewModel>();
+            await TestApp.WaitFor(() => printTypes.SubCategories != null, "the print types");
+            Assert.Equal("Photo printing", printTypes.SubCategoryTitle);
+            Assert.Equal(new[] { "Glossy", "Matte" }, printTypes.SubCategories.Select(p => p.Name));
+            Assert.Null(Mvx.Resolve<IAppSettings>().LastDeepLink);
+
+            await StartAsync(web + "/prices/1/printtypes/2");
+            var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
+            await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
+            Assert.Equal(new[] { 102 }, prices.CategoryPrices.Select(p => p.Instance.Id));
+
+            await StartAsync(web + "/prices/3/printtypes/3/products/302");
+            var product = await TestApp.WaitForPage<ProductInfoPage, ProductInfoViewModel>();
+            await TestApp.WaitFor(() => product.Product != null, "the product");
+            Assert.Equal("Phone case", product.Product.Name);
+
+            await StartAsync(web + "/deliveries");
+            Assert.Equal("Delivery and payment", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Title);
+
+            await StartAsync(web + "/orders/7/someone");
+            var order = await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>();
+            Assert.Equal(("My order", web + "/orders/7/someone"), (order.Title, order.Url));
+
+            await StartAsync(web + "/blog/1");
+            var unknown = await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>();
+            Assert.Equal((web + "/blog/1", web + "/blog/1"), (unknown.Title, unknown.Url));
+        }
+
+        [Fact]
+        public async Task J26_WebPage_RunsTheCompactViewOnTheAppsPages_SendsOtherLinksOut_AndClosesWithTheExpectedValues()
+        {
+            var root = await StartAsync();
+            ((MasterViewModel)root.Master.BindingContext).CommonNavigation.OpenAboutUsPageCommand.Execute(null);
+            var about = await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>();
+            var webView = WebView(TestApp.Top);
+            await TestApp.WaitFor(() => !about.IsBusy, "the page");
+            Assert.Equal("About us", TestApp.Top.Title);
+            Assert.Equal(about.Url, ((UrlWebViewSource)webView.Source).Url);
+
+            // The phone's web view runs the scripts; the user follows a link to another page of the
+            // shop, then one to another site.
+            var scripts = new List<string>();
+            ((IWebViewController)webView).EvaluateJavaScriptRequested += script =>
+            {
+                lock (scripts) scripts.Add(script);
+                return Task.FromResult<string>(null);
+            };
+            webView.Source = TestApp.Server + "/ua/en/deliveries";
+            await TestApp.WaitFor(() => scripts.Contains(WebBrowserViewModel.CompactViewJS), "the compact view");
+            var console = await ConsoleOf(() => webView.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.example.org/prints")));
+            Assert.Contains("[browser] External https://www.example.org/prints", console);
+            await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
+
+            var result = Mvx.Resolve<IMvxNavigationService>().Navigate<WebBrowserViewModel, ViewModelNavigation.WebBrowserViewModelParams, ViewModelNavigation.WebBrowserViewModelResult>(
+                new ViewModelNavigation.WebBrowserViewModelParams { Url = TestApp.Server + "/ua/en/about", InAppUrlSegments = new List<string> { "/(?<page>deliveries)$" } });
+            await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>();
+            WebView(TestApp.Top).Source = TestApp.Server + "/ua/en/deliveries";
+            Assert.Equal("deliveries", (await result).Values["page"]);
+            await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
+        }
+
+        /// <summary>
+        /// Starts the app as the host does, opened with the app link if one is given, and waits
+        /// until the first screen has loaded.
+        /// </summary>
+        private static async Task<MasterDetailPage> StartAsync(string link = null)
+        {
+            CategorySelectorViewModel.Loaded = false;
+            if (link == null)
+            {
+                await TestApp.StartAsync();
+            }
+            else
+            {
+                Mvx.Reset();
+                await Renrador.Host.Program.StartAsync(TestApp.Server, TestApp.NewFolder(), TestApp.NewFolder(), new AppManager(), page => { }, link);
+            }
+
+            var settings = Mvx.Resolve<IAppSettings>();
+            await TestApp.WaitFor(() => CategorySelectorViewModel.Loaded && settings.Categories != null, "the first screen");
+            return (MasterDetailPage)Application.Current.MainPage;
+        }
+
+        private static View MenuItem(Page menu, string text)
+        {
+            return Descendants(menu).OfType<View>()
+                .SingleOrDefault(v => v.GestureRecognizers.Count > 0 && PagePrinter.Texts(v).Any(t => t.StartsWith(text)));
+        }
+
+        private static void Tap(Page menu, string text)
+        {
+            var tap = (TapGestureRecognizer)MenuItem(menu, text).GestureRecognizers[0];
+            tap.Command.Execute(tap.CommandParameter);
+        }
+
+        private static void TapLink(Page menu, string url)
+        {
+            var tap = Descendants(menu).OfType<View>().Where(v => v.IsVisible).SelectMany(v => v.GestureRecognizers)
+                .OfType<TapGestureRecognizer>().Single(t => Equals(t.CommandParameter, url));
+            tap.Command.Execute(tap.CommandParameter);
+        }
+
+        private static IEnumerable<Element> Descendants(Element element)
+        {
+            return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
+        private static WebView WebView(Page page)
+        {
+            return Descendants(page).OfType<WebView>().Single();
+        }
+
+        /// <summary>
+        /// What the phone's services (browser, mail, links) were asked while the action ran.
+        /// </summary>
+        private static async Task<string> ConsoleOf(Action action)
+        {
+            var output = Console.Out;
+            var console = new StringWriter();
+            Console.SetOut(console);
+            try
+            {
+                action();
+                await Task.Delay(100);
+            }
+            finally
+            {
+                Console.SetOut(output);
+            }
+
+            return console.ToString();
+        }
+
+        private static async Task Back()
+        {
+            var page = TestApp.Top;
+            Application.Current.MainPage.SendBackButtonPressed();
+            await TestApp.WaitFor(() => TestApp.Top != page, "back");
+        }
+    }
+}
