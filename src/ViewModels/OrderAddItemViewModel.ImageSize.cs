@@ -68,7 +68,7 @@ namespace Renrador.Mobile.Core.ViewModels
             }
             else
             {
-                ImageAspect = Aspect.AspectFill;
+                ImageAspect = CropWithFields ? Aspect.AspectFit : Aspect.AspectFill;
             }
 
             ImageIsLoading = false;
