@@ -1,15 +1,198 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
+using Renrador.Host;
+using Renrador.Mobile.Core.CustomControls;
+using Renrador.Mobile.Core.Pages;
 using Renrador.Mobile.Core.Services.Interfaces;
 using Renrador.Mobile.Core.Swagger;
+using Renrador.Mobile.Core.ViewModels;
+using Renrador.Mobile.Core.ViewModels.Interfaces;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Renrador.Mobile.Core.Tests
 {
     public class OrderJobsTests
     {
+        [Fact]
+        public async Task J12_OrderReview_GroupsByProductWithCosts_EditOpensThePhotosInEditMode_AnEmptiedCartCloses()
+        {
+            var review = await ReviewAsync(TestApp.NewFolder());
+
+            Assert.Equal(new[] { "101: 2 = 9", "201: 1 = 70" }, review.Items.Select(g => $"{g.Product.Id}: {g.OrderItems.Count} = {g.GroupCost}"));
+            Assert.Equal(79, review.TotalPrice);
+            Assert.Equal(new[] { false, true }, review.Items.Select(g => g.WithOption));
+
+            foreach (var group in review.Items.ToList())
+            {
+                await review.EditItemCommand.ExecuteAsync(new ItemTappedEventArgs(null, group));
+                var photoList = await TestApp.WaitForPage<PhotoListPage, PhotoListViewModel>();
+                await TestApp.WaitFor(() => !photoList.IsBusy && photoList.CheckablePhotoList.Any(), "photos of the group");
+                var photos = photoList.CheckablePhotoList.SelectMany(r => r.Images).Where(i => i?.FileInfo != null).ToList();
+                Assert.Equal(group.OrderItems.Count, photos.Count);
+                Assert.All(photos, p => Assert.True(p.IsChecked));
+
+                // The last photo of the product closes the list; the review shows what is left.
+                foreach (var photo in photos)
+                {
+                    await photoList.OnUnselectImageTappedCommand.ExecuteAsync(new TappableImageViewTapArgs { Tag = photo.FileInfo.FileId });
+                }
+
+                await TestApp.WaitFor(() => TestApp.Top.BindingContext != photoList, "the edited list closed");
+                if (TestApp.Top is OrderReviewPage)
+                {
+                    Assert.Same(review, TestApp.Top.BindingContext);
+                    Assert.Equal(new[] { 201 }, review.Items.Select(g => g.Product.Id));
+                    Assert.Equal(70, review.TotalPrice);
+                }
+            }
+
+            // The emptied review closed too: the magnet's list it was opened from shows again.
+            var magnets = await TestApp.WaitForPage<PhotoListPage, PhotoListViewModel>();
+            Assert.DoesNotContain(TestApp.Top.Navigation.NavigationStack, p => p is OrderReviewPage);
+            Assert.Empty(Mvx.Resolve<IOrderManager>().GetOrderItems());
+            Assert.Equal(0, magnets.TotalPrice);
+        }
+
+        [Fact]
+        public async Task J13_DeliveryMethod_TypesEverySupplierTakes_WithWeightsPriceEtaAndCost_DescriptionAlert_TapGoesToTheAddress()
+        {
+            var review = await ReviewAsync(TestApp.NewFolder());
+            await ((IMvxAsyncCommand)review.GoToDeliveryMethodSelectorCommand).ExecuteAsync();
+            var delivery = await TestApp.WaitForPage<DeliveryMethodSelectorPage, DeliveryMethodSelectorViewModel>();
+            await TestApp.WaitFor(() => delivery.DeliveryTypes != null && !delivery.IsBusy, "delivery types");
+
+            // Ukrposhta does not take the magnet supplier's parcels.
+            Assert.Equal("Україна", delivery.Country);
+            Assert.Equal(new[] { "Nova Poshta", "Pickup in the studio" }, delivery.DeliveryTypes.Select(d => d.DeliveryTypeViewModel.Name));
+            var novaPoshta = delivery.DeliveryTypes[0];
+            Assert.Equal(new[] { 1, 2 }, novaPoshta.Weights.Select(w => w.SupplierId));
+            Assert.Equal(new[] { 0.008, 0.04 }, novaPoshta.Weights.Select(w => System.Math.Round(w.Weight, 6)));
+            Assert.Equal(72, novaPoshta.SupplierETA);
+            Assert.Equal(79, novaPoshta.OrderCost);
+            var texts = PagePrinter.Texts(TestApp.Top).ToList();
+            Assert.Contains("- Nova Poshta | 1-2 days | Pay now: 130,00 грн. | Nothing to pay on delivery | Delivery in about 3 days", texts);
+            Assert.Contains("- Pickup in the studio | Kyiv | Pay on delivery: 0,00 грн. | Delivery in about 3 days", texts);
+
+            delivery.DeliveryDescroptionCommand.Execute(null);
+            var nl = System.Environment.NewLine;
+            Assert.Contains($"[alert] We will email you a tracking number once your parcel is sent.{nl}{nl}Nova Poshta{nl}Delivery to a Nova Poshta branch{nl}{nl}Pickup in the studio{nl}", TestApp.Dialogs.ToString());
+
+            await delivery.SelectedItemExecuteCommand.ExecuteAsync(new ItemTappedEventArgs(null, novaPoshta));
+            var address = await TestApp.WaitForPage<DeliveryAddressPage, ViewModels.DeliveryAddressViewModel>();
+            Assert.Equal(130, address.TotalDeliveryCost);
+        }
+
+        [Fact]
+        public async Task J14_DeliveryAddress_CostsShown_EachFieldChecked_AgreementNeeded_UserSaved_PrefilledNextTime()
+        {
+            var review = await ReviewAsync(TestApp.NewFolder());
+            var address = await AddressAsync(review, "Pickup in the studio");
+
+            // The studio pickup is free; the suppliers' packing (5 a parcel) is charged apart.
+            await TestApp.WaitFor(() => TestApp.Dialogs.ToString().Contains("[alert] A packing cost of 10,00 грн. has been added to your order."), "packing alert");
+            Assert.Equal(new[] { 10.0, 10, 89 }, new[] { address.TotalDeliveryCost, address.PackingCostApart, address.TotalCost });
+            Assert.Contains("Total: 89,00 грн.", PagePrinter.Texts(TestApp.Top));
+
+            var form = address.DeliveryAddressItem;
+            var steps = new (System.Action Enter, string Message)[]
+            {
+                (() => { }, "Please enter your email."),
+                (() => form.Email = "ann", "Please enter a valid email address."),
+                (() => form.Email = "ann@example.com", "Please enter your phone number."),
+                (() => form.Phone = "12-3", "The phone number must have at least 6 digits."),
+                (() => form.Phone = "+380 67 123 45 67", "Please enter your first name."),
+                (() => form.FirstName = "Ann", "Please enter your last name."),
+                (() => form.LastName = "Lee", "Please enter your city."),
+                (() => form.City = "Kyiv", "Please enter your postcode."),
+                (() => form.ZipCode = "01001", "Please enter your address."),
+                (() => form.AddressLine1 = "Ab", "The address must be at least 3 characters long."),
+                (() => form.AddressLine1 = "Khreshchatyk 1", "Please choose how we should contact you."),
+                (() => form.PreferedCommunicationChannel = UpdateUserViewModelPreferedCommunicationChannel.Telegram, "Please accept the terms of use to continue."),
+            };
+            foreach (var step in steps)
+            {
+                step.Enter();
+                await address.NextCommand.ExecuteAsync();
+                Assert.EndsWith("[alert] " + step.Message + System.Environment.NewLine, TestApp.Dialogs.ToString());
+            }
+
+            address.IsUserAgreementApproved = true;
+            await address.NextCommand.ExecuteAsync();
+            var upload = await TestApp.WaitForPage<FilesUploadPage, FilesUploadViewModel>();
+
+            // The server took the files of the user the address saved.
+            await TestApp.WaitFor(() => !upload.IsRunning && upload.FilesUploadedCount.UploadedFilesCount == 3, "upload");
+            Assert.Empty(await ShortfallAsync(FileIds()));
+
+            // Back to the delivery types and on again: the form is filled from the saved details.
+            ((IBackButtonViewModel)upload).OnBackButtonPressed();
+            await TestApp.WaitFor(() => TestApp.Top.BindingContext == address, "address again");
+            ((IBackButtonViewModel)address).OnBackButtonPressed();
+            var again = await AddressAsync(null, "Pickup in the studio");
+            Assert.NotSame(address, again);
+            var saved = again.DeliveryAddressItem;
+            Assert.Equal("ann@example.com|+380 67 123 45 67|Ann|Lee|Kyiv|01001|Khreshchatyk 1|Telegram|True",
+                string.Join("|", saved.Email, saved.Phone, saved.FirstName, saved.LastName, saved.City, saved.ZipCode, saved.AddressLine1, saved.PreferedCommunicationChannel, again.IsUserAgreementApproved));
+        }
+
+        /// <summary>
+        /// From the review (or the delivery types on screen) to the address screen of that delivery.
+        /// </summary>
+        internal static async Task<ViewModels.DeliveryAddressViewModel> AddressAsync(OrderReviewViewModel review, string delivery)
+        {
+            if (review != null)
+            {
+                await ((IMvxAsyncCommand)review.GoToDeliveryMethodSelectorCommand).ExecuteAsync();
+            }
+
+            var deliveries = await TestApp.WaitForPage<DeliveryMethodSelectorPage, DeliveryMethodSelectorViewModel>();
+            await TestApp.WaitFor(() => deliveries.DeliveryTypes != null && !deliveries.IsBusy, "delivery types");
+            await deliveries.SelectedItemExecuteCommand.ExecuteAsync(new ItemTappedEventArgs(null, deliveries.DeliveryTypes.Single(d => d.DeliveryTypeViewModel.Name == delivery)));
+            return await TestApp.WaitForPage<DeliveryAddressPage, ViewModels.DeliveryAddressViewModel>();
+        }
+
+        /// <summary>
+        /// The ids the order's files are uploaded under (their crop and turn included).
+        /// </summary>
+        internal static string[] FileIds() => Mvx.Resolve<IOrderManager>().GetOrderItems().SelectMany(i => i.Files).Select(f => f.CompositeId).ToArray();
+
+        /// <summary>
+        /// Two 10x15 prints (a wide JPEG and a tall PNG, turned a quarter on the crop screen) and a
+        /// matte magnet from the other supplier, then Make order: the review.
+        /// </summary>
+        internal static async Task<OrderReviewViewModel> ReviewAsync(string folder, string data = null)
+        {
+            var wide = TestApp.Photo(folder, "wide.jpg", 1500, 1000);
+            var tall = PhotoJobsTests.Png(folder, "tall.png", 1200, 1800);
+            var magnet = TestApp.Photo(folder, "magnet.jpg", 1200, 800);
+            var photoList = await PhotoJobsTests.OpenPhotoListAsync(folder, "Photo printing", 101, data);
+            await PhotoJobsTests.SelectAsync(photoList, wide, item => ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync());
+            await PhotoJobsTests.SelectAsync(photoList, tall, async item =>
+            {
+                var cropping = ((IMvxAsyncCommand)item.CropImageCommand).ExecuteAsync();
+                var crop = await TestApp.WaitForPage<CropImagePage, CropImageViewModel>();
+                crop.CropRotation = 90;
+                crop.OkCommand.Execute(null);
+                await cropping;
+                await ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync();
+            });
+
+            await ((IMvxAsyncCommand)photoList.CommonNavigation.GoToCategorySelectorCommand).ExecuteAsync();
+            photoList = await PhotoJobsTests.OpenProductAsync("Magnets", 201);
+            await PhotoJobsTests.SelectAsync(photoList, magnet, async item =>
+            {
+                TestApp.Answer("Matte");
+                await PhotoJobsTests.Toggle(item, item.Options.Single());
+                await ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync();
+            });
+
+            await ((IMvxAsyncCommand)photoList.MakeOrderCommand).ExecuteAsync();
+            return await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>();
+        }
         /// <summary>
         /// The files of these ids the server misses for the app's user, read back by posting a
         /// photo order of them through the app's order client (an order is made when none is missing).

@@ -287,7 +287,15 @@ namespace Renrador.Mobile.Core.Tests
             CategorySelectorViewModel.Loaded = false;
             await TestApp.StartAsync(photos, data);
             await TestApp.WaitFor(() => CategorySelectorViewModel.Loaded, "categories");
-            var categories = (CategorySelectorViewModel)TestApp.Top.BindingContext;
+            return await OpenProductAsync(category, productId);
+        }
+
+        /// <summary>
+        /// From the categories, as above.
+        /// </summary>
+        internal static async Task<PhotoListViewModel> OpenProductAsync(string category, int productId)
+        {
+            var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
             await TestApp.WaitFor(() => categories.Categories.Any(c => c.Name == category) && !categories.IsBusy, "categories of the country");
             categories.SelectedItemExecuteCommand.Execute(new ItemTappedEventArgs(null, categories.Categories.Single(c => c.Name == category)));
             if (categories.Categories.Single(c => c.Name == category).IsNeedPrintTypeSelector)
