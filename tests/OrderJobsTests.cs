@@ -1,6 +1,11 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
 using Renrador.Host;
@@ -15,8 +20,19 @@ using Xunit;
 
 namespace Renrador.Mobile.Core.Tests
 {
-    public class OrderJobsTests
+    public class OrderJobsTests : System.IDisposable
     {
+        public OrderJobsTests()
+        {
+            // Each test is a fresh phone: no app of an earlier test still listens to its network.
+            typeof(Xamarin.Essentials.Connectivity).GetField(nameof(Xamarin.Essentials.Connectivity.ConnectivityChanged), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>
+        /// The app's static start flag is left as a new process has it.
+        /// </summary>
+        public void Dispose() => CategorySelectorViewModel.Loaded = false;
+
         [Fact]
         public async Task J12_OrderReview_GroupsByProductWithCosts_EditOpensThePhotosInEditMode_AnEmptiedCartCloses()
         {
@@ -139,6 +155,150 @@ namespace Renrador.Mobile.Core.Tests
                 string.Join("|", saved.Email, saved.Phone, saved.FirstName, saved.LastName, saved.City, saved.ZipCode, saved.AddressLine1, saved.PreferedCommunicationChannel, again.IsUserAgreementApproved));
         }
 
+        [Fact]
+        public async Task J15_FileUpload_PausesOffline_ResumesInFastMode_RetriesAFailedFile_TheServerHasEveryFile()
+        {
+            var folder = TestApp.NewFolder();
+            var upload = await UploadAsync(await ReviewAsync(folder));
+            var progress = new List<double>();
+            upload.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(upload.Progress))
+                {
+                    lock (progress) progress.Add(upload.Progress);
+                }
+            };
+
+            // The connection goes for a moment while the first photo is previewed: the run stops,
+            // still to be finished.
+            await TestApp.WaitFor(() => upload.Image != null, "preview");
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None);
+            try
+            {
+                await TestApp.WaitFor(() => upload.Image == null, "paused");
+                await Task.Delay(500);
+                Assert.False(upload.IsRunning);
+                Assert.Equal(0, upload.FilesUploadedCount.UploadedFilesCount);
+                Assert.True(Mvx.Resolve<IAppSettings>().IsInUploadingProcess);
+
+                // The magnet photo is gone until the user sees the failure and puts it back.
+                var magnet = Path.Combine(folder, "magnet.jpg");
+                var magnetBytes = File.ReadAllBytes(magnet);
+                File.Delete(magnet);
+                Acr.UserDialogs.UserDialogs.Output = new DialogWatch(TestApp.Dialogs, line =>
+                {
+                    if (line.StartsWith("[alert] The upload failed"))
+                    {
+                        File.WriteAllBytes(magnet, magnetBytes);
+                    }
+                });
+            }
+            finally
+            {
+                Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
+            }
+
+            // Back online the run starts again; fast mode skips the previews of the next photos.
+            Assert.True(upload.IsRunning);
+            upload.FastModeCommand.Execute(null);
+            Assert.True(upload.IsFastMode);
+            await TestApp.WaitFor(() => !upload.IsRunning, "uploaded");
+
+            // The missing photo failed its try and its retry (one alert); the pass for failed files
+            // sent it.
+            Assert.Equal(new[] { 3, 3 }, new[] { upload.FilesUploadedCount.UploadedFilesCount, upload.FilesUploadedCount.TotalFilesCount });
+            Assert.Single(Regex.Matches(TestApp.Dialogs.ToString(), "upload failed"));
+            Assert.Contains("All photos are uploaded!", PagePrinter.Texts(TestApp.Top));
+            Assert.Subset(new HashSet<double>(progress), new HashSet<double> { 0.01, 0.25, 0.5, 0.85, 1.0 });
+            Assert.False(Mvx.Resolve<IAppSettings>().IsInUploadingProcess);
+
+            // The server has every file, the turned one under its own id.
+            var tall = Mvx.Resolve<IOrderManager>().GetOrderItems().SelectMany(i => i.Files).Single(f => f.FileInfo.FileName == "tall.png");
+            Assert.NotEqual(tall.FileInfo.FileId, tall.CompositeId);
+            Assert.Empty(await ShortfallAsync(FileIds()));
+
+            ((ICommand)upload.OkCommand).Execute(null);
+            await TestApp.WaitForPage<PaymentMethodSelectorPage, PaymentMethodSelectorViewModel>();
+        }
+
+        [Fact]
+        public async Task J3_AppStartedAgainDuringAnUpload_OffersToFinishTheOrder_AndShowsTheReview()
+        {
+            var folder = TestApp.NewFolder();
+            var data = TestApp.NewFolder();
+            var upload = await UploadAsync(await ReviewAsync(folder, data));
+            await TestApp.WaitFor(() => upload.Image != null, "preview");
+            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None);
+            try
+            {
+                await TestApp.WaitFor(() => upload.Image == null, "paused");
+                await Task.Delay(500);
+
+                // The phone starts the app again on the same data; the user reads its question a
+                // moment, by when the app has its saved cart back.
+                var starting = TestApp.StartAsync(folder, data);
+                Acr.UserDialogs.UserDialogs.Output = new DialogWatch(TestApp.Dialogs, line =>
+                {
+                    if (line.StartsWith("[confirm]"))
+                    {
+                        SpinWait.SpinUntil(() => Mvx.Resolve<IOrderManager>().AnyOrderItems(), 2000);
+                    }
+                });
+                await starting;
+                var review = await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>();
+
+                Assert.Contains("[confirm] Your last photo upload did not finish. Finish the order now? -> OK", TestApp.Dialogs.ToString());
+                Assert.Equal(new[] { "101: 2", "201: 1" }, review.Items.Select(g => $"{g.Product.Id}: {g.OrderItems.Count}"));
+                Assert.Equal(79, review.TotalPrice);
+                Assert.False(Mvx.Resolve<IAppSettings>().IsInUploadingProcess);
+            }
+            finally
+            {
+                Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
+            }
+        }
+
+        /// <summary>
+        /// Nova Poshta, the address filled in, Next: the upload screen.
+        /// </summary>
+        internal static async Task<FilesUploadViewModel> UploadAsync(OrderReviewViewModel review)
+        {
+            var address = await AddressAsync(review, "Nova Poshta");
+            var form = address.DeliveryAddressItem;
+            form.Email = "ann@example.com";
+            form.Phone = "+380 67 123 45 67";
+            form.FirstName = "Ann";
+            form.LastName = "Lee";
+            form.City = "Kyiv";
+            form.ZipCode = "01001";
+            form.AddressLine1 = "Khreshchatyk 1";
+            form.PreferedCommunicationChannel = UpdateUserViewModelPreferedCommunicationChannel.Email;
+            address.IsUserAgreementApproved = true;
+            await address.NextCommand.ExecuteAsync();
+            return await TestApp.WaitForPage<FilesUploadPage, FilesUploadViewModel>();
+        }
+
+        /// <summary>
+        /// Keeps the dialog lines and lets the test act on one as the user would while it shows.
+        /// </summary>
+        private class DialogWatch : StringWriter
+        {
+            private readonly TextWriter _dialogs;
+            private readonly System.Action<string> _seen;
+
+            public DialogWatch(TextWriter dialogs, System.Action<string> seen)
+            {
+                _dialogs = dialogs;
+                _seen = seen;
+            }
+
+            public override void WriteLine(string value)
+            {
+                _dialogs.WriteLine(value);
+                _seen(value);
+            }
+        }
+
         /// <summary>
         /// From the review (or the delivery types on screen) to the address screen of that delivery.
         /// </summary>
@@ -193,6 +353,7 @@ namespace Renrador.Mobile.Core.Tests
             await ((IMvxAsyncCommand)photoList.MakeOrderCommand).ExecuteAsync();
             return await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>();
         }
+
         /// <summary>
         /// The files of these ids the server misses for the app's user, read back by posting a
         /// photo order of them through the app's order client (an order is made when none is missing).

@@ -25,8 +25,13 @@ using Xunit;
 
 namespace Renrador.Mobile.Core.Tests
 {
-    public class PhotoJobsTests
+    public class PhotoJobsTests : System.IDisposable
     {
+        /// <summary>
+        /// The app's static start flag is left as a new process has it.
+        /// </summary>
+        public void Dispose() => CategorySelectorViewModel.Loaded = false;
+
         [Fact]
         public async Task J9_PickPhotos_GridOfThreeWithPaging_SelectAddsAnItem_UnselectRemovesItAndItsUploadedCopy()
         {
@@ -217,15 +222,6 @@ namespace Renrador.Mobile.Core.Tests
             Assert.Equal(95, added.Files.Single().Dpi);
         }
 
-        private static ProductOptionViewModel Option(string module, ProductOptionViewModelType type, string description, string parameters = null)
-        {
-            return new ProductOptionViewModel
-            {
-                Name = module ?? type.ToString(), Price = 1, Type = type,
-                Description = description, ImplementationType = module, ImplementationTypeParams = parameters
-            };
-        }
-
         [Fact]
         public async Task J11_Crop_OpensWithTheItemsCrop_OkGivesTheRotatedCroppedImage_BackChangesNothing()
         {
@@ -330,6 +326,21 @@ namespace Renrador.Mobile.Core.Tests
             return item;
         }
 
+        /// <summary>
+        /// An option of 1 with that module (or none), named after it.
+        /// </summary>
+        private static ProductOptionViewModel Option(string module, ProductOptionViewModelType type, string description, string parameters = null)
+        {
+            return new ProductOptionViewModel
+            {
+                Name = module ?? type.ToString(), Price = 1, Type = type,
+                Description = description, ImplementationType = module, ImplementationTypeParams = parameters
+            };
+        }
+
+        /// <summary>
+        /// A PNG photo, as TestApp.Photo writes a JPEG one.
+        /// </summary>
         internal static PhotoFile Png(string folder, string name, int width, int height)
         {
             var path = Path.Combine(folder, name);

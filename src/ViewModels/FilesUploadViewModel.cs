@@ -301,6 +301,11 @@ namespace Renrador.Mobile.Core.ViewModels
 
 			await StartUploadAsync();
 
+			// A run stopped by a lost connection keeps the upload flag, so the connectivity handler
+			// resumes it.
+			if (!IsRunning)
+				return;
+
             // Files that failed both attempts are reset and sent again once, always in fast mode,
             // so the second pass skips the preview.
             var onError = _parameter.SelectedPhotos.SelectMany(s => s.Files.Where(w => w.UploadStatus == TransformedFileUploadStatus.Error));
