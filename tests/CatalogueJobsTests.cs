@@ -29,10 +29,16 @@ namespace Renrador.Mobile.Core.Tests
         private StringWriter _dialogs;
 
         [Fact]
-        public async Task J1_Start_LoadsTheServersVersionHostCountriesAndTheCountrysLists()
+        public async Task J1_Start_ShowsTheMenuAndTheCategories_LoadingTheServersVersionHostCountriesAndTheCountrysLists()
         {
-            await StartAsync();
+            var categories = await StartAsync();
             var data = Mvx.Resolve<IServerDataHolder>();
+            var root = (MasterDetailPage)Application.Current.MainPage;
+
+            Assert.IsType<RootPage>(root);
+            Assert.IsType<MasterPage>(root.Master);
+            Assert.Equal(new[] { "Photo printing", "Souvenirs", "Magnets", "Interior decoration" }, categories.Categories.Select(c => c.Name));
+            Assert.Equal("UA", categories.SelectedDeliveryCountry.Code);
 
             Assert.True((await data.GetVersionInfoAsync()).IsSupported);
             Assert.Equal(TestApp.Server, Mvx.Resolve<IAppSettings>().BackendApiUrl);
