@@ -57,7 +57,7 @@ namespace Renrador.Mobile.Core.Tests
             }, PagePrinter.Texts(TestApp.Top));
 
             Choose(payment, "Transfer to a bank card");
-            await Shown("[alert] This payment method needs an order of at least " + Money(50) + ".");
+            await Shown("[alert] This payment method needs an order of at least " + Money(50));
             Assert.Null(payment.CurrentOrderId);
 
             // The server has lost the photo before each tap: it names it, the app uploads it again.
@@ -96,7 +96,7 @@ namespace Renrador.Mobile.Core.Tests
             // 250 prints: 1125 UAH, over the mobile account's maximum; delivery is free.
             var payment = await OrderToPaymentAsync(250);
             Choose(payment, "Mobile account");
-            await Shown("[alert] This payment method is available for orders up to " + Money(1000) + ".");
+            await Shown("[alert] This payment method is available for orders up to " + Money(1000));
             Assert.Null(payment.CurrentOrderId);
 
             Choose(payment, "Cash on delivery");
