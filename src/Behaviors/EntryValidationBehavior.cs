@@ -1,15 +1,14 @@
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.ComponentModel.DataAnnotations;
-using System.Reflection;
+using Renrador.Mobile.Core.Validation;
 using Xamarin.Forms;
 
 namespace Renrador.Mobile.Core.Behaviors
 {
     /// <summary>
-    /// Colours the entry's text red while the property PropertyName of its BindingContext breaks
-    /// its validation attributes. It checks each time the object reports that property changed, so
-    /// a field the user never touched is flagged only once its setter has run.
+    /// Colours the entry's text red while the property PropertyName of its BindingContext (a
+    /// ValidationBase) has validation errors. It looks each time the object reports that property
+    /// changed, after its setter validated it, so a field the user never touched is flagged only
+    /// once its setter has run.
     /// </summary>
     public class EntryValidationBehavior : Behavior<Entry>
     {
@@ -60,10 +59,7 @@ namespace Renrador.Mobile.Core.Behaviors
                 return;
             }
 
-            var value = sender.GetType().GetRuntimeProperty(PropertyName).GetValue(sender);
-            var context = new ValidationContext(sender) { MemberName = PropertyName };
-            var isValid = Validator.TryValidateProperty(value, context, new List<ValidationResult>());
-            _entry.TextColor = isValid ? Color.Default : Color.Red;
+            _entry.TextColor = ((ValidationBase)sender).HasErrorsFor(PropertyName) ? Color.Red : Color.Default;
         }
     }
 }

@@ -21,6 +21,11 @@ namespace Renrador.Mobile.Core.Validation
         /// </summary>
         public IEnumerable<string> ErrorsList => _errors.Values.SelectMany(e => e);
 
+        /// <summary>
+        /// Whether the property broke its validation when it was last validated.
+        /// </summary>
+        public bool HasErrorsFor(string propertyName) => _errors.ContainsKey(propertyName);
+
         protected virtual void ValidateProperty(object value, [CallerMemberName] string propertyName = null)
         {
             var results = new List<ValidationResult>();
