@@ -135,10 +135,10 @@ namespace Renrador.Mobile.Core.Tests
         {
             var categories = await StartAsync();
 
-            Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Interior decoration"));
+            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Interior decoration"));
             await TestApp.WaitForPage<PrintTypeSelectorPage, PrintTypeSelectorViewModel>();
-            await Back();
-            Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Magnets"));
+            await TestApp.Back();
+            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Magnets"));
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
 
@@ -150,14 +150,14 @@ namespace Renrador.Mobile.Core.Tests
         {
             var categories = await StartAsync();
 
-            Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Souvenirs"));
+            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Souvenirs"));
             var printTypes = await TestApp.WaitForPage<PrintTypeSelectorPage, PrintTypeSelectorViewModel>();
             await TestApp.WaitFor(() => printTypes.SubCategories != null, "the print types");
             Assert.Equal("Souvenirs", TestApp.Top.Title);
             // The mug and the phone case are both printed by sublimation.
             Assert.Equal(new[] { "Sublimation" }, printTypes.SubCategories.Select(p => p.Name));
 
-            Tap(printTypes.SelectedItemExecuteCommand, printTypes.SubCategories[0]);
+            TestApp.Tap(printTypes.SelectedItemExecuteCommand, printTypes.SubCategories[0]);
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
             Assert.Equal("Sublimation", TestApp.Top.Title);
@@ -169,7 +169,7 @@ namespace Renrador.Mobile.Core.Tests
         {
             var categories = await StartAsync();
 
-            Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Photo printing"));
+            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Photo printing"));
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
 
@@ -184,12 +184,12 @@ namespace Renrador.Mobile.Core.Tests
 
             // Categories of the app's built-in list (shown until a catalogue has arrived) that
             // this shop does not sell: one with print types, one without.
-            Tap(categories.SelectedItemExecuteCommand, new CategoryViewModel { Id = 4, IsNeedPrintTypeSelector = true });
+            TestApp.Tap(categories.SelectedItemExecuteCommand, new CategoryViewModel { Id = 4, IsNeedPrintTypeSelector = true });
             Assert.Equal(TestApp.Server + "/ua/en/prices/4", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await Back();
-            Tap(categories.SelectedItemExecuteCommand, new CategoryViewModel { Id = 5 });
+            await TestApp.Back();
+            TestApp.Tap(categories.SelectedItemExecuteCommand, new CategoryViewModel { Id = 5 });
             Assert.Equal(TestApp.Server + "/ua/en/prices/5/printtypes/", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await Back();
+            await TestApp.Back();
             Assert.IsType<CategorySelectorPage>(TestApp.Top);
         }
 
@@ -197,11 +197,11 @@ namespace Renrador.Mobile.Core.Tests
         public async Task J8_ProductInfo_ShowsTheProduct_SharesItsLink_AndGoesOnToThePhotos()
         {
             var categories = await StartAsync();
-            Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Photo printing"));
+            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Photo printing"));
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
 
-            Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.First());
+            TestApp.Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.First());
             var info = await TestApp.WaitForPage<ProductInfoPage, ProductInfoViewModel>();
             await TestApp.WaitFor(() => !info.IsBusy, "the product");
             Assert.Equal(new[] { TestApp.Server + "/images/photo-10x15-1.png", TestApp.Server + "/images/photo-10x15-2.png" }, info.ImageUrls);
@@ -268,18 +268,6 @@ namespace Renrador.Mobile.Core.Tests
             Acr.UserDialogs.UserDialogs.Output = _dialogs = new StringWriter();
             Acr.UserDialogs.UserDialogs.Answers.Clear();
             return Renrador.Host.Program.StartAsync(server, TestApp.NewFolder(), TestApp.NewFolder(), appManager, page => { });
-        }
-
-        private static void Tap(ICommand command, object item)
-        {
-            command.Execute(new ItemTappedEventArgs(null, item));
-        }
-
-        private static async Task Back()
-        {
-            var page = TestApp.Top;
-            Application.Current.MainPage.SendBackButtonPressed();
-            await TestApp.WaitFor(() => TestApp.Top != page, "back");
         }
     }
 }

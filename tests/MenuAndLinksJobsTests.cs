@@ -48,10 +48,10 @@ namespace Renrador.Mobile.Core.Tests
 
             Tap(menu, "About us");
             Assert.Equal(TestApp.Server + "/ua/en/about", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await Back();
+            await TestApp.Back();
             Tap(menu, "Delivery and payment");
             Assert.Equal(TestApp.Server + "/ua/en/deliveries", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await Back();
+            await TestApp.Back();
             Tap(menu, "My order");
             Assert.Equal($"{TestApp.Server}/ua/en/orders/42/{settings.UserId}", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
 
@@ -203,13 +203,6 @@ namespace Renrador.Mobile.Core.Tests
             }
 
             return console.ToString();
-        }
-
-        private static async Task Back()
-        {
-            var page = TestApp.Top;
-            Application.Current.MainPage.SendBackButtonPressed();
-            await TestApp.WaitFor(() => TestApp.Top != page, "back");
         }
     }
 }

@@ -286,11 +286,11 @@ namespace Renrador.Mobile.Core.Tests
             await TestApp.StartAsync(photos, data);
             var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
             await TestApp.WaitFor(() => CategorySelectorViewModel.Loaded && categories.Categories.Any(c => c.Name == "Photo printing"), "categories");
-            Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Id == 1));
+            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Id == 1));
 
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "prices");
-            Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.Single(p => p.Instance.Id == 101));
+            TestApp.Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.Single(p => p.Instance.Id == 101));
 
             var info = await TestApp.WaitForPage<ProductInfoPage, ProductInfoViewModel>();
             await TestApp.WaitFor(() => info.Product != null, "product");
@@ -312,7 +312,7 @@ namespace Renrador.Mobile.Core.Tests
 
             var deliveries = await TestApp.WaitForPage<DeliveryMethodSelectorPage, DeliveryMethodSelectorViewModel>();
             await TestApp.WaitFor(() => deliveries.DeliveryTypes != null, "delivery types");
-            Tap(deliveries.SelectedItemExecuteCommand, deliveries.DeliveryTypes.Single(d => d.DeliveryTypeViewModel.Name == "Nova Poshta"));
+            TestApp.Tap(deliveries.SelectedItemExecuteCommand, deliveries.DeliveryTypes.Single(d => d.DeliveryTypeViewModel.Name == "Nova Poshta"));
 
             var address = await TestApp.WaitForPage<DeliveryAddressPage, DeliveryAddressViewModel>();
             var form = address.DeliveryAddressItem;
@@ -374,12 +374,7 @@ namespace Renrador.Mobile.Core.Tests
 
         private static void Choose(PaymentMethodSelectorViewModel payment, string name)
         {
-            Tap(payment.SelectedItemExecuteCommand, payment.PaymentTypes.Single(t => t.PaymentModule.PaymentType.Name == name));
-        }
-
-        private static void Tap(ICommand command, object item)
-        {
-            command.Execute(new ItemTappedEventArgs(null, item));
+            TestApp.Tap(payment.SelectedItemExecuteCommand, payment.PaymentTypes.Single(t => t.PaymentModule.PaymentType.Name == name));
         }
     }
 }

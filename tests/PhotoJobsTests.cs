@@ -293,17 +293,17 @@ namespace Renrador.Mobile.Core.Tests
         {
             var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
             await TestApp.WaitFor(() => categories.Categories.Any(c => c.Name == category) && !categories.IsBusy, "categories of the country");
-            categories.SelectedItemExecuteCommand.Execute(new ItemTappedEventArgs(null, categories.Categories.Single(c => c.Name == category)));
+            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == category));
             if (categories.Categories.Single(c => c.Name == category).IsNeedPrintTypeSelector)
             {
                 var printTypes = await TestApp.WaitForPage<PrintTypeSelectorPage, PrintTypeSelectorViewModel>();
                 await TestApp.WaitFor(() => printTypes.SubCategories?.Any() == true, "print types");
-                printTypes.SelectedItemExecuteCommand.Execute(new ItemTappedEventArgs(null, printTypes.SubCategories.First()));
+                TestApp.Tap(printTypes.SelectedItemExecuteCommand, printTypes.SubCategories.First());
             }
 
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices?.Any() == true, "prices");
-            prices.SelectedItemExecuteCommand.Execute(new ItemTappedEventArgs(null, prices.CategoryPrices.Single(p => p.Instance.Id == productId)));
+            TestApp.Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.Single(p => p.Instance.Id == productId));
             var info = await TestApp.WaitForPage<ProductInfoPage, ProductInfoViewModel>();
             await TestApp.WaitFor(() => info.Product != null && !info.IsBusy, "product");
             info.OkCommand.Execute(null);

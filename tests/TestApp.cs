@@ -86,6 +86,24 @@ namespace Renrador.Mobile.Core.Tests
         }
 
         /// <summary>
+        /// The user taps an item of a list whose ItemTapped runs the command.
+        /// </summary>
+        public static void Tap(System.Windows.Input.ICommand command, object item)
+        {
+            command.Execute(new Xamarin.Forms.ItemTappedEventArgs(null, item));
+        }
+
+        /// <summary>
+        /// The user presses the back button and the page goes.
+        /// </summary>
+        public static async Task Back()
+        {
+            var page = Top;
+            Xamarin.Forms.Application.Current.MainPage.SendBackButtonPressed();
+            await WaitFor(() => Top != page, "back");
+        }
+
+        /// <summary>
         /// Waits until the user sees a page of that type and returns its view model.
         /// </summary>
         public static async Task<TViewModel> WaitForPage<TPage, TViewModel>() where TPage : Xamarin.Forms.Page
