@@ -306,9 +306,7 @@ namespace Renrador.ShopServer
 
         private StoredOrder GetOrder(int orderId, string userId)
         {
-            return _orders.TryGetValue(orderId, out var order) && order.Request.UserId == userId
-                ? order
-                : throw new ShopException(404, new { error = $"No order {orderId} of user {userId}." });
+            return FindOrder(orderId, userId) ?? throw new ShopException(404, new { error = $"No order {orderId} of user {userId}." });
         }
 
         private List<string> Shortfall(OrderViewModel order)
