@@ -2,38 +2,71 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Threading;
+using FFImageLoading.Forms;
+using Renrador.Mobile.Core.CustomControls;
 using Xamarin.Forms;
 
 namespace Renrador.Host
 {
     /// <summary>
     /// Prints a page as the phone would show it: its type, title and the texts of its labels,
-    /// buttons and list items; again, once its view model has settled after a change.
+    /// buttons and list items; again while it is on the screen, once its view model has settled
+    /// after a change.
     /// </summary>
     public static class PagePrinter
     {
+        private static readonly ConditionalWeakTable<Cell, object> _appeared = new ConditionalWeakTable<Cell, object>();
+
+        /// <summary>
+        /// When a page was last shown or a view model of a shown page last changed.
+        /// </summary>
+        public static DateTime LastChange { get; private set; } = DateTime.Now;
+
+        /// <summary>
+        /// The page printed last.
+        /// </summary>
+        public static Page LastWritten { get; private set; }
+
         public static void Print(Page page)
         {
+            LastChange = DateTime.Now;
             Write(page);
             Timer timer = null;
             if (page.BindingContext is INotifyPropertyChanged viewModel)
             {
                 viewModel.PropertyChanged += (sender, args) =>
                 {
+                    LastChange = DateTime.Now;
                     timer?.Dispose();
-                    timer = new Timer(_ => Write(page), null, 500, Timeout.Infinite);
+                    timer = new Timer(_ => { if (page == UserInput.Screen) Write(page); }, null, 500, Timeout.Infinite);
                 };
             }
         }
 
-        private static void Write(Page page)
+        public static void Write(Page page)
         {
             lock (typeof(PagePrinter))
             {
+                string[] texts;
+                try
+                {
+                    texts = Texts(page).ToArray();
+                }
+                catch (InvalidOperationException)
+                {
+                    // A list changed while it was read; its change prints the page again.
+                    return;
+                }
+
+                LastWritten = page;
                 Console.WriteLine($"== {page.GetType().Name}: {page.Title}");
-                foreach (var text in Texts(page).Where(t => !string.IsNullOrWhiteSpace(t)))
+                foreach (var text in texts)
                 {
                     Console.WriteLine("   " + text.Replace("\n", " "));
                 }
@@ -41,61 +74,116 @@ namespace Renrador.Host
         }
 
         /// <summary>
-        /// The visible texts of an element and its children, list items built from their template.
+        /// The visible texts of an element and its children, a list item as one line.
         /// </summary>
         public static IEnumerable<string> Texts(Element element)
+        {
+            return Elements(element, false).Select(Text).Where(t => !string.IsNullOrWhiteSpace(t));
+        }
+
+        /// <summary>
+        /// The visible element and its visible children in screen order: toolbar items first, a
+        /// list's rows as the list's own cells (each appears on the screen the first time it is
+        /// shown), and what they hold unless <paramref name="intoRows"/> is false.
+        /// </summary>
+        public static IEnumerable<Element> Elements(Element element, bool intoRows = true)
         {
             if (element is VisualElement visual && !visual.IsVisible)
             {
                 yield break;
             }
 
+            yield return element;
+            if (element is Cell && element.Parent is ListView && !intoRows)
+            {
+                yield break;
+            }
+
+            var children = element is ListView list ? Rows(list)
+                : element is ViewCell cell ? new Element[] { cell.View }
+                : element is Page page ? page.ToolbarItems.Concat(((IElementController)page).LogicalChildren)
+                : ((IElementController)element).LogicalChildren;
+            foreach (var child in children.Where(c => c != null).ToList())
+            {
+                foreach (var descendant in Elements(child, intoRows))
+                {
+                    yield return descendant;
+                }
+            }
+        }
+
+        /// <summary>
+        /// What the user reads of one element; null for one that shows no text.
+        /// </summary>
+        public static string Text(Element element)
+        {
             switch (element)
             {
                 case Label label:
-                    yield return label.FormattedText?.ToString() ?? label.Text;
-                    break;
+                    return label.FormattedText?.ToString() ?? label.Text;
                 case Button button:
-                    yield return $"[{button.Text}]";
-                    break;
+                    return $"[{button.Text}]";
                 case Entry entry:
-                    yield return $"{entry.Placeholder}: {entry.Text}";
-                    break;
+                    return $"{entry.Placeholder}: {entry.Text}";
                 case Picker picker:
-                    yield return $"<{picker.Title}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}>";
-                    break;
+                    return $"<{picker.Title}: {(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : "")}>";
                 case ToolbarItem toolbarItem:
-                    yield return $"[{toolbarItem.Text}]";
-                    break;
-                case ListView list when list.ItemsSource != null:
-                    foreach (var item in list.ItemsSource.Cast<object>())
-                    {
-                        var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
-                        if (template?.CreateContent() is Cell cell)
-                        {
-                            cell.BindingContext = item;
-                            cell.Parent = list;
-                            yield return "- " + string.Join(" | ", Texts(cell).Where(t => !string.IsNullOrWhiteSpace(t)));
-                        }
-                    }
-                    yield break;
+                    return $"[{toolbarItem.Text}]";
+                case Switch toggle:
+                    return toggle.IsToggled ? "(on)" : "(off)";
+                case Stepper stepper:
+                    return $"({stepper.Value})";
+                case Slider slider:
+                    return $"({slider.Value})";
+                case FileInfoImageView photo:
+                    return photo.FileInfo?.FileName;
+                case CachedImage image when image.GestureRecognizers.Any() && image.Source is FileImageSource file:
+                    return $"({file.File})";
+                case WebView webView when Xamarin.Forms.Forms.WebPage(webView)?.Html is string html:
+                    return $"<{Xamarin.Forms.Forms.WebPage(webView).Url}> " + WebText(html);
+                case Cell cell when cell.Parent is ListView:
+                    // A photo's check mark goes with its name.
+                    return "- " + string.Join(" | ", Elements(cell).Skip(1).Select(Text).Where(t => !string.IsNullOrWhiteSpace(t))).Replace(" | \u2714", " \u2714");
+                default:
+                    return null;
             }
+        }
 
-            if (element is Page page)
-            {
-                foreach (var item in page.ToolbarItems)
-                {
-                    yield return $"[{item.Text}]";
-                }
-            }
+        /// <summary>
+        /// The links of a web page: their texts and addresses.
+        /// </summary>
+        public static IEnumerable<(string Text, string Href)> Links(string html)
+        {
+            return Regex.Matches(html, "<a\\b[^>]*href=\"([^\"]*)\"[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+                .Select(m => (WebText(m.Groups[2].Value), WebUtility.HtmlDecode(m.Groups[1].Value)));
+        }
 
-            var children = element is ViewCell viewCell ? new Element[] { viewCell.View } : ((IElementController)element).LogicalChildren.ToArray();
-            foreach (var child in children.Where(c => c != null))
+        /// <summary>
+        /// The visible text of a web page, its links in brackets as buttons are.
+        /// </summary>
+        private static string WebText(string html)
+        {
+            html = Regex.Replace(html, "<head.*?</head>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, "<a\\b[^>]*>(.*?)</a>", "[$1]", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            return WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ")).Trim();
+        }
+
+        /// <summary>
+        /// The list's cells, made from its template as the list makes them.
+        /// </summary>
+        private static IEnumerable<Element> Rows(ListView list)
+        {
+            var rows = list.TemplatedItems;
+            for (var i = 0; i < rows.Count; i++)
             {
-                foreach (var text in Texts(child))
+                var cell = rows[i];
+                if (!_appeared.TryGetValue(cell, out _))
                 {
-                    yield return text;
+                    _appeared.Add(cell, null);
+                    list.SendCellAppearing(cell);
                 }
+
+                yield return cell;
             }
         }
     }

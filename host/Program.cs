@@ -17,7 +17,8 @@ namespace Renrador.Host
     /// <summary>
     /// Does the phone's part: starts the Forms platform stand-in, registers the platform services
     /// the core resolves, points the app at the server, starts the app and prints every page it
-    /// shows. Ends on Enter or at the end of input.
+    /// shows; then carries out the user's input lines (UserInput). Ends on an empty line, at the end
+    /// of input or when the app closes.
     /// </summary>
     public static class Program
     {
@@ -36,9 +37,24 @@ namespace Renrador.Host
             await StartAsync(Option("--server", "http://127.0.0.1:5080"), Option("--photos", "photos"),
                 Option("--data", Path.Combine(Path.GetTempPath(), "renrador-host")), appManager, PagePrinter.Print, Option("--link", null));
 
-            var input = Task.Run(Console.ReadLine);
-            await Task.WhenAny(input, closed.Task);
-            return 0;
+            Acr.UserDialogs.UserDialogs.Ask = UserInput.AskAsync;
+            UserInput.Patience = Console.IsInputRedirected ? TimeSpan.FromSeconds(30) : TimeSpan.Zero;
+            while (true)
+            {
+                var input = Task.Run(Console.ReadLine);
+                if (await Task.WhenAny(input, closed.Task) == closed.Task || string.IsNullOrEmpty(input.Result))
+                {
+                    return 0;
+                }
+
+                await UserInput.SettleAsync();
+                Console.WriteLine("> " + input.Result);
+                var refusal = await UserInput.DoAsync(input.Result);
+                if (refusal != null)
+                {
+                    Console.WriteLine($"   ({refusal})");
+                }
+            }
         }
 
         /// <summary>

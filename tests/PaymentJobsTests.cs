@@ -64,7 +64,7 @@ namespace Renrador.Mobile.Core.Tests
             await DeleteUploadedPhotoAsync(null);
             TestApp.Answer("false");
             Choose(payment, "Cash on delivery");
-            await Shown($"[confirm] Cash on delivery. Order total: {Money(94)}, delivery: {Money(55)}, to pay in advance: {Money(10)}. Continue? -> Cancel");
+            await Shown($"[confirm] Cash on delivery. Order total: {Money(94)}, delivery: {Money(55)}, to pay in advance: {Money(10)} Continue? -> Cancel");
             var orderId = payment.CurrentOrderId.Value;
             Assert.Contains($"Order No. {orderId}", PagePrinter.Texts(TestApp.Top));
             // WaitingForFiles, which the order preview calls NotAllPhotoUploaded.
@@ -73,7 +73,7 @@ namespace Renrador.Mobile.Core.Tests
             await DeleteUploadedPhotoAsync(orderId);
             TestApp.Answer("false");
             Choose(payment, "Invoice by e-mail (LiqPay)");
-            await Shown($"[confirm] We will email you an invoice. Order: {Money(79)}, delivery: {Money(55)}, packing: {Money(10)}. Continue? -> Cancel");
+            await Shown($"[confirm] We will email you an invoice. Order: {Money(79)}, delivery: {Money(55)}, packing: {Money(10)} Continue? -> Cancel");
             Assert.Equal(orderId, payment.CurrentOrderId);
             Assert.Equal(orderId, Settings.LastOrderId);
 
@@ -102,7 +102,7 @@ namespace Renrador.Mobile.Core.Tests
             Choose(payment, "Cash on delivery");
             await TestApp.WaitForPage<OrderCompletedPage, OrderCompletedViewModel>();
 
-            Assert.Contains($"[confirm] Cash on delivery. Order total: {Money(1147.5)}, delivery: {Money(0)}, to pay in advance: {Money(0)}. Continue? -> OK", TestApp.Dialogs.ToString());
+            Assert.Contains($"[confirm] Cash on delivery. Order total: {Money(1147.5)}, delivery: {Money(0)}, to pay in advance: {Money(0)} Continue? -> OK", TestApp.Dialogs.ToString());
             Assert.Contains("[confirm] Are you 18 or older? -> OK", TestApp.Dialogs.ToString());
             Assert.Equal(OrderPreviewResultViewModelStatus.WaitingForPayment, await StatusAsync(payment.CurrentOrderId.Value));
             Assert.Null(Settings.PaymentState);
@@ -139,7 +139,7 @@ namespace Renrador.Mobile.Core.Tests
 
             Choose(payment, "Invoice by e-mail (LiqPay)");
             var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
-            Assert.Contains($"[confirm] We will email you an invoice. Order: {Money(124)}, delivery: {Money(55)}, packing: {Money(10)}. Continue? -> OK", TestApp.Dialogs.ToString());
+            Assert.Contains($"[confirm] We will email you an invoice. Order: {Money(124)}, delivery: {Money(55)}, packing: {Money(10)} Continue? -> OK", TestApp.Dialogs.ToString());
             Assert.Contains("[notification] #100", _console.ToString());
             Assert.Equal(OrderPreviewResultViewModelStatus.WaitingForPayment, await StatusAsync(orderId));
             Assert.Equal(3, Settings.PaymentState.PaymentTypeId);

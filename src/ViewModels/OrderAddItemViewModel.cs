@@ -210,6 +210,16 @@ namespace Renrador.Mobile.Core.ViewModels
         /// </summary>
         public bool IsEnabledAddButton => !IsBusy && !ImageIsLoading;
 
+        public override bool IsBusy
+        {
+            get => base.IsBusy;
+            set
+            {
+                base.IsBusy = value;
+                RaisePropertyChanged(() => IsEnabledAddButton);
+            }
+        }
+
         public bool ImageIsLoading
         {
             get => _imageIsLoading;

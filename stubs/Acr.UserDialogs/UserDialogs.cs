@@ -1,18 +1,20 @@
 // Stand-in for Acr.UserDialogs 7 (not served here): UserDialogs.Instance without a phone screen.
 // Every dialog, toast and loading text is written as one line to Output; the user's answers are
-// taken from Answers, which the host or a test fills.
+// taken from Answers, which a test fills, else from Ask, which the host sets to the user's input.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
 namespace Acr.UserDialogs
 {
     /// <summary>
-    /// Writes each dialog to Output and answers it from Answers: a confirm takes "true"/"false"
-    /// (none left: true), a prompt takes the entered text (none left or null: cancelled), an
-    /// action sheet takes the chosen button text (none left: the cancel button).
+    /// Writes each dialog to Output and answers it from Answers, else from Ask: a confirm takes
+    /// "true", "yes" or its OK text for OK, anything else for cancel (none: OK), a prompt takes the
+    /// entered text (none: cancelled), an action sheet takes the chosen button text (none: the
+    /// cancel button).
     /// </summary>
     public class UserDialogs : IUserDialogs
     {
@@ -23,6 +25,12 @@ namespace Acr.UserDialogs
         public static TextWriter Output { get; set; } = Console.Out;
 
         public static ConcurrentQueue<string> Answers { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>
+        /// Waits for the user's answer to a dialog that Answers has none for; its question has
+        /// been written to Output. Null: the dialog takes its default.
+        /// </summary>
+        public static Func<Task<string>> Ask { get; set; }
 
         /// <summary>
         /// The text of the loading overlay while it is shown, null while it is hidden.
@@ -46,26 +54,28 @@ namespace Acr.UserDialogs
             return new Shown();
         }
 
-        public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
+        public async Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
         {
-            var ok = !Answers.TryDequeue(out var answer) || bool.Parse(answer);
-            Write("confirm", title, message + " -> " + (ok ? okText ?? "OK" : cancelText ?? "Cancel"));
-            return Task.FromResult(ok);
+            okText = okText ?? "OK";
+            var answer = await AnswerAsync("confirm", title, message + " [" + okText + " | " + (cancelText ?? "Cancel") + "]");
+            var ok = answer == null || new[] { "true", "yes", okText }.Contains(answer, StringComparer.OrdinalIgnoreCase);
+            Write("confirm", title, message + " -> " + (ok ? okText : cancelText ?? "Cancel"));
+            return ok;
         }
 
-        public Task<PromptResult> PromptAsync(string message, string title = null, string okText = null, string cancelText = null,
+        public async Task<PromptResult> PromptAsync(string message, string title = null, string okText = null, string cancelText = null,
             string placeholder = "", InputType inputType = InputType.Default, CancellationToken? cancelToken = null)
         {
-            Answers.TryDequeue(out var answer);
+            var answer = await AnswerAsync("prompt", title, message);
             Write("prompt", title, message + " -> " + (answer ?? cancelText ?? "Cancel"));
-            return Task.FromResult(new PromptResult(answer != null, answer ?? string.Empty));
+            return new PromptResult(answer != null, answer ?? string.Empty);
         }
 
-        public Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
+        public async Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
-            var choice = Answers.TryDequeue(out var answer) ? answer : cancel;
+            var choice = await AnswerAsync("actionsheet", null, title + " [" + string.Join(" | ", buttons) + "]") ?? cancel;
             Write("actionsheet", null, title + " [" + string.Join(" | ", buttons) + "] -> " + choice);
-            return Task.FromResult(choice);
+            return choice;
         }
 
         public void ShowLoading(string title = null, MaskType? maskType = null)
@@ -84,6 +94,20 @@ namespace Acr.UserDialogs
         {
             Write("toast", null, title);
             return new Shown();
+        }
+
+        /// <summary>
+        /// The next queued answer, else the question written out and the user's answer to it.
+        /// </summary>
+        private static async Task<string> AnswerAsync(string kind, string title, string question)
+        {
+            if (Answers.TryDequeue(out var answer) || Ask == null)
+            {
+                return answer;
+            }
+
+            Write(kind, title, question);
+            return await Ask();
         }
 
         private static void Write(string kind, string title, string text)

@@ -9,6 +9,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -245,8 +246,19 @@ namespace Renrador.ShopServer
                 + FormattableString.Invariant($"<tr><td>Total</td><td>{r.TotalCost:0.00} {order.Currency}</td></tr></table>");
         }
 
+        /// <summary>
+        /// A page of the shop's site; one of a country and language ends in links to the site's
+        /// other pages and to one outside it.
+        /// </summary>
         private static IResult Page(HttpContext context, string title, string bodyHtml, int statusCode = 200)
         {
+            var site = Regex.Match(context.Request.Path.Value, "^/[a-z]{2}/[a-z]{2}/", RegexOptions.IgnoreCase);
+            if (site.Success)
+            {
+                bodyHtml += $"<p><a href=\"{site.Value}about\">About us</a> <a href=\"{site.Value}deliveries\">Delivery and payment</a> "
+                    + "<a href=\"https://www.example.org/prints\">Photo tips</a></p>";
+            }
+
             var html = $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{WebUtility.HtmlEncode(title)}</title></head>"
                 + $"<body><h1>{WebUtility.HtmlEncode(title)}</h1><p>{WebUtility.HtmlEncode(context.Request.Path.Value)}</p>{bodyHtml}</body></html>";
             return Results.Content(html, "text/html", Encoding.UTF8, statusCode);

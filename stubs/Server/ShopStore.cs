@@ -151,14 +151,14 @@ namespace Renrador.ShopServer
         public List<PaymentTypeViewModel> PaymentTypesOf(string countryCode) => FindCountry(countryCode)?.PaymentTypes;
 
         /// <summary>
-        /// The version answer; the only host is the server's own base URL.
+        /// The version answer, supported as the seed says; the only host is the server's own base URL.
         /// </summary>
         public VersionInfoViewModel Version(string baseUrl)
         {
             var version = _seed.Version;
             return new VersionInfoViewModel
             {
-                IsSupported = true,
+                IsSupported = version.IsSupported,
                 AndroidGooglePlayUrl = version.AndroidGooglePlayUrl,
                 IosAppStoreUrl = version.IosAppStoreUrl,
                 IosAppStoreCountyUrl = version.IosAppStoreCountyUrl,

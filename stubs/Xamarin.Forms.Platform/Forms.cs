@@ -38,6 +38,11 @@ namespace Xamarin.Forms
             application.SendStart();
         }
 
+        /// <summary>
+        /// The platform part of a WebView of the application: the page it shows and its links.
+        /// </summary>
+        public static WebViewLoader WebPage(WebView webView) => _attached.TryGetValue(webView, out var loader) ? (WebViewLoader)loader : null;
+
         private static void AttachTree(Element root)
         {
             Attach(root);
@@ -53,13 +58,13 @@ namespace Xamarin.Forms
             {
                 return;
             }
-            _attached.Add(element, null);
             if (element is WebView webView)
             {
-                new WebViewLoader(webView);
+                _attached.Add(element, new WebViewLoader(webView));
             }
             else
             {
+                _attached.Add(element, null);
                 ((IScrollViewController)element).ScrollToRequested += OnScrollToRequested;
             }
         }

@@ -1,5 +1,5 @@
-// Stand-in for the phone's WebView renderer (not on these machines): loads a WebView's Source over HTTP
-// and raises Navigating/Navigated as the renderer does. There is no JavaScript engine: with no renderer
+// Stand-in for the phone's WebView renderer (not on these machines): loads a WebView's Source over HTTP,
+// keeps the page it got, follows its links, and raises Navigating/Navigated as the renderer does. There is no JavaScript engine: with no renderer
 // answering, WebView.EvaluateJavaScriptAsync returns null.
 using System;
 using System.Net.Http;
@@ -12,11 +12,18 @@ namespace Xamarin.Forms
     /// first Navigating is raised while Source is set; later events come from the load's pool thread,
     /// which the headless platform counts as the main thread.
     /// </summary>
-    internal class WebViewLoader : IWebViewDelegate
+    public class WebViewLoader : IWebViewDelegate
     {
         private const int MaxRedirects = 10;
 
         private readonly WebView _webView;
+
+        /// <summary>
+        /// The address and HTML of the page last loaded; null until one has loaded.
+        /// </summary>
+        public string Url { get; private set; }
+
+        public string Html { get; private set; }
 
         public WebViewLoader(WebView webView)
         {
@@ -33,12 +40,18 @@ namespace Xamarin.Forms
 
         private void Load() => _webView.Source?.Load(this);
 
+        /// <summary>
+        /// A tap on a link of the page: its address, taken relative to the page's, is loaded.
+        /// </summary>
+        public void Follow(string href) => LoadUrl(new Uri(new Uri(Url), href).AbsoluteUri);
+
         public void LoadHtml(string html, string baseUrl)
         {
             var source = _webView.Source;
             var url = baseUrl ?? "about:blank";
             if (SendNavigating(source, url))
             {
+                (Url, Html) = (url, html);
                 _webView.SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, url, WebNavigationResult.Success));
             }
         }
@@ -74,6 +87,7 @@ namespace Xamarin.Forms
                         continue;
                     }
                     result = response.IsSuccessStatusCode ? WebNavigationResult.Success : WebNavigationResult.Failure;
+                    (Url, Html) = (url, await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                     break;
                 }
             }
