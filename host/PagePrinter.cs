@@ -24,25 +24,18 @@ namespace Renrador.Host
         private static readonly ConditionalWeakTable<Cell, object> _appeared = new ConditionalWeakTable<Cell, object>();
 
         /// <summary>
-        /// When a page was last shown or a view model of a shown page last changed.
-        /// </summary>
-        public static DateTime LastChange { get; private set; } = DateTime.Now;
-
-        /// <summary>
         /// The page printed last.
         /// </summary>
         public static Page LastWritten { get; private set; }
 
         public static void Print(Page page)
         {
-            LastChange = DateTime.Now;
             Write(page);
             Timer timer = null;
             if (page.BindingContext is INotifyPropertyChanged viewModel)
             {
                 viewModel.PropertyChanged += (sender, args) =>
                 {
-                    LastChange = DateTime.Now;
                     timer?.Dispose();
                     timer = new Timer(_ => { if (page == UserInput.Screen) Write(page); }, null, 500, Timeout.Infinite);
                 };
@@ -58,7 +51,7 @@ namespace Renrador.Host
                 {
                     texts = Texts(page).ToArray();
                 }
-                catch (InvalidOperationException)
+                catch (Exception e) when (e is InvalidOperationException || e is ArgumentException)
                 {
                     // A list changed while it was read; its change prints the page again.
                     return;
@@ -176,11 +169,15 @@ namespace Renrador.Host
             var rows = list.TemplatedItems;
             for (var i = 0; i < rows.Count; i++)
             {
-                var cell = rows[i];
-                if (!_appeared.TryGetValue(cell, out _))
+                Cell cell;
+                lock (_appeared)
                 {
-                    _appeared.Add(cell, null);
-                    list.SendCellAppearing(cell);
+                    cell = rows[i];
+                    if (!_appeared.TryGetValue(cell, out _))
+                    {
+                        _appeared.Add(cell, null);
+                        list.SendCellAppearing(cell);
+                    }
                 }
 
                 yield return cell;

@@ -19,9 +19,13 @@ namespace Renrador.Host
     /// </summary>
     public static class UserInput
     {
-        private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(700);
         private static readonly TimeSpan MaxWait = TimeSpan.FromSeconds(30);
         private static TaskCompletionSource<string> _dialog;
+
+        /// <summary>
+        /// How long the screen stays the same page before the app counts as settled.
+        /// </summary>
+        public static TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(700);
 
         /// <summary>
         /// How long a line waits for what it names to show and be enabled (input read ahead of the
@@ -55,19 +59,12 @@ namespace Renrador.Host
         }
 
         /// <summary>
-        /// Carries out one line once the app has settled and what it names is there; returns why
-        /// it could not be done, or null. After it the screen is printed if it is another one.
+        /// Carries out one line once the app has settled and what it names is there, or answers the
+        /// dialog that waits with it; returns why it could not be done, or null. Once the app has
+        /// settled again the screen is printed if it is another one.
         /// </summary>
         public static async Task<string> DoAsync(string line)
         {
-            await SettleAsync();
-            var dialog = Interlocked.Exchange(ref _dialog, null);
-            if (dialog != null)
-            {
-                dialog.SetResult(line);
-                return null;
-            }
-
             var words = line.Trim().Split(new[] { ' ' }, 2);
             var verb = words.Length == 2 && new[] { "tap", "type", "pick", "switch", "set" }.Contains(words[0]) ? words[0] : "tap";
             var what = verb == "tap" && words[0] != "tap" ? line.Trim() : words.Last();
@@ -75,10 +72,23 @@ namespace Renrador.Host
             var value = what.Substring(Math.Min(what.Length, name.Length + 1));
             var watch = System.Diagnostics.Stopwatch.StartNew();
             string refusal;
-            while ((refusal = await ActAsync(verb, what, name, value)) != null && watch.Elapsed < Patience)
+            while (true)
             {
-                await Task.Delay(200);
                 await SettleAsync();
+                var dialog = Interlocked.Exchange(ref _dialog, null);
+                if (dialog != null)
+                {
+                    dialog.SetResult(line);
+                    return null;
+                }
+
+                refusal = await ActAsync(verb, what, name, value);
+                if (refusal == null || watch.Elapsed >= Patience)
+                {
+                    break;
+                }
+
+                await Task.Delay(200);
             }
 
             await SettleAsync();
@@ -91,16 +101,23 @@ namespace Renrador.Host
         }
 
         /// <summary>
-        /// Waits until what the last action started is done: no page or view model has changed for
-        /// a moment, no loading is shown while online and the screen's view model is not busy; or a
-        /// dialog waits for the user.
+        /// Waits until what the last action started has come to rest: the screen has stayed the
+        /// same page for a moment, no loading is shown while online and the screen's view model is
+        /// not busy; or a dialog waits for the user.
         /// </summary>
         public static async Task SettleAsync()
         {
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            while (_dialog == null && watch.Elapsed < MaxWait && (DateTime.Now - PagePrinter.LastChange < Quiet || Busy()))
+            var stable = System.Diagnostics.Stopwatch.StartNew();
+            var screen = Screen;
+            while (_dialog == null && watch.Elapsed < MaxWait && (stable.Elapsed < Quiet || Busy()))
             {
                 await Task.Delay(50);
+                if (Screen != screen)
+                {
+                    screen = Screen;
+                    stable.Restart();
+                }
             }
         }
 
@@ -108,7 +125,7 @@ namespace Renrador.Host
         {
             var viewModel = Screen?.BindingContext;
             bool Flag(string property) => viewModel?.GetType().GetProperty(property)?.GetValue(viewModel) is true;
-            return UserDialogs.LoadingText != null && Connectivity.NetworkAccess == NetworkAccess.Internet || Flag("IsBusy") || Flag("IsRunning");
+            return UserDialogs.LoadingText != null && Connectivity.NetworkAccess == NetworkAccess.Internet || Flag("IsBusy");
         }
 
         private static async Task<string> ActAsync(string verb, string what, string name, string value)
