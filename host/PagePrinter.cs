@@ -37,23 +37,31 @@ namespace Renrador.Host
                 viewModel.PropertyChanged += (sender, args) =>
                 {
                     timer?.Dispose();
-                    timer = new Timer(_ => { if (page == UserInput.Screen) Write(page); }, null, 500, Timeout.Infinite);
+                    timer = new Timer(_ => Write(page, true), null, 500, Timeout.Infinite);
                 };
             }
         }
 
-        public static void Write(Page page)
+        /// <summary>
+        /// Prints the page (if <paramref name="whenShown"/>, only while it is on the screen).
+        /// </summary>
+        public static void Write(Page page, bool whenShown = false)
         {
             lock (typeof(PagePrinter))
             {
                 string[] texts;
                 try
                 {
+                    if (whenShown && page != UserInput.Screen)
+                    {
+                        return;
+                    }
+
                     texts = Texts(page).ToArray();
                 }
                 catch (Exception e) when (e is InvalidOperationException || e is ArgumentException)
                 {
-                    // A list changed while it was read; its change prints the page again.
+                    // The page changed while it was read; its change prints it again.
                     return;
                 }
 
@@ -115,7 +123,7 @@ namespace Renrador.Host
                 case Label label:
                     return label.FormattedText?.ToString() ?? label.Text;
                 case Button button:
-                    return $"[{button.Text}]";
+                    return $"[{button.Text ?? (button.ImageSource as FileImageSource)?.File}]";
                 case Entry entry:
                     return $"{entry.Placeholder}: {entry.Text}";
                 case Picker picker:

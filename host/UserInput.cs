@@ -21,6 +21,8 @@ namespace Renrador.Host
     {
         private static readonly TimeSpan MaxWait = TimeSpan.FromSeconds(30);
         private static TaskCompletionSource<string> _dialog;
+        private static Page _screen;
+        private static DateTime _screenSince;
 
         /// <summary>
         /// How long the screen stays the same page before the app counts as settled.
@@ -108,17 +110,23 @@ namespace Renrador.Host
         public static async Task SettleAsync()
         {
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            var stable = System.Diagnostics.Stopwatch.StartNew();
-            var screen = Screen;
-            while (_dialog == null && watch.Elapsed < MaxWait && (stable.Elapsed < Quiet || Busy()))
+            while (_dialog == null && watch.Elapsed < MaxWait && (ScreenChanged() || Busy()))
             {
                 await Task.Delay(50);
-                if (Screen != screen)
-                {
-                    screen = Screen;
-                    stable.Restart();
-                }
             }
+        }
+
+        /// <summary>
+        /// Whether the screen has shown another page within the quiet time.
+        /// </summary>
+        private static bool ScreenChanged()
+        {
+            if (Screen != _screen)
+            {
+                (_screen, _screenSince) = (Screen, DateTime.Now);
+            }
+
+            return DateTime.Now - _screenSince < Quiet;
         }
 
         private static bool Busy()
@@ -148,7 +156,8 @@ namespace Renrador.Host
             switch (verb)
             {
                 case "type":
-                    var entry = PagePrinter.Elements(Screen).OfType<InputView>().FirstOrDefault(e => Has(e.Placeholder, name));
+                    var entry = PagePrinter.Elements(Screen).OfType<InputView>().FirstOrDefault(e => Has(e.Placeholder, name))
+                        ?? (InputView)Beside(name, e => e is InputView);
                     return entry == null ? $"no field \"{name}\"" : Enabled(entry) ?? Do(() => entry.Text = value);
                 case "pick":
                     var picker = PagePrinter.Elements(Screen).OfType<Picker>().FirstOrDefault(p => Has(p.Title, name));
@@ -174,8 +183,10 @@ namespace Renrador.Host
         private static string Tap(string text)
         {
             var shown = Find(text, e => !(e is Cell)) ?? Find(text, e => e is Cell);
+            // A text that takes no tap may have an icon button beside it, in its row of the grid.
             var target = Around(shown).FirstOrDefault(e => e is Button || e is MenuItem || e is Cell && e.Parent is ListView || e is WebView
-                || e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+                || e is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                ?? (shown?.Parent as Grid)?.Children.OfType<Button>().FirstOrDefault(b => b.IsVisible && string.IsNullOrEmpty(b.Text) && Grid.GetRow(b) == Grid.GetRow(shown));
             if (target == null)
             {
                 return shown == null ? $"nothing shows \"{text}\"" : $"\"{text}\" takes no tap";

@@ -82,12 +82,12 @@ namespace Renrador.Mobile.Core.Tests
             await StartAsync();
             try
             {
-                Connectivity.SetNetworkAccess(NetworkAccess.None);
+                await TestApp.Do("offline");
                 Assert.Equal("No Internet connection. Waiting for it...", Acr.UserDialogs.UserDialogs.LoadingText);
             }
             finally
             {
-                Connectivity.SetNetworkAccess(NetworkAccess.Internet);
+                await TestApp.Do("online");
             }
 
             Assert.Null(Acr.UserDialogs.UserDialogs.LoadingText);
@@ -110,17 +110,17 @@ namespace Renrador.Mobile.Core.Tests
                 orders.AddOrderItem(new OrderItemModel { Product = (await Mvx.Resolve<IServerDataHolder>().GetProductsAsync()).First(), Count = 1 });
 
                 TestApp.Answer("false");
-                categories.SelectedDeliveryCountry = categories.DeliveryCountries[1];
+                await TestApp.Do("pick =United Kingdom");
                 Assert.Equal("UA", categories.SelectedDeliveryCountry.Code);
                 Assert.True(orders.AnyOrderItems());
 
-                categories.SelectedDeliveryCountry = categories.DeliveryCountries[1];
+                await TestApp.Do("pick =United Kingdom");
                 await TestApp.WaitFor(() => !categories.IsBusy && categories.Categories.Count == 3, "the categories of GB");
                 Assert.False(orders.AnyOrderItems());
                 Assert.Equal(new[] { "Photo printing", "Souvenirs", "Magnets" }, categories.Categories.Select(c => c.Name));
                 Assert.Equal(2, _dialogs.ToString().Split("[confirm] Changing the country will clear your order. Continue?").Length - 1);
 
-                categories.SelectedDeliveryCountry = categories.DeliveryCountries[2];
+                await TestApp.Do("pick =Polska");
                 await TestApp.WaitFor(() => _dialogs.ToString().Contains("[alert] Sorry, we do not deliver to Polska yet."), "the alert");
                 Assert.Empty(categories.Categories);
             }
@@ -135,10 +135,9 @@ namespace Renrador.Mobile.Core.Tests
         {
             var categories = await StartAsync();
 
-            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Interior decoration"));
+            await TestApp.Do("Interior decoration");
             await TestApp.WaitForPage<PrintTypeSelectorPage, PrintTypeSelectorViewModel>();
-            await TestApp.Back();
-            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Magnets"));
+            await TestApp.Do("back", "Magnets");
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
 
@@ -150,14 +149,14 @@ namespace Renrador.Mobile.Core.Tests
         {
             var categories = await StartAsync();
 
-            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Souvenirs"));
+            await TestApp.Do("Souvenirs");
             var printTypes = await TestApp.WaitForPage<PrintTypeSelectorPage, PrintTypeSelectorViewModel>();
             await TestApp.WaitFor(() => printTypes.SubCategories != null, "the print types");
             Assert.Equal("Souvenirs", TestApp.Top.Title);
             // The mug and the phone case are both printed by sublimation.
             Assert.Equal(new[] { "Sublimation" }, printTypes.SubCategories.Select(p => p.Name));
 
-            TestApp.Tap(printTypes.SelectedItemExecuteCommand, printTypes.SubCategories[0]);
+            await TestApp.Do("Sublimation");
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
             Assert.Equal("Sublimation", TestApp.Top.Title);
@@ -167,9 +166,9 @@ namespace Renrador.Mobile.Core.Tests
         [Fact]
         public async Task J7_Prices_ListTheCategorysProductsInTheCountrysCurrency()
         {
-            var categories = await StartAsync();
+            await StartAsync();
 
-            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Photo printing"));
+            await TestApp.Do("Photo printing");
             var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
             await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
 
@@ -184,24 +183,20 @@ namespace Renrador.Mobile.Core.Tests
 
             // Categories of the app's built-in list (shown until a catalogue has arrived) that
             // this shop does not sell: one with print types, one without.
-            TestApp.Tap(categories.SelectedItemExecuteCommand, new CategoryViewModel { Id = 4, IsNeedPrintTypeSelector = true });
+            categories.SelectedItemExecuteCommand.Execute(new ItemTappedEventArgs(null, new CategoryViewModel { Id = 4, IsNeedPrintTypeSelector = true }));
             Assert.Equal(TestApp.Server + "/ua/en/prices/4", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await TestApp.Back();
-            TestApp.Tap(categories.SelectedItemExecuteCommand, new CategoryViewModel { Id = 5 });
+            await TestApp.Do("back");
+            categories.SelectedItemExecuteCommand.Execute(new ItemTappedEventArgs(null, new CategoryViewModel { Id = 5 }));
             Assert.Equal(TestApp.Server + "/ua/en/prices/5/printtypes/", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await TestApp.Back();
+            await TestApp.Do("back");
             Assert.IsType<CategorySelectorPage>(TestApp.Top);
         }
 
         [Fact]
         public async Task J8_ProductInfo_ShowsTheProduct_SharesItsLink_AndGoesOnToThePhotos()
         {
-            var categories = await StartAsync();
-            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == "Photo printing"));
-            var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
-            await TestApp.WaitFor(() => prices.CategoryPrices != null, "the prices");
-
-            TestApp.Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.First());
+            await StartAsync();
+            await TestApp.Do("Photo printing", "10x15 - 4,50");
             var info = await TestApp.WaitForPage<ProductInfoPage, ProductInfoViewModel>();
             await TestApp.WaitFor(() => !info.IsBusy, "the product");
             Assert.Equal(new[] { TestApp.Server + "/images/photo-10x15-1.png", TestApp.Server + "/images/photo-10x15-2.png" }, info.ImageUrls);
@@ -217,15 +212,15 @@ namespace Renrador.Mobile.Core.Tests
             Console.SetOut(console);
             try
             {
-                info.ShareCommand.Execute(null);
+                await TestApp.Do("Share");
             }
             finally
             {
                 Console.SetOut(output);
             }
 
-            Assert.EndsWith($" | {TestApp.Server}/ua/en/prices/1/printtypes/1/products/101", console.ToString().Trim());
-            info.OkCommand.Execute(null);
+            Assert.Contains($" | {TestApp.Server}/ua/en/prices/1/printtypes/1/products/101{Environment.NewLine}", console.ToString());
+            await TestApp.Do("OK");
             await TestApp.WaitForPage<PhotoListPage, PhotoListViewModel>();
         }
 

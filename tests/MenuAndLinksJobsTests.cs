@@ -25,42 +25,32 @@ namespace Renrador.Mobile.Core.Tests
         public async Task J24_SideMenu_OrdersWithTheCartTotal_GoesBackToTheCatalogue_OpensPagesMailAndLinks()
         {
             var root = await StartAsync();
-            var menu = root.Master;
-            var master = (MasterViewModel)menu.BindingContext;
+            var master = (MasterViewModel)root.Master.BindingContext;
             await TestApp.WaitFor(() => master.IosAppStoreUrl != null, "the store links");
-            Assert.Null(MenuItem(menu, "Place order"));
-            Assert.Null(MenuItem(menu, "My order"));
+            await TestApp.Do("menu");
+            Assert.DoesNotContain(PagePrinter.Texts(root.Master), t => t.StartsWith("Place order") || t.StartsWith("My order"));
 
             var settings = Mvx.Resolve<IAppSettings>();
             Mvx.Resolve<IOrderManager>().AddOrderItem(new OrderItemModel { Product = (await Mvx.Resolve<IServerDataHolder>().GetProductsAsync()).First(), Count = 2 });
             settings.LastOrderId = 42;
-            root.IsPresented = true;
-            Tap(menu, "Place order (9,00 грн.)");
+            await TestApp.Do("back", "menu", "Place order (9,00 грн.)");
             await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>();
             Assert.False(root.IsPresented);
 
-            root.IsPresented = true;
-            Tap(menu, "Add another item");
+            await TestApp.Do("menu", "Add another item");
             await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
             Assert.Contains("[confirm] Go back to the catalogue to add another item? Your order is kept.", TestApp.Dialogs.ToString());
-            root.IsPresented = true;
-            Assert.Null(MenuItem(menu, "Add another item"));
+            await TestApp.Do("menu");
+            Assert.DoesNotContain("Add another item", PagePrinter.Texts(root.Master));
 
-            Tap(menu, "About us");
+            await TestApp.Do("About us");
             Assert.Equal(TestApp.Server + "/ua/en/about", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await TestApp.Back();
-            Tap(menu, "Delivery and payment");
+            await TestApp.Do("back", "menu", "Delivery and payment");
             Assert.Equal(TestApp.Server + "/ua/en/deliveries", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
-            await TestApp.Back();
-            Tap(menu, "My order");
+            await TestApp.Do("back", "menu", "My order");
             Assert.Equal($"{TestApp.Server}/ua/en/orders/42/{settings.UserId}", (await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>()).Url);
 
-            var console = await ConsoleOf(() =>
-            {
-                Tap(menu, "Write to support");
-                TapLink(menu, "https://www.facebook.com/ExampleShop");
-                TapLink(menu, "https://apps.example/US/app/renrador");
-            });
+            var console = await ConsoleOf(() => TestApp.Do("menu", "Write to support", "menu", "fb.png", "menu", "ios.png"));
             Assert.Contains("[email] to support@photoshop-app.example: Renrador support request 42 | ", console);
             Assert.Contains("[open-uri] https://www.facebook.com/ExampleShop", console);
             Assert.Contains("[open-uri] https://apps.example/US/app/renrador", console);
@@ -103,8 +93,8 @@ namespace Renrador.Mobile.Core.Tests
         [Fact]
         public async Task J26_WebPage_RunsTheCompactViewOnTheAppsPages_SendsOtherLinksOut_AndClosesWithTheExpectedValues()
         {
-            var root = await StartAsync();
-            ((MasterViewModel)root.Master.BindingContext).CommonNavigation.OpenAboutUsPageCommand.Execute(null);
+            await StartAsync();
+            await TestApp.Do("menu", "About us");
             var about = await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>();
             var webView = WebView(TestApp.Top);
             await TestApp.WaitFor(() => !about.IsBusy, "the page");
@@ -119,16 +109,17 @@ namespace Renrador.Mobile.Core.Tests
                 lock (scripts) scripts.Add(script);
                 return Task.FromResult<string>(null);
             };
-            webView.Source = TestApp.Server + "/ua/en/deliveries";
+            await TestApp.Do("Delivery and payment");
             await TestApp.WaitFor(() => scripts.Contains(WebBrowserViewModel.CompactViewJS), "the compact view");
-            var console = await ConsoleOf(() => webView.SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "https://www.example.org/prints")));
+            Assert.Contains($"<{TestApp.Server}/ua/en/deliveries> Delivery /ua/en/deliveries [About us]", string.Join("\n", PagePrinter.Texts(TestApp.Top)));
+            var console = await ConsoleOf(() => TestApp.Do("Photo tips"));
             Assert.Contains("[browser] External https://www.example.org/prints", console);
             await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
 
             var result = Mvx.Resolve<IMvxNavigationService>().Navigate<WebBrowserViewModel, ViewModelNavigation.WebBrowserViewModelParams, ViewModelNavigation.WebBrowserViewModelResult>(
                 new ViewModelNavigation.WebBrowserViewModelParams { Url = TestApp.Server + "/ua/en/about", InAppUrlSegments = new List<string> { "/(?<page>deliveries)$" } });
             await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>();
-            WebView(TestApp.Top).Source = TestApp.Server + "/ua/en/deliveries";
+            await TestApp.Do("Delivery and payment");
             Assert.Equal("deliveries", (await result).Values["page"]);
             await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
         }
@@ -155,25 +146,6 @@ namespace Renrador.Mobile.Core.Tests
             return (MasterDetailPage)Application.Current.MainPage;
         }
 
-        private static View MenuItem(Page menu, string text)
-        {
-            return Descendants(menu).OfType<View>()
-                .SingleOrDefault(v => v.GestureRecognizers.Count > 0 && PagePrinter.Texts(v).Any(t => t.StartsWith(text)));
-        }
-
-        private static void Tap(Page menu, string text)
-        {
-            var tap = (TapGestureRecognizer)MenuItem(menu, text).GestureRecognizers[0];
-            tap.Command.Execute(tap.CommandParameter);
-        }
-
-        private static void TapLink(Page menu, string url)
-        {
-            var tap = Descendants(menu).OfType<View>().Where(v => v.IsVisible).SelectMany(v => v.GestureRecognizers)
-                .OfType<TapGestureRecognizer>().Single(t => Equals(t.CommandParameter, url));
-            tap.Command.Execute(tap.CommandParameter);
-        }
-
         private static IEnumerable<Element> Descendants(Element element)
         {
             return ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
@@ -187,14 +159,14 @@ namespace Renrador.Mobile.Core.Tests
         /// <summary>
         /// What the phone's services (browser, mail, links) were asked while the action ran.
         /// </summary>
-        private static async Task<string> ConsoleOf(Action action)
+        private static async Task<string> ConsoleOf(Func<Task> action)
         {
             var output = Console.Out;
             var console = new StringWriter();
             Console.SetOut(console);
             try
             {
-                action();
+                await action();
                 await Task.Delay(100);
             }
             finally

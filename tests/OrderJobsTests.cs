@@ -44,7 +44,7 @@ namespace Renrador.Mobile.Core.Tests
 
             foreach (var group in review.Items.ToList())
             {
-                await review.EditItemCommand.ExecuteAsync(new ItemTappedEventArgs(null, group));
+                await TestApp.Do(group.Product.Name);
                 var photoList = await TestApp.WaitForPage<PhotoListPage, PhotoListViewModel>();
                 await TestApp.WaitFor(() => !photoList.IsBusy && photoList.CheckablePhotoList.Any(), "photos of the group");
                 var photos = photoList.CheckablePhotoList.SelectMany(r => r.Images).Where(i => i?.FileInfo != null).ToList();
@@ -54,7 +54,7 @@ namespace Renrador.Mobile.Core.Tests
                 // The last photo of the product closes the list; the review shows what is left.
                 foreach (var photo in photos)
                 {
-                    await photoList.OnUnselectImageTappedCommand.ExecuteAsync(new TappableImageViewTapArgs { Tag = photo.FileInfo.FileId });
+                    await TestApp.Do(photo.FileInfo.FileName);
                 }
 
                 await TestApp.WaitFor(() => TestApp.Top.BindingContext != photoList, "the edited list closed");
@@ -76,8 +76,8 @@ namespace Renrador.Mobile.Core.Tests
         [Fact]
         public async Task J13_DeliveryMethod_TypesEverySupplierTakes_WithWeightsPriceEtaAndCost_DescriptionAlert_TapGoesToTheAddress()
         {
-            var review = await ReviewAsync(TestApp.NewFolder());
-            await ((IMvxAsyncCommand)review.GoToDeliveryMethodSelectorCommand).ExecuteAsync();
+            await ReviewAsync(TestApp.NewFolder());
+            await TestApp.Do("Next");
             var delivery = await TestApp.WaitForPage<DeliveryMethodSelectorPage, DeliveryMethodSelectorViewModel>();
             await TestApp.WaitFor(() => delivery.DeliveryTypes != null && !delivery.IsBusy, "delivery types");
 
@@ -93,11 +93,11 @@ namespace Renrador.Mobile.Core.Tests
             Assert.Contains("- Nova Poshta | 1-2 days | Pay now: 130,00 грн. | Nothing to pay on delivery | Delivery in about 3 days", texts);
             Assert.Contains("- Pickup in the studio | Kyiv | Pay on delivery: 0,00 грн. | Delivery in about 3 days", texts);
 
-            delivery.DeliveryDescroptionCommand.Execute(null);
+            await TestApp.Do("Delivery and payment");
             var nl = System.Environment.NewLine;
             Assert.Contains($"[alert] We will email you a tracking number once your parcel is sent.{nl}{nl}Nova Poshta{nl}Delivery to a Nova Poshta branch{nl}{nl}Pickup in the studio{nl}", TestApp.Dialogs.ToString());
 
-            await delivery.SelectedItemExecuteCommand.ExecuteAsync(new ItemTappedEventArgs(null, novaPoshta));
+            await TestApp.Do("Nova Poshta");
             var address = await TestApp.WaitForPage<DeliveryAddressPage, ViewModels.DeliveryAddressViewModel>();
             Assert.Equal(130, address.TotalDeliveryCost);
         }
@@ -113,31 +113,28 @@ namespace Renrador.Mobile.Core.Tests
             Assert.Equal(new[] { 10.0, 10, 89 }, new[] { address.TotalDeliveryCost, address.PackingCostApart, address.TotalCost });
             Assert.Contains("Total: 89,00 грн.", PagePrinter.Texts(TestApp.Top));
 
-            var form = address.DeliveryAddressItem;
-            var steps = new (System.Action Enter, string Message)[]
+            var steps = new (string Enter, string Message)[]
             {
-                (() => { }, "Please enter your email."),
-                (() => form.Email = "ann", "Please enter a valid email address."),
-                (() => form.Email = "ann@example.com", "Please enter your phone number."),
-                (() => form.Phone = "12-3", "The phone number must have at least 6 digits."),
-                (() => form.Phone = "+380 67 123 45 67", "Please enter your first name."),
-                (() => form.FirstName = "Ann", "Please enter your last name."),
-                (() => form.LastName = "Lee", "Please enter your city."),
-                (() => form.City = "Kyiv", "Please enter your postcode."),
-                (() => form.ZipCode = "01001", "Please enter your address."),
-                (() => form.AddressLine1 = "Ab", "The address must be at least 3 characters long."),
-                (() => form.AddressLine1 = "Khreshchatyk 1", "Please choose how we should contact you."),
-                (() => form.PreferedCommunicationChannel = UpdateUserViewModelPreferedCommunicationChannel.Telegram, "Please accept the terms of use to continue."),
+                (null, "Please enter your email."),
+                ("type Email=ann", "Please enter a valid email address."),
+                ("type Email=ann@example.com", "Please enter your phone number."),
+                ("type Phone=12-3", "The phone number must have at least 6 digits."),
+                ("type Phone=+380 67 123 45 67", "Please enter your first name."),
+                ("type First name=Ann", "Please enter your last name."),
+                ("type Last name=Lee", "Please enter your city."),
+                ("type City=Kyiv", "Please enter your postcode."),
+                ("type Postcode=01001", "Please enter your address."),
+                ("type Address=Ab", "The address must be at least 3 characters long."),
+                ("type Address=Khreshchatyk 1", "Please choose how we should contact you."),
+                ("pick How should we contact you=Telegram", "Please accept the terms of use to continue."),
             };
             foreach (var step in steps)
             {
-                step.Enter();
-                await address.NextCommand.ExecuteAsync();
-                Assert.EndsWith("[alert] " + step.Message + System.Environment.NewLine, TestApp.Dialogs.ToString());
+                await TestApp.Do(new[] { step.Enter, "Next" }.Where(l => l != null).ToArray());
+                await TestApp.WaitFor(() => TestApp.Dialogs.ToString().EndsWith("[alert] " + step.Message + System.Environment.NewLine), step.Message);
             }
 
-            address.IsUserAgreementApproved = true;
-            await address.NextCommand.ExecuteAsync();
+            await TestApp.Do("switch I agree to the terms of use", "Next");
             var upload = await TestApp.WaitForPage<FilesUploadPage, FilesUploadViewModel>();
 
             // The server took the files of the user the address saved.
@@ -145,9 +142,9 @@ namespace Renrador.Mobile.Core.Tests
             Assert.Empty(await ShortfallAsync(FileIds()));
 
             // Back to the delivery types and on again: the form is filled from the saved details.
-            ((IBackButtonViewModel)upload).OnBackButtonPressed();
-            await TestApp.WaitFor(() => TestApp.Top.BindingContext == address, "address again");
-            ((IBackButtonViewModel)address).OnBackButtonPressed();
+            await TestApp.Do("back");
+            Assert.Same(address, TestApp.Top.BindingContext);
+            await TestApp.Do("back");
             var again = await AddressAsync(null, "Pickup in the studio");
             Assert.NotSame(address, again);
             var saved = again.DeliveryAddressItem;
@@ -172,7 +169,7 @@ namespace Renrador.Mobile.Core.Tests
             // The connection goes for a moment while the first photo is previewed: the run stops,
             // still to be finished.
             await TestApp.WaitFor(() => upload.Image != null, "preview");
-            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None);
+            await TestApp.Do("offline");
             try
             {
                 await TestApp.WaitFor(() => upload.Image == null, "paused");
@@ -195,12 +192,11 @@ namespace Renrador.Mobile.Core.Tests
             }
             finally
             {
-                Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.Internet);
+                await TestApp.Do("online");
             }
 
             // Back online the run starts again; fast mode skips the previews of the next photos.
-            Assert.True(upload.IsRunning);
-            upload.FastModeCommand.Execute(null);
+            await TestApp.Do("switch Fast mode");
             Assert.True(upload.IsFastMode);
             await TestApp.WaitFor(() => !upload.IsRunning, "uploaded");
 
@@ -217,7 +213,7 @@ namespace Renrador.Mobile.Core.Tests
             Assert.NotEqual(tall.FileInfo.FileId, tall.CompositeId);
             Assert.Empty(await ShortfallAsync(FileIds()));
 
-            ((ICommand)upload.OkCommand).Execute(null);
+            await TestApp.Do("Next");
             await TestApp.WaitForPage<PaymentMethodSelectorPage, PaymentMethodSelectorViewModel>();
         }
 
@@ -228,7 +224,7 @@ namespace Renrador.Mobile.Core.Tests
             var data = TestApp.NewFolder();
             var upload = await UploadAsync(await ReviewAsync(folder, data));
             await TestApp.WaitFor(() => upload.Image != null, "preview");
-            Xamarin.Essentials.Connectivity.SetNetworkAccess(Xamarin.Essentials.NetworkAccess.None);
+            await TestApp.Do("offline");
             try
             {
                 await TestApp.WaitFor(() => upload.Image == null, "paused");
@@ -263,18 +259,9 @@ namespace Renrador.Mobile.Core.Tests
         /// </summary>
         internal static async Task<FilesUploadViewModel> UploadAsync(OrderReviewViewModel review)
         {
-            var address = await AddressAsync(review, "Nova Poshta");
-            var form = address.DeliveryAddressItem;
-            form.Email = "ann@example.com";
-            form.Phone = "+380 67 123 45 67";
-            form.FirstName = "Ann";
-            form.LastName = "Lee";
-            form.City = "Kyiv";
-            form.ZipCode = "01001";
-            form.AddressLine1 = "Khreshchatyk 1";
-            form.PreferedCommunicationChannel = UpdateUserViewModelPreferedCommunicationChannel.Email;
-            address.IsUserAgreementApproved = true;
-            await address.NextCommand.ExecuteAsync();
+            await AddressAsync(review, "Nova Poshta");
+            await TestApp.Do("type Email=ann@example.com", "type Phone=+380 67 123 45 67", "type First name=Ann", "type Last name=Lee", "type City=Kyiv",
+                "type Postcode=01001", "type Address=Khreshchatyk 1", "pick How should we contact you=Email", "switch I agree to the terms of use", "Next");
             return await TestApp.WaitForPage<FilesUploadPage, FilesUploadViewModel>();
         }
 
@@ -306,12 +293,12 @@ namespace Renrador.Mobile.Core.Tests
         {
             if (review != null)
             {
-                await ((IMvxAsyncCommand)review.GoToDeliveryMethodSelectorCommand).ExecuteAsync();
+                await TestApp.Do("Next");
             }
 
             var deliveries = await TestApp.WaitForPage<DeliveryMethodSelectorPage, DeliveryMethodSelectorViewModel>();
             await TestApp.WaitFor(() => deliveries.DeliveryTypes != null && !deliveries.IsBusy, "delivery types");
-            await deliveries.SelectedItemExecuteCommand.ExecuteAsync(new ItemTappedEventArgs(null, deliveries.DeliveryTypes.Single(d => d.DeliveryTypeViewModel.Name == delivery)));
+            await TestApp.Do(delivery);
             return await TestApp.WaitForPage<DeliveryAddressPage, ViewModels.DeliveryAddressViewModel>();
         }
 
@@ -326,31 +313,24 @@ namespace Renrador.Mobile.Core.Tests
         /// </summary>
         internal static async Task<OrderReviewViewModel> ReviewAsync(string folder, string data = null)
         {
-            var wide = TestApp.Photo(folder, "wide.jpg", 1500, 1000);
-            var tall = PhotoJobsTests.Png(folder, "tall.png", 1200, 1800);
-            var magnet = TestApp.Photo(folder, "magnet.jpg", 1200, 800);
-            var photoList = await PhotoJobsTests.OpenPhotoListAsync(folder, "Photo printing", 101, data);
-            await PhotoJobsTests.SelectAsync(photoList, wide, item => ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync());
-            await PhotoJobsTests.SelectAsync(photoList, tall, async item =>
-            {
-                var cropping = ((IMvxAsyncCommand)item.CropImageCommand).ExecuteAsync();
-                var crop = await TestApp.WaitForPage<CropImagePage, CropImageViewModel>();
-                crop.CropRotation = 90;
-                crop.OkCommand.Execute(null);
-                await cropping;
-                await ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync();
-            });
+            TestApp.Photo(folder, "wide.jpg", 1500, 1000);
+            PhotoJobsTests.Png(folder, "tall.png", 1200, 1800);
+            TestApp.Photo(folder, "magnet.jpg", 1200, 800);
+            var photoList = await PhotoJobsTests.OpenPhotoListAsync(folder, "Photo printing", "10x15 - 4,50", data);
+            await PhotoJobsTests.SelectAsync("wide.jpg");
+            await TestApp.Do("Add");
+            await PhotoJobsTests.SelectAsync("tall.png");
+            await TestApp.Do("Crop", "set Rotate=90", "Crop", "Add");
+            await TestApp.WaitFor(() => photoList.TotalPrice == 9, "two prints");
 
-            await ((IMvxAsyncCommand)photoList.CommonNavigation.GoToCategorySelectorCommand).ExecuteAsync();
-            photoList = await PhotoJobsTests.OpenProductAsync("Magnets", 201);
-            await PhotoJobsTests.SelectAsync(photoList, magnet, async item =>
-            {
-                TestApp.Answer("Matte");
-                await PhotoJobsTests.Toggle(item, item.Options.Single());
-                await ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync();
-            });
+            await TestApp.Do("Add another item");
+            photoList = await PhotoJobsTests.OpenProductAsync("Magnets", "Magnet 10x15");
+            await PhotoJobsTests.SelectAsync("magnet.jpg");
+            TestApp.Answer("Matte");
+            await TestApp.Do("Extras", "switch Finish", "Add");
+            await TestApp.WaitFor(() => photoList.TotalPrice == 79, "the magnet");
 
-            await ((IMvxAsyncCommand)photoList.MakeOrderCommand).ExecuteAsync();
+            await TestApp.Do("Review order");
             return await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>();
         }
 

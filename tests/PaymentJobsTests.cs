@@ -56,14 +56,14 @@ namespace Renrador.Mobile.Core.Tests
                 $"- Mobile account | Pay from your mobile account | Fee: {Money(3.7)}\nTotal: {Money(77.7)}"
             }, PagePrinter.Texts(TestApp.Top));
 
-            Choose(payment, "Transfer to a bank card");
+            await TestApp.Do("Transfer to a bank card");
             await Shown("[alert] This payment method needs an order of at least " + Money(50));
             Assert.Null(payment.CurrentOrderId);
 
             // The server has lost the photo before each tap: it names it, the app uploads it again.
             await DeleteUploadedPhotoAsync(null);
             TestApp.Answer("false");
-            Choose(payment, "Cash on delivery");
+            await TestApp.Do("Cash on delivery");
             await Shown($"[confirm] Cash on delivery. Order total: {Money(94)}, delivery: {Money(55)}, to pay in advance: {Money(10)} Continue? -> Cancel");
             var orderId = payment.CurrentOrderId.Value;
             Assert.Contains($"Order No. {orderId}", PagePrinter.Texts(TestApp.Top));
@@ -72,17 +72,17 @@ namespace Renrador.Mobile.Core.Tests
 
             await DeleteUploadedPhotoAsync(orderId);
             TestApp.Answer("false");
-            Choose(payment, "Invoice by e-mail (LiqPay)");
+            await TestApp.Do("Invoice by e-mail (LiqPay)");
             await Shown($"[confirm] We will email you an invoice. Order: {Money(79)}, delivery: {Money(55)}, packing: {Money(10)} Continue? -> Cancel");
             Assert.Equal(orderId, payment.CurrentOrderId);
             Assert.Equal(orderId, Settings.LastOrderId);
 
             TestApp.Answer("false");
-            TestApp.Top.SendBackButtonPressed();
+            await TestApp.Do("back");
             await Shown("[confirm] Do you really want to cancel the order? -> No");
             Assert.IsType<PaymentMethodSelectorPage>(TestApp.Top);
 
-            payment.CancelOrderCommand.Execute(null);
+            await TestApp.Do("Cancel");
             var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
             Assert.Contains("[alert] Your order has been cancelled. We hope to see you again.", TestApp.Dialogs.ToString());
             Assert.Equal(OrderPreviewResultViewModelStatus.Canceled, await StatusAsync(orderId));
@@ -95,11 +95,11 @@ namespace Renrador.Mobile.Core.Tests
         {
             // 250 prints: 1125 UAH, over the mobile account's maximum; delivery is free.
             var payment = await OrderToPaymentAsync(250);
-            Choose(payment, "Mobile account");
+            await TestApp.Do("Mobile account");
             await Shown("[alert] This payment method is available for orders up to " + Money(1000));
             Assert.Null(payment.CurrentOrderId);
 
-            Choose(payment, "Cash on delivery");
+            await TestApp.Do("Cash on delivery");
             await TestApp.WaitForPage<OrderCompletedPage, OrderCompletedViewModel>();
 
             Assert.Contains($"[confirm] Cash on delivery. Order total: {Money(1147.5)}, delivery: {Money(0)}, to pay in advance: {Money(0)} Continue? -> OK", TestApp.Dialogs.ToString());
@@ -115,16 +115,16 @@ namespace Renrador.Mobile.Core.Tests
             var card = payment.PaymentTypes.Single(t => t.PaymentModule.PaymentType.Name == "Bank card (LiqPay)");
 
             // In the app's web page the user goes back.
-            var web = await OpenLiqPayPageAsync(payment);
+            var web = await OpenLiqPayPageAsync();
             var orderId = payment.CurrentOrderId.Value;
             Assert.Equal($"{TestApp.Server}/{Mvx.Resolve<ILocalizeService>().GetLocalePathString()}/Payments/LigPay/{orderId}/{Settings.UserId}", web.Url);
             Assert.Equal("Bank card (LiqPay)", web.Title);
-            TestApp.Top.SendBackButtonPressed();
+            await TestApp.Do("back");
             await TestApp.WaitFor(() => TestApp.Top is PaymentMethodSelectorPage && !payment.IsBusy, "payment methods again");
 
             // Or taps the "Back to the shop" link of the checkout page, which says "not paid".
-            web = await OpenLiqPayPageAsync(payment);
-            ((WebBrowserPage)TestApp.Top).FindByName<WebView>("webView").Source = web.Url + "/Status/returned";
+            await OpenLiqPayPageAsync();
+            await TestApp.Do("Back to the shop");
             await TestApp.WaitFor(() => TestApp.Top is PaymentMethodSelectorPage && !payment.IsBusy, "payment methods after the shop link");
             Assert.Equal(OrderPreviewResultViewModelStatus.NotAllPhotoUploaded, await StatusAsync(orderId));
             Assert.Equal(orderId, Settings.PaymentState.OrderResult.OrderId);
@@ -133,11 +133,11 @@ namespace Renrador.Mobile.Core.Tests
             // pays in the external browser.
             card.PaymentModule.PaymentType.ImplementationTypeParams = null;
             TestApp.Answer("false");
-            Choose(payment, "Bank card (LiqPay)");
+            await TestApp.Do("Bank card (LiqPay)");
             await Shown("[confirm] Have you paid for the order? -> No");
             Assert.Contains($"[browser] External {web.Url}", _console.ToString());
 
-            Choose(payment, "Invoice by e-mail (LiqPay)");
+            await TestApp.Do("Invoice by e-mail (LiqPay)");
             var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
             Assert.Contains($"[confirm] We will email you an invoice. Order: {Money(124)}, delivery: {Money(55)}, packing: {Money(10)} Continue? -> OK", TestApp.Dialogs.ToString());
             Assert.Contains("[notification] #100", _console.ToString());
@@ -150,26 +150,24 @@ namespace Renrador.Mobile.Core.Tests
         public async Task ManualBankCardTransfer_ShowsCardAndPurpose_CopiesThem_AndSendsThePaymentReference()
         {
             var payment = await OrderToPaymentAsync(12);
-            Choose(payment, "Transfer to a bank card");
+            await TestApp.Do("Transfer to a bank card");
             var transfer = await TestApp.WaitForPage<ManualBankCardTransferPage, ManualBankCardTransferViewModel>();
             await TestApp.WaitFor(() => !transfer.IsBusy, "card details");
             var orderId = payment.CurrentOrderId.Value;
 
             Assert.Equal(new object[] { "5168 7420 1234 5678", "RENRADOR LLC", 119d, $"renrador-{orderId}" },
                 new object[] { transfer.CardNumber, transfer.CardHolder, transfer.TotalCost, transfer.PaymentPurpose });
-            transfer.CardNumberCopyToClipboardCommand.Execute(null);
-            transfer.PaymentPurposeCopyToClipboardCommand.Execute(null);
-            transfer.TotalCostCopyToClipboardCommand.Execute(null);
+            // The copy buttons beside the card number, the reference and the amount.
+            await TestApp.Do(transfer.CardNumber, transfer.PaymentPurpose, Money(119));
             Assert.Equal(new[] { "[clipboard] 5168742012345678", $"[clipboard] renrador-{orderId}", "[clipboard] 119" }, Lines(_console).Where(l => l.StartsWith("[clipboard]")));
             Assert.Equal(3, Lines(TestApp.Dialogs).Count(l => l == "[toast] Copied"));
 
-            transfer.OkCommand.Execute(null);
+            await TestApp.Do("Next");
             var reference = await TestApp.WaitForPage<ManualBankCardTransferPaymentRefPage, ManualBankCardTransferPaymentRefViewModel>();
             Assert.Equal("Shevchenko Olena ", reference.Data.PayerName);
-            reference.OkCommand.Execute(null);
+            await TestApp.Do("Confirm payment");
             await Shown("[alert] Please enter the time of the payment.");
-            reference.Data.PaymentTime = "14:30";
-            reference.OkCommand.Execute(null);
+            await TestApp.Do("type Time of payment=14:30", "Confirm payment");
 
             await TestApp.WaitForPage<OrderCompletedPage, OrderCompletedViewModel>();
             Assert.Contains("[alert] Thank you! We will check your payment and email you once it is confirmed.", TestApp.Dialogs.ToString());
@@ -181,12 +179,12 @@ namespace Renrador.Mobile.Core.Tests
         public async Task OperatorPayment_ShowsCostsAndChannel_AndOkCompletesTheOrder()
         {
             var payment = await OrderToPaymentAsync(12);
-            Choose(payment, "Pay through the operator");
+            await TestApp.Do("Pay through the operator");
             var operatorPayment = await TestApp.WaitForPage<OperatorPaymentPage, OperatorPaymentViewModel>();
 
             Assert.Equal(new object[] { Money(119), Money(55), Money(10), UpdateUserViewModelPreferedCommunicationChannel.Viber },
                 new object[] { operatorPayment.TotalCost, operatorPayment.ShippingCost, operatorPayment.PackingCost, operatorPayment.PreferedCommunicationChannel });
-            operatorPayment.OkCommand.Execute(null);
+            await TestApp.Do("OK");
             await TestApp.WaitForPage<OrderCompletedPage, OrderCompletedViewModel>();
         }
 
@@ -195,7 +193,7 @@ namespace Renrador.Mobile.Core.Tests
         {
             var payment = await OrderToPaymentAsync(12);
             TestApp.Answer("true", "false");
-            Choose(payment, "Mobile account");
+            await TestApp.Do("Mobile account");
             await Shown("[confirm] Have you paid for the order? -> No");
 
             Assert.Contains("[confirm] Pay from your Kyivstar mobile account? -> Yes", TestApp.Dialogs.ToString());
@@ -209,17 +207,17 @@ namespace Renrador.Mobile.Core.Tests
         public async Task PendingPayment_HeldOverTransferIsOfferedOnTheCategoryScreen_AndResumesItsModule()
         {
             var payment = await OrderToPaymentAsync(12);
-            var categories = await HoldOverTransferAsync(payment);
+            var categories = await HoldOverTransferAsync();
             var orderId = payment.CurrentOrderId.Value;
             Assert.Contains("[toast] You can confirm the payment later from the catalogue screen.", TestApp.Dialogs.ToString());
             Assert.Equal(OrderPreviewResultViewModelStatus.WaitingForPayment, await StatusAsync(orderId));
             Assert.True(categories.HasNotApprovedPayment && categories.NeedToShowBottomToolbar);
 
-            categories.ApprovePaymentCommand.Execute(null);
+            await TestApp.Do("Confirm payment");
             var transfer = await TestApp.WaitForPage<ManualBankCardTransferPage, ManualBankCardTransferViewModel>();
             await TestApp.WaitFor(() => !transfer.IsBusy, "card details");
             Assert.Equal($"renrador-{orderId}", transfer.PaymentPurpose);
-            transfer.CancelOrderCommand.Execute(null);
+            await TestApp.Do("ic_do_not_disturb.png");
 
             await TestApp.WaitFor(() => TestApp.Top is CategorySelectorPage && !categories.IsBusy, "category screen");
             Assert.Contains("[confirm] Do you really want to cancel the order? -> Yes", TestApp.Dialogs.ToString());
@@ -231,7 +229,7 @@ namespace Renrador.Mobile.Core.Tests
         public async Task PendingPayment_ResumedAfterTheOperatorCancelledTheOrder_FailsAndStaysOfferedForAnHour()
         {
             var payment = await OrderToPaymentAsync(12);
-            var categories = await HoldOverTransferAsync(payment);
+            var categories = await HoldOverTransferAsync();
             var orderId = payment.CurrentOrderId.Value;
             await Mvx.Resolve<IOrdersSwaggerClient>().UpdateOrderStatusPutAsync(new UpdateOrderStatusViewModel
             {
@@ -240,10 +238,10 @@ namespace Renrador.Mobile.Core.Tests
                 UserId = Settings.UserId
             });
 
-            categories.ApprovePaymentCommand.Execute(null);
+            await TestApp.Do("Confirm payment");
             var transfer = await TestApp.WaitForPage<ManualBankCardTransferPage, ManualBankCardTransferViewModel>();
             await TestApp.WaitFor(() => !transfer.IsBusy, "card details");
-            transfer.HoldOverAndBackCommand.Execute(null);
+            await TestApp.Do("Pay later");
 
             await Shown("[alert] The payment failed because of an unexpected error. Please try again later.");
             Assert.Contains($"[alert] Order {orderId} was cancelled by the operator.", TestApp.Dialogs.ToString());
@@ -260,9 +258,11 @@ namespace Renrador.Mobile.Core.Tests
             for (var order = 1; order <= 2; order++)
             {
                 var payment = await OrderToPaymentAsync(12, data);
-                Choose(payment, "Pay through the operator");
-                (await TestApp.WaitForPage<OperatorPaymentPage, OperatorPaymentViewModel>()).OkCommand.Execute(null);
-                (await TestApp.WaitForPage<OrderCompletedPage, OrderCompletedViewModel>()).OkCommand.Execute(null);
+                await TestApp.Do("Pay through the operator");
+                await TestApp.WaitForPage<OperatorPaymentPage, OperatorPaymentViewModel>();
+                await TestApp.Do("OK");
+                await TestApp.WaitForPage<OrderCompletedPage, OrderCompletedViewModel>();
+                await TestApp.Do("OK");
 
                 var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
                 Assert.False(categories.HasOrderItems);
@@ -281,75 +281,46 @@ namespace Renrador.Mobile.Core.Tests
         private static async Task<PaymentMethodSelectorViewModel> OrderToPaymentAsync(int count, string data = null)
         {
             var photos = TestApp.NewFolder();
-            var photo = TestApp.Photo(photos, "photo.jpg", 1800, 1200);
-            CategorySelectorViewModel.Loaded = false;
-            await TestApp.StartAsync(photos, data);
-            var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
-            await TestApp.WaitFor(() => CategorySelectorViewModel.Loaded && categories.Categories.Any(c => c.Name == "Photo printing"), "categories");
-            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Id == 1));
+            TestApp.Photo(photos, "photo.jpg", 1800, 1200);
+            var list = await PhotoJobsTests.OpenPhotoListAsync(photos, "Photo printing", "10x15 - 4,50", data);
+            await PhotoJobsTests.SelectAsync("photo.jpg");
+            await TestApp.Do($"set Quantity={count}", "Add");
+            await TestApp.WaitFor(() => list.TotalPrice > 0, "photo checked");
+            await TestApp.Do("Review order");
+            var address = await OrderJobsTests.AddressAsync(await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>(), "Nova Poshta");
+            await TestApp.Do("type Email=olena@example.com", "type Phone=+380501234567", "type First name=Olena", "type Last name=Shevchenko", "type City=Kyiv",
+                "type Postcode=01001", "type Address=Khreshchatyk 1", "pick How should we contact you=Viber");
+            // The terms are agreed already when the details were saved before.
+            if (!address.IsUserAgreementApproved)
+            {
+                await TestApp.Do("switch I agree to the terms of use");
+            }
 
-            var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
-            await TestApp.WaitFor(() => prices.CategoryPrices != null, "prices");
-            TestApp.Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.Single(p => p.Instance.Id == 101));
-
-            var info = await TestApp.WaitForPage<ProductInfoPage, ProductInfoViewModel>();
-            await TestApp.WaitFor(() => info.Product != null, "product");
-            info.OkCommand.Execute(null);
-
-            var list = await TestApp.WaitForPage<PhotoListPage, PhotoListViewModel>();
-            await TestApp.WaitFor(() => list.CheckablePhotoList.Any(), "photos");
-            list.OnSelectImageTappedCommand.Execute(new TappableImageViewTapArgs { Tag = photo.FileId });
-
-            var item = await TestApp.WaitForPage<OrderAddItemPage, OrderAddItemViewModel>();
-            await TestApp.WaitFor(() => !item.IsBusy, "order item");
-            item.Count = count;
-            item.OkCommand.Execute(null);
-            await TestApp.WaitFor(() => TestApp.Top is PhotoListPage && list.TotalPrice > 0 && !list.IsBusy, "photo checked");
-            list.MakeOrderCommand.Execute(null);
-
-            var review = await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>();
-            review.GoToDeliveryMethodSelectorCommand.Execute(null);
-
-            var deliveries = await TestApp.WaitForPage<DeliveryMethodSelectorPage, DeliveryMethodSelectorViewModel>();
-            await TestApp.WaitFor(() => deliveries.DeliveryTypes != null, "delivery types");
-            TestApp.Tap(deliveries.SelectedItemExecuteCommand, deliveries.DeliveryTypes.Single(d => d.DeliveryTypeViewModel.Name == "Nova Poshta"));
-
-            var address = await TestApp.WaitForPage<DeliveryAddressPage, DeliveryAddressViewModel>();
-            var form = address.DeliveryAddressItem;
-            form.Email = "olena@example.com";
-            form.Phone = "+380501234567";
-            form.FirstName = "Olena";
-            form.LastName = "Shevchenko";
-            form.City = "Kyiv";
-            form.ZipCode = "01001";
-            form.AddressLine1 = "Khreshchatyk 1";
-            form.PreferedCommunicationChannel = UpdateUserViewModelPreferedCommunicationChannel.Viber;
-            address.IsUserAgreementApproved = true;
-            address.NextCommand.Execute(null);
+            await TestApp.Do("Next");
 
             var upload = await TestApp.WaitForPage<FilesUploadPage, FilesUploadViewModel>();
             await TestApp.WaitFor(() => !upload.IsRunning && upload.FilesUploadedCount.UploadedFilesCount == 1, "upload");
-            upload.OkCommand.Execute(null);
+            await TestApp.Do("Next");
 
             var payment = await TestApp.WaitForPage<PaymentMethodSelectorPage, PaymentMethodSelectorViewModel>();
             await TestApp.WaitFor(() => payment.PaymentTypes != null, "payment types");
             return payment;
         }
 
-        private static async Task<WebBrowserViewModel> OpenLiqPayPageAsync(PaymentMethodSelectorViewModel payment)
+        private static async Task<WebBrowserViewModel> OpenLiqPayPageAsync()
         {
-            Choose(payment, "Bank card (LiqPay)");
+            await TestApp.Do("Bank card (LiqPay)");
             var web = await TestApp.WaitForPage<WebBrowserPage, WebBrowserViewModel>();
             await TestApp.WaitFor(() => !web.IsBusy, "checkout page loaded");
             return web;
         }
 
-        private static async Task<CategorySelectorViewModel> HoldOverTransferAsync(PaymentMethodSelectorViewModel payment)
+        private static async Task<CategorySelectorViewModel> HoldOverTransferAsync()
         {
-            Choose(payment, "Transfer to a bank card");
+            await TestApp.Do("Transfer to a bank card");
             var transfer = await TestApp.WaitForPage<ManualBankCardTransferPage, ManualBankCardTransferViewModel>();
             await TestApp.WaitFor(() => !transfer.IsBusy, "card details");
-            transfer.HoldOverAndBackCommand.Execute(null);
+            await TestApp.Do("Pay later");
             return await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
         }
 
@@ -371,10 +342,5 @@ namespace Renrador.Mobile.Core.Tests
         private static string Money(double amount) => amount.FormatCurrency("UAH");
 
         private static Task Shown(string line) => TestApp.WaitFor(() => TestApp.Dialogs.ToString().Contains(line), line);
-
-        private static void Choose(PaymentMethodSelectorViewModel payment, string name)
-        {
-            TestApp.Tap(payment.SelectedItemExecuteCommand, payment.PaymentTypes.Single(t => t.PaymentModule.PaymentType.Name == name));
-        }
     }
 }

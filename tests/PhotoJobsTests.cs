@@ -43,21 +43,18 @@ namespace Renrador.Mobile.Core.Tests
 
             var wide = Png(folder, "wide.png", 1800, 1200);
             var tall = TestApp.Photo(folder, "tall.jpg", 1200, 1800);
-            var photoList = await OpenPhotoListAsync(folder, "Photo printing", 101);
+            var photoList = await OpenPhotoListAsync(folder, "Photo printing", "10x15 - 4,50");
+            await TestApp.Do("wide.png", "Add", "tall.jpg", "Add");
+            await TestApp.WaitFor(() => photoList.TotalPrice == 9, "two prints");
 
-            // 300 of the 302 photos come first, three to a row; the row 20 from the end loads the rest.
-            Assert.Equal(100, photoList.CheckablePhotoList.Count);
-            Assert.All(photoList.CheckablePhotoList, row => Assert.Equal(3, row.CountPhoto));
-            await photoList.OnLoadMoreCommandAsync.ExecuteAsync(new ItemVisibilityEventArgs(photoList.CheckablePhotoList[80], 80));
+            // The grid showed 300 of the 302 photos, three to a row; the row 20 from the end coming
+            // on the screen loaded the rest.
             Assert.Equal(101, photoList.CheckablePhotoList.Count);
+            Assert.All(photoList.CheckablePhotoList.Take(100), row => Assert.Equal(3, row.CountPhoto));
             var photos = photoList.CheckablePhotoList.SelectMany(r => r.Images).Where(i => i?.FileInfo != null).Select(i => i.FileInfo.FileId).ToList();
             Assert.Equal(302, photos.Distinct().Count());
-
-            await SelectAsync(photoList, wide, item => ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync());
-            await SelectAsync(photoList, tall, item => ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync());
-            Assert.True(photoList.CheckablePhotoList.FindCheckableImage(wide.FileId).IsChecked);
-            Assert.Equal(9, photoList.TotalPrice);
-            Assert.Equal("Selected: 2", photoList.CategoryBarCounts);
+            Assert.Contains(PagePrinter.Texts(TestApp.Top), t => t.StartsWith("- tall.jpg \u2714 | wide.png \u2714 | small"));
+            Assert.Contains("Selected: 2", PagePrinter.Texts(TestApp.Top));
 
             // The upload screen's part: the wide photo's copy is on the server.
             var orders = Mvx.Resolve<IOrderManager>();
@@ -67,9 +64,10 @@ namespace Renrador.Mobile.Core.Tests
             wideFile.UploadStatus = TransformedFileUploadStatus.Uploaded;
 
             TestApp.Answer("false");
-            await photoList.OnUnselectImageTappedCommand.ExecuteAsync(new TappableImageViewTapArgs { Tag = wide.FileId });
+            await TestApp.Do("wide.png");
             Assert.Equal(2, orders.GetOrderItems().Count);
-            await photoList.OnUnselectImageTappedCommand.ExecuteAsync(new TappableImageViewTapArgs { Tag = wide.FileId });
+            await TestApp.Do("wide.png");
+            await TestApp.WaitFor(() => orders.GetOrderItems().Count == 1, "the photo unselected");
 
             Assert.Contains("[confirm] Remove this photo from the order? -> Cancel", TestApp.Dialogs.ToString());
             Assert.False(photoList.CheckablePhotoList.FindCheckableImage(wide.FileId).IsChecked);
@@ -101,47 +99,48 @@ namespace Renrador.Mobile.Core.Tests
         {
             var folder = TestApp.NewFolder();
             var tall = TestApp.Photo(folder, "tall.jpg", 600, 900);
-            var photoList = await OpenPhotoListAsync(folder, "Magnets", 201);
+            var photoList = await OpenPhotoListAsync(folder, "Magnets", "Magnet 10x15");
             var orders = Mvx.Resolve<IOrderManager>();
 
-            var item = await SelectAsync(photoList, tall, i => ((IMvxAsyncCommand)i.CancelAndBackCommand).ExecuteAsync());
+            var item = await SelectAsync("tall.jpg");
 
             // The 15 x 10 cm magnet turns to the portrait photo: 600 px over 10 cm is 152 DPI.
             Assert.Equal(new[] { 360.0, 540.0, 360.0, 540.0, 1.0 }, new[] { item.ImageWidth, item.ImageHeight, item.CropWidth, item.CropHeight, item.CropScale });
             Assert.Equal(152, (int)item.Dpi);
             Assert.Equal(2, item.MinCount);
             Assert.Equal(2, item.Count);
+            await TestApp.Do("Cancel");
             Assert.Empty(orders.GetOrderItems());
             Assert.False(photoList.CheckablePhotoList.FindCheckableImage(tall.FileId).IsChecked);
 
-            await SelectAsync(photoList, tall, async i =>
-            {
-                await ((IMvxAsyncCommand)i.OkCommand).ExecuteAsync();
-                Assert.Contains("[alert] Please choose the option \"Finish\".", TestApp.Dialogs.ToString());
-                Assert.True(i.IsShowOptions);
-                TestApp.Answer("Matte");
-                await Toggle(i, i.Options.Single());
-                TestApp.Answer("false");
-                await ((IMvxAsyncCommand)i.OkCommand).ExecuteAsync();
-                Assert.Same(i, TestApp.Top.BindingContext);
-                await ((IMvxAsyncCommand)i.OkCommand).ExecuteAsync();
-            });
+            // Add is refused until the required option is chosen; switched on, it asks its value.
+            item = await SelectAsync("tall.jpg");
+            await TestApp.Do("Add");
+            Assert.Contains("[alert] Please choose the option \"Finish\".", TestApp.Dialogs.ToString());
+            Assert.True(item.IsShowOptions);
+            TestApp.Answer("Matte", "false");
+            await TestApp.Do("switch Finish", "Add");
+            Assert.Same(item, TestApp.Top.BindingContext);
+            await TestApp.Do("Add");
+            await TestApp.WaitFor(() => photoList.TotalPrice == 70, "the magnet added");
 
             var added = orders.GetOrderItems().Single();
             Assert.Equal(2, added.Count);
             Assert.Equal(152, added.Files.Single().Dpi);
             Assert.Equal("2001=Matte", string.Join(",", added.FileOptions.Select(o => o.ProductOptionId + "=" + o.Value)));
             Assert.Equal(2, Regex.Matches(TestApp.Dialogs.ToString(), "confirm\\] The photo resolution is low").Count);
-            Assert.True(photoList.CheckablePhotoList.FindCheckableImage(tall.FileId).IsChecked);
-            Assert.Equal(70, photoList.TotalPrice);
+            Assert.Contains("- tall.jpg \u2714", PagePrinter.Texts(TestApp.Top));
 
-            // The photo opens again with its saved settings; Remove hands back a deleted item.
-            item = await SelectAsync(photoList, tall, i => ((IMvxAsyncCommand)i.RemoveOrderItemCommand).ExecuteAsync());
+            // A picked folder opens its newest photo, here the added one with its saved settings;
+            // Remove hands back a deleted item.
+            await TestApp.Do("Pick folder");
+            item = await TestApp.WaitForPage<OrderAddItemPage, OrderAddItemViewModel>();
             Assert.True(item.IsEditMode);
             Assert.Equal("Matte", item.Options.Single().Value);
+            await TestApp.Do("Remove");
+            await TestApp.WaitFor(() => photoList.TotalPrice == 0, "the magnet removed");
             Assert.Empty(orders.GetOrderItems());
             Assert.False(photoList.CheckablePhotoList.FindCheckableImage(tall.FileId).IsChecked);
-            Assert.Equal(0, photoList.TotalPrice);
         }
 
         [Fact]
@@ -227,32 +226,29 @@ namespace Renrador.Mobile.Core.Tests
         {
             var folder = TestApp.NewFolder();
             var wide = TestApp.Photo(folder, "wide.jpg", 1500, 1000);
-            var photoList = await OpenPhotoListAsync(folder, "Photo printing", 101);
+            await OpenPhotoListAsync(folder, "Photo printing", "10x15 - 4,50");
 
-            await SelectAsync(photoList, wide, async item =>
-            {
-                var cropping = ((IMvxAsyncCommand)item.CropImageCommand).ExecuteAsync();
-                var crop = await TestApp.WaitForPage<CropImagePage, CropImageViewModel>();
-                Assert.Equal(wide.FileId, crop.Image.FileId);
-                Assert.Equal(new[] { item.CropWidth, item.CropHeight, 1, item.MaxScale }, new[] { crop.CropWidth, crop.CropHeight, crop.CropScale, crop.MaxScale });
-                crop.CropScale = 1.25;
-                crop.CropXOffset = -45;
-                crop.CropRotation = 90;
-                crop.OkCommand.Execute(null);
-                await cropping;
-                Assert.Equal(new[] { 1.25, -45, 90 }, new[] { item.CropScale, item.CropXOffset, item.CropRotation });
-                Assert.Equal(new[] { "RotateTransformation", "CropTransformation" }, item.Transformations.Select(t => t.GetType().Name));
+            var item = await SelectAsync("wide.jpg");
+            await TestApp.Do("Crop");
+            var crop = await TestApp.WaitForPage<CropImagePage, CropImageViewModel>();
+            Assert.Equal(wide.FileId, crop.Image.FileId);
+            Assert.Equal(new[] { item.CropWidth, item.CropHeight, 1, item.MaxScale }, new[] { crop.CropWidth, crop.CropHeight, crop.CropScale, crop.MaxScale });
+            // The fingers' pinch and pan zoom and move the photo; the slider turns it.
+            crop.CropScale = 1.25;
+            crop.CropXOffset = -45;
+            await TestApp.Do("set Rotate=90", "Crop");
+            Assert.Equal(new[] { 1.25, -45, 90 }, new[] { item.CropScale, item.CropXOffset, item.CropRotation });
+            Assert.Equal(new[] { "RotateTransformation", "CropTransformation" }, item.Transformations.Select(t => t.GetType().Name));
 
-                cropping = ((IMvxAsyncCommand)item.CropImageCommand).ExecuteAsync();
-                await TestApp.WaitFor(() => TestApp.Top.BindingContext is CropImageViewModel again && again != crop, "crop again");
-                crop = (CropImageViewModel)TestApp.Top.BindingContext;
-                Assert.Equal(1.25, crop.CropScale);
-                crop.CropScale = 1.5;
-                crop.BackCommand.Execute(null);
-                await cropping;
-                Assert.Equal(1.25, item.CropScale);
-                await ((IMvxAsyncCommand)item.OkCommand).ExecuteAsync();
-            });
+            await TestApp.Do("Crop");
+            await TestApp.WaitFor(() => TestApp.Top.BindingContext is CropImageViewModel again && again != crop, "crop again");
+            crop = (CropImageViewModel)TestApp.Top.BindingContext;
+            Assert.Equal(1.25, crop.CropScale);
+            crop.CropScale = 1.5;
+            await TestApp.Do("Cancel");
+            Assert.Equal(1.25, item.CropScale);
+            await TestApp.Do("Add");
+            await TestApp.WaitFor(() => Mvx.Resolve<IOrderManager>().AnyOrderItems(), "the print added");
 
             // The photo turned a quarter and cut to a 3:2 window zoomed 1.25 times: 1490 x 1000 / 1.25.
             var file = Mvx.Resolve<IOrderManager>().GetOrderItems().Single().Files.Single();
@@ -275,54 +271,36 @@ namespace Renrador.Mobile.Core.Tests
         }
 
         /// <summary>
-        /// Starts the app and taps the category, the product and Ok on its info, as the user does,
+        /// Starts the app and taps the category, the product and OK on its info, as the user does,
         /// up to the photo list with its photos loaded.
         /// </summary>
-        internal static async Task<PhotoListViewModel> OpenPhotoListAsync(string photos, string category, int productId, string data = null)
+        internal static async Task<PhotoListViewModel> OpenPhotoListAsync(string photos, string category, string product, string data = null)
         {
             CategorySelectorViewModel.Loaded = false;
             await TestApp.StartAsync(photos, data);
             await TestApp.WaitFor(() => CategorySelectorViewModel.Loaded, "categories");
-            return await OpenProductAsync(category, productId);
+            return await OpenProductAsync(category, product);
         }
 
         /// <summary>
         /// From the categories, as above.
         /// </summary>
-        internal static async Task<PhotoListViewModel> OpenProductAsync(string category, int productId)
+        internal static async Task<PhotoListViewModel> OpenProductAsync(string category, string product)
         {
-            var categories = await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
-            await TestApp.WaitFor(() => categories.Categories.Any(c => c.Name == category) && !categories.IsBusy, "categories of the country");
-            TestApp.Tap(categories.SelectedItemExecuteCommand, categories.Categories.Single(c => c.Name == category));
-            if (categories.Categories.Single(c => c.Name == category).IsNeedPrintTypeSelector)
-            {
-                var printTypes = await TestApp.WaitForPage<PrintTypeSelectorPage, PrintTypeSelectorViewModel>();
-                await TestApp.WaitFor(() => printTypes.SubCategories?.Any() == true, "print types");
-                TestApp.Tap(printTypes.SelectedItemExecuteCommand, printTypes.SubCategories.First());
-            }
-
-            var prices = await TestApp.WaitForPage<PriceSelectorPage, PriceSelectorViewModel>();
-            await TestApp.WaitFor(() => prices.CategoryPrices?.Any() == true, "prices");
-            TestApp.Tap(prices.SelectedItemExecuteCommand, prices.CategoryPrices.Single(p => p.Instance.Id == productId));
-            var info = await TestApp.WaitForPage<ProductInfoPage, ProductInfoViewModel>();
-            await TestApp.WaitFor(() => info.Product != null && !info.IsBusy, "product");
-            info.OkCommand.Execute(null);
+            await TestApp.Do(category, product, "OK");
             var photoList = await TestApp.WaitForPage<PhotoListPage, PhotoListViewModel>();
             await TestApp.WaitFor(() => !photoList.IsBusy && photoList.CheckablePhotoList.Any(), "photos");
             return photoList;
         }
 
         /// <summary>
-        /// Taps a photo of the list, lets the order item screen do what the user does there and
-        /// waits until the list has handled its answer.
+        /// Taps a photo of the list: its order item screen, once it has loaded the photo.
         /// </summary>
-        internal static async Task<OrderAddItemViewModel> SelectAsync(PhotoListViewModel photoList, IFileInfo photo, System.Func<OrderAddItemViewModel, Task> act)
+        internal static async Task<OrderAddItemViewModel> SelectAsync(string photo)
         {
-            var tapped = photoList.OnSelectImageTappedCommand.ExecuteAsync(new TappableImageViewTapArgs { Tag = photo.FileId });
+            await TestApp.Do(photo);
             var item = await TestApp.WaitForPage<OrderAddItemPage, OrderAddItemViewModel>();
             await TestApp.WaitFor(() => !item.IsBusy && !item.ImageIsLoading, "order item");
-            await act(item);
-            await tapped;
             return item;
         }
 

@@ -44,9 +44,22 @@ namespace Renrador.Mobile.Core.Tests
             Mvx.Reset();
             Acr.UserDialogs.UserDialogs.Output = Dialogs = new StringWriter();
             Acr.UserDialogs.UserDialogs.Answers.Clear();
+            UserInput.Quiet = TimeSpan.FromMilliseconds(200);
             var pages = new List<Xamarin.Forms.Page>();
             await Renrador.Host.Program.StartAsync(Server, photos ?? NewFolder(), data ?? NewFolder(), new AppManager(), page => { lock (pages) pages.Add(page); });
             return pages;
+        }
+
+        /// <summary>
+        /// The user's input lines, each carried out as the host carries it out; each must be done.
+        /// </summary>
+        public static async Task Do(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                var refusal = await UserInput.DoAsync(line);
+                Xunit.Assert.True(refusal == null, line + ": " + refusal);
+            }
         }
 
         /// <summary>
@@ -91,16 +104,6 @@ namespace Renrador.Mobile.Core.Tests
         public static void Tap(System.Windows.Input.ICommand command, object item)
         {
             command.Execute(new Xamarin.Forms.ItemTappedEventArgs(null, item));
-        }
-
-        /// <summary>
-        /// The user presses the back button and the page goes.
-        /// </summary>
-        public static async Task Back()
-        {
-            var page = Top;
-            Xamarin.Forms.Application.Current.MainPage.SendBackButtonPressed();
-            await WaitFor(() => Top != page, "back");
         }
 
         /// <summary>

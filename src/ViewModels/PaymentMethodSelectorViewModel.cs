@@ -386,7 +386,7 @@ namespace Renrador.Mobile.Core.ViewModels
             if (_orderResult != null)
             {
                 BackCancelOrderQuestion();
-                return false;
+                return true;
             }
             else
             {
