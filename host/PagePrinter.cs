@@ -21,12 +21,16 @@ namespace Renrador.Host
     /// </summary>
     public static class PagePrinter
     {
-        private static readonly ConditionalWeakTable<Cell, object> _appeared = new ConditionalWeakTable<Cell, object>();
+        private static readonly ConditionalWeakTable<object, Cell> _rows = new ConditionalWeakTable<object, Cell>();
 
         /// <summary>
-        /// The page printed last.
+        /// Held while the host reads or works the screen: its printing and the user's actions take
+        /// turns, as on a phone's one UI thread.
         /// </summary>
-        public static Page LastWritten { get; private set; }
+        internal static readonly object ScreenLock = new object();
+
+        private static Page _lastWritten;
+        private static string[] _lastTexts;
 
         public static void Print(Page page)
         {
@@ -43,11 +47,12 @@ namespace Renrador.Host
         }
 
         /// <summary>
-        /// Prints the page (if <paramref name="whenShown"/>, only while it is on the screen).
+        /// Prints the page unless it was printed last as it is now (if <paramref name="whenShown"/>,
+        /// only while it is on the screen).
         /// </summary>
         public static void Write(Page page, bool whenShown = false)
         {
-            lock (typeof(PagePrinter))
+            lock (ScreenLock)
             {
                 string[] texts;
                 try
@@ -65,7 +70,12 @@ namespace Renrador.Host
                     return;
                 }
 
-                LastWritten = page;
+                if (page == _lastWritten && texts.SequenceEqual(_lastTexts))
+                {
+                    return;
+                }
+
+                (_lastWritten, _lastTexts) = (page, texts);
                 Console.WriteLine($"== {page.GetType().Name}: {page.Title}");
                 foreach (var text in texts)
                 {
@@ -170,22 +180,26 @@ namespace Renrador.Host
         }
 
         /// <summary>
-        /// The list's cells, made from its template as the list makes them.
+        /// The list's rows, a cell made from its template for each item (the list's own cells are
+        /// its renderer's), kept while the item is in the list; a new row appears on the screen.
         /// </summary>
         private static IEnumerable<Element> Rows(ListView list)
         {
-            var rows = list.TemplatedItems;
-            for (var i = 0; i < rows.Count; i++)
+            foreach (var item in list.ItemsSource?.Cast<object>().ToList() ?? new List<object>())
             {
-                Cell cell;
-                lock (_appeared)
+                if (!_rows.TryGetValue(item, out var cell) || cell.Parent != list)
                 {
-                    cell = rows[i];
-                    if (!_appeared.TryGetValue(cell, out _))
+                    var template = list.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : list.ItemTemplate;
+                    cell = template?.CreateContent() as Cell;
+                    if (cell == null)
                     {
-                        _appeared.Add(cell, null);
-                        list.SendCellAppearing(cell);
+                        continue;
                     }
+
+                    cell.BindingContext = item;
+                    cell.Parent = list;
+                    _rows.AddOrUpdate(item, cell);
+                    list.SendCellAppearing(cell);
                 }
 
                 yield return cell;

@@ -43,10 +43,13 @@ namespace Renrador.Host
         {
             get
             {
-                var main = Application.Current?.MainPage;
-                var page = main?.Navigation.ModalStack.LastOrDefault()
-                    ?? (main is MasterDetailPage masterDetail ? masterDetail.IsPresented ? masterDetail.Master : masterDetail.Detail : main);
-                return page is NavigationPage navigation ? navigation.CurrentPage : page;
+                lock (PagePrinter.ScreenLock)
+                {
+                    var main = Application.Current?.MainPage;
+                    var page = main?.Navigation.ModalStack.LastOrDefault()
+                        ?? (main is MasterDetailPage masterDetail ? masterDetail.IsPresented ? masterDetail.Master : masterDetail.Detail : main);
+                    return page is NavigationPage navigation ? navigation.CurrentPage : page;
+                }
             }
         }
 
@@ -62,8 +65,8 @@ namespace Renrador.Host
 
         /// <summary>
         /// Carries out one line once the app has settled and what it names is there, or answers the
-        /// dialog that waits with it; returns why it could not be done, or null. Once the app has
-        /// settled again the screen is printed if it is another one.
+        /// dialog that waits with it; returns why it could not be done, or null. The screen is
+        /// printed where it has changed, before the action and once the app has settled after it.
         /// </summary>
         public static async Task<string> DoAsync(string line)
         {
@@ -81,10 +84,23 @@ namespace Renrador.Host
                 if (dialog != null)
                 {
                     dialog.SetResult(line);
-                    return null;
+                    refusal = null;
+                    break;
                 }
 
-                refusal = await ActAsync(verb, what, name, value);
+                PagePrinter.Write(Screen);
+                if (what == "back" && verb == "tap")
+                {
+                    refusal = await BackAsync(Application.Current.MainPage);
+                }
+                else
+                {
+                    lock (PagePrinter.ScreenLock)
+                    {
+                        refusal = Act(verb, what, name, value);
+                    }
+                }
+
                 if (refusal == null || watch.Elapsed >= Patience)
                 {
                     break;
@@ -94,11 +110,7 @@ namespace Renrador.Host
             }
 
             await SettleAsync();
-            if (Screen != null && Screen != PagePrinter.LastWritten)
-            {
-                PagePrinter.Write(Screen);
-            }
-
+            PagePrinter.Write(Screen);
             return refusal;
         }
 
@@ -136,16 +148,12 @@ namespace Renrador.Host
             return UserDialogs.LoadingText != null && Connectivity.NetworkAccess == NetworkAccess.Internet || Flag("IsBusy");
         }
 
-        private static async Task<string> ActAsync(string verb, string what, string name, string value)
+        private static string Act(string verb, string what, string name, string value)
         {
-            var main = Application.Current.MainPage;
             switch (what)
             {
-                case "back" when verb == "tap":
-                    return await BackAsync(main);
                 case "menu" when verb == "tap":
-                    ((MasterDetailPage)main).IsPresented = true;
-                    PagePrinter.Write(Screen);
+                    ((MasterDetailPage)Application.Current.MainPage).IsPresented = true;
                     return null;
                 case "offline" when verb == "tap":
                 case "online" when verb == "tap":
@@ -208,7 +216,7 @@ namespace Renrador.Host
                     break;
                 case Cell cell:
                     var list = (ListView)cell.Parent;
-                    list.NotifyRowTapped(list.TemplatedItems.IndexOf(cell), cell);
+                    list.NotifyRowTapped(list.ItemsSource.Cast<object>().ToList().IndexOf(cell.BindingContext), cell);
                     break;
                 case WebView webView:
                     var page = Xamarin.Forms.Forms.WebPage(webView);

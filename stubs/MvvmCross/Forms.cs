@@ -225,8 +225,8 @@ namespace MvvmCross.Forms
                 await _application.MainPage.Navigation.PushAsync(page);
             }
 
-            PagePresented?.Invoke(page);
             UpdateVisiblePages();
+            PagePresented?.Invoke(page);
         }
 
         public async void ChangePresentation(MvxPresentationHint hint)
