@@ -109,6 +109,8 @@ namespace Renrador.Host
                 await Task.Delay(200);
             }
 
+            // What the action starts takes its time, as a change of the screen does.
+            _screenSince = DateTime.Now;
             await SettleAsync();
             PagePrinter.Write(Screen);
             return refusal;
