@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Runtime.CompilerServices;
@@ -94,8 +92,7 @@ namespace Renrador.Host
 
         /// <summary>
         /// The visible element and its visible children in screen order: toolbar items first, a
-        /// list's rows as the list's own cells (each appears on the screen the first time it is
-        /// shown), and what they hold unless <paramref name="intoRows"/> is false.
+        /// list's rows (Rows), and what the rows hold unless <paramref name="intoRows"/> is false.
         /// </summary>
         public static IEnumerable<Element> Elements(Element element, bool intoRows = true)
         {

@@ -178,8 +178,7 @@ namespace Renrador.Host
                     return toggle == null ? $"no switch at \"{what}\"" : Enabled(toggle) ?? Do(() => toggle.IsToggled = !toggle.IsToggled);
                 case "set":
                     var control = Beside(name, e => e is Stepper || e is Slider);
-                    var number = double.Parse(value, CultureInfo.InvariantCulture);
-                    return control == null ? $"no stepper or slider at \"{name}\""
+                    return control == null || !double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? $"no stepper or slider at \"{name}\" to set to \"{value}\""
                         : Enabled(control) ?? Do(() => control.SetValue(control is Stepper ? Stepper.ValueProperty : Slider.ValueProperty, number));
                 default:
                     return Tap(what);
