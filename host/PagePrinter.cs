@@ -147,8 +147,8 @@ namespace Renrador.Host
                     return photo.FileInfo?.FileName;
                 case CachedImage image when image.GestureRecognizers.Any() && image.Source is FileImageSource file:
                     return $"({file.File})";
-                case WebView webView when Xamarin.Forms.Forms.WebPage(webView)?.Html is string html:
-                    return $"<{Xamarin.Forms.Forms.WebPage(webView).Url}> " + WebText(html);
+                case WebView webView when Xamarin.Forms.Forms.WebPage(webView) is WebViewLoader page && page.Html != null:
+                    return $"<{page.Url}> " + WebText(page.Html);
                 case Cell cell when cell.Parent is ListView:
                     // A photo's check mark goes with its name.
                     return "- " + string.Join(" | ", Elements(cell).Skip(1).Select(Text).Where(t => !string.IsNullOrWhiteSpace(t))).Replace(" | \u2714", " \u2714");

@@ -135,9 +135,10 @@ namespace Renrador.Host
         /// </summary>
         private static bool ScreenChanged()
         {
-            if (Screen != _screen)
+            var screen = Screen;
+            if (screen != _screen)
             {
-                (_screen, _screenSince) = (Screen, DateTime.Now);
+                (_screen, _screenSince) = (screen, DateTime.Now);
             }
 
             return DateTime.Now - _screenSince < Quiet;

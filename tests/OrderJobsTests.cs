@@ -255,13 +255,21 @@ namespace Renrador.Mobile.Core.Tests
         }
 
         /// <summary>
-        /// Nova Poshta, the address filled in, Next: the upload screen.
+        /// Nova Poshta, the address filled in for that person (Ann by default), Next: the upload screen.
         /// </summary>
-        internal static async Task<FilesUploadViewModel> UploadAsync(OrderReviewViewModel review)
+        internal static async Task<FilesUploadViewModel> UploadAsync(OrderReviewViewModel review, string email = "ann@example.com", string phone = "+380 67 123 45 67",
+            string firstName = "Ann", string lastName = "Lee", string channel = "Email")
         {
-            await AddressAsync(review, "Nova Poshta");
-            await TestApp.Do("type Email=ann@example.com", "type Phone=+380 67 123 45 67", "type First name=Ann", "type Last name=Lee", "type City=Kyiv",
-                "type Postcode=01001", "type Address=Khreshchatyk 1", "pick How should we contact you=Email", "switch I agree to the terms of use", "Next");
+            var address = await AddressAsync(review, "Nova Poshta");
+            await TestApp.Do($"type Email={email}", $"type Phone={phone}", $"type First name={firstName}", $"type Last name={lastName}", "type City=Kyiv",
+                "type Postcode=01001", "type Address=Khreshchatyk 1", $"pick How should we contact you={channel}");
+            // The terms are agreed already when the details were saved before.
+            if (!address.IsUserAgreementApproved)
+            {
+                await TestApp.Do("switch I agree to the terms of use");
+            }
+
+            await TestApp.Do("Next");
             return await TestApp.WaitForPage<FilesUploadPage, FilesUploadViewModel>();
         }
 

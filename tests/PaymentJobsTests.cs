@@ -287,18 +287,7 @@ namespace Renrador.Mobile.Core.Tests
             await TestApp.Do($"set Quantity={count}", "Add");
             await TestApp.WaitFor(() => list.TotalPrice > 0, "photo checked");
             await TestApp.Do("Review order");
-            var address = await OrderJobsTests.AddressAsync(await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>(), "Nova Poshta");
-            await TestApp.Do("type Email=olena@example.com", "type Phone=+380501234567", "type First name=Olena", "type Last name=Shevchenko", "type City=Kyiv",
-                "type Postcode=01001", "type Address=Khreshchatyk 1", "pick How should we contact you=Viber");
-            // The terms are agreed already when the details were saved before.
-            if (!address.IsUserAgreementApproved)
-            {
-                await TestApp.Do("switch I agree to the terms of use");
-            }
-
-            await TestApp.Do("Next");
-
-            var upload = await TestApp.WaitForPage<FilesUploadPage, FilesUploadViewModel>();
+            var upload = await OrderJobsTests.UploadAsync(await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>(), "olena@example.com", "+380501234567", "Olena", "Shevchenko", "Viber");
             await TestApp.WaitFor(() => !upload.IsRunning && upload.FilesUploadedCount.UploadedFilesCount == 1, "upload");
             await TestApp.Do("Next");
 
