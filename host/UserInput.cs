@@ -89,7 +89,12 @@ namespace Renrador.Host
                 }
 
                 PagePrinter.Write(Screen);
-                if (what == "back" && verb == "tap")
+                if (UserDialogs.LoadingText != null && !(verb == "tap" && (what == "offline" || what == "online")))
+                {
+                    // Nothing under the loading overlay takes a tap.
+                    refusal = $"the loading \"{UserDialogs.LoadingText}\" covers the screen";
+                }
+                else if (what == "back" && verb == "tap")
                 {
                     refusal = await BackAsync(Application.Current.MainPage);
                 }
@@ -169,18 +174,18 @@ namespace Renrador.Host
                 case "type":
                     var entry = PagePrinter.Elements(Screen).OfType<InputView>().FirstOrDefault(e => Has(e.Placeholder, name))
                         ?? (InputView)Beside(name, e => e is InputView);
-                    return entry == null ? $"no field \"{name}\"" : Enabled(entry) ?? Do(() => entry.Text = value);
+                    return entry == null ? $"no field \"{name}\"" : Enabled(entry) ?? Set(entry, InputView.TextProperty, value);
                 case "pick":
                     var picker = PagePrinter.Elements(Screen).OfType<Picker>().FirstOrDefault(p => Has(p.Title, name));
                     var index = picker?.Items.ToList().FindIndex(item => Has(item, value)) ?? -1;
-                    return index < 0 ? $"no choice \"{value}\" in \"{name}\"" : Enabled(picker) ?? Do(() => picker.SelectedIndex = index);
+                    return index < 0 ? $"no choice \"{value}\" in \"{name}\"" : Enabled(picker) ?? Set(picker, Picker.SelectedIndexProperty, index);
                 case "switch":
                     var toggle = (Switch)Beside(what, e => e is Switch);
-                    return toggle == null ? $"no switch at \"{what}\"" : Enabled(toggle) ?? Do(() => toggle.IsToggled = !toggle.IsToggled);
+                    return toggle == null ? $"no switch at \"{what}\"" : Enabled(toggle) ?? Set(toggle, Switch.IsToggledProperty, !toggle.IsToggled);
                 case "set":
                     var control = Beside(name, e => e is Stepper || e is Slider);
                     return control == null || !double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) ? $"no stepper or slider at \"{name}\" to set to \"{value}\""
-                        : Enabled(control) ?? Do(() => control.SetValue(control is Stepper ? Stepper.ValueProperty : Slider.ValueProperty, number));
+                        : Enabled(control) ?? Set(control, control is Stepper ? Stepper.ValueProperty : Slider.ValueProperty, number);
                 default:
                     return Tap(what);
             }
@@ -308,9 +313,12 @@ namespace Renrador.Host
             return disabled ? $"{PagePrinter.Text(control) ?? control.GetType().Name} is disabled" : null;
         }
 
-        private static string Do(Action action)
+        /// <summary>
+        /// Sets the control's value as the phone's renderer does, so the control keeps its bindings.
+        /// </summary>
+        private static string Set(Element control, BindableProperty property, object value)
         {
-            action();
+            ((IElementController)control).SetValueFromRenderer(property, value);
             return null;
         }
 

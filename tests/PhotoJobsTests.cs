@@ -206,6 +206,14 @@ namespace Renrador.Mobile.Core.Tests
             Assert.Contains("[alert] Packed in a gift box", dialogs);
             Assert.Contains("[prompt] Text on the back -> Happy birthday", dialogs);
 
+            // A refused canvas size leaves the row's switch off; switched on again, it asks again.
+            TestApp.Answer("abc", "30", "40");
+            await TestApp.Do("Extras", "switch RequestSizeCanvas", "switch RequestSizeCanvas");
+            Assert.Contains("- RequestSizeCanvas (1,00 грн.) | (off)", PagePrinter.Texts(TestApp.Top));
+            await TestApp.Do("switch RequestSizeCanvas");
+            Assert.Equal(3, Regex.Matches(TestApp.Dialogs.ToString(), "Enter the width ->").Count);
+            Assert.Equal("30x40", item.Options[1].Value);
+
             // Switched off: no value, and no more borders.
             await Toggle(item, item.Options[0], false);
             await Toggle(item, item.Options[10], false);

@@ -13,8 +13,8 @@ namespace Acr.UserDialogs
     /// <summary>
     /// Writes each dialog to Output and answers it from Answers, else from Ask: a confirm takes
     /// "true", "yes" or its OK text for OK, anything else for cancel (none: OK), a prompt takes the
-    /// entered text (none: cancelled), an action sheet takes the chosen button text (none: the
-    /// cancel button).
+    /// entered text, its cancel text for cancel (none: cancelled), an action sheet takes the button
+    /// its answer names, ignoring case (none or another text: the cancel button).
     /// </summary>
     public class UserDialogs : IUserDialogs
     {
@@ -66,14 +66,17 @@ namespace Acr.UserDialogs
         public async Task<PromptResult> PromptAsync(string message, string title = null, string okText = null, string cancelText = null,
             string placeholder = "", InputType inputType = InputType.Default, CancellationToken? cancelToken = null)
         {
-            var answer = await AnswerAsync("prompt", title, message);
-            Write("prompt", title, message + " -> " + (answer ?? cancelText ?? "Cancel"));
-            return new PromptResult(answer != null, answer ?? string.Empty);
+            cancelText = cancelText ?? "Cancel";
+            var answer = await AnswerAsync("prompt", title, message + " [" + (okText ?? "OK") + " | " + cancelText + "]");
+            var ok = answer != null && !string.Equals(answer, cancelText, StringComparison.OrdinalIgnoreCase);
+            Write("prompt", title, message + " -> " + (ok ? answer : cancelText));
+            return new PromptResult(ok, ok ? answer : string.Empty);
         }
 
         public async Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
-            var choice = await AnswerAsync("actionsheet", null, title + " [" + string.Join(" | ", buttons) + "]") ?? cancel;
+            var answer = await AnswerAsync("actionsheet", null, title + " [" + string.Join(" | ", buttons) + "]");
+            var choice = buttons.Concat(new[] { destructive }).FirstOrDefault(b => b != null && string.Equals(b, answer, StringComparison.OrdinalIgnoreCase)) ?? cancel;
             Write("actionsheet", null, title + " [" + string.Join(" | ", buttons) + "] -> " + choice);
             return choice;
         }
