@@ -57,9 +57,10 @@ namespace Acr.UserDialogs
         public async Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
         {
             okText = okText ?? "OK";
-            var answer = await AnswerAsync("confirm", title, message + " [" + okText + " | " + (cancelText ?? "Cancel") + "]");
+            cancelText = cancelText ?? "Cancel";
+            var answer = await AnswerAsync("confirm", title, message + " [" + okText + " | " + cancelText + "]");
             var ok = answer == null || new[] { "true", "yes", okText }.Contains(answer, StringComparer.OrdinalIgnoreCase);
-            Write("confirm", title, message + " -> " + (ok ? okText : cancelText ?? "Cancel"));
+            Write("confirm", title, message + " -> " + (ok ? okText : cancelText));
             return ok;
         }
 
@@ -75,9 +76,10 @@ namespace Acr.UserDialogs
 
         public async Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons)
         {
-            var answer = await AnswerAsync("actionsheet", null, title + " [" + string.Join(" | ", buttons) + "]");
+            var sheet = title + " [" + string.Join(" | ", buttons) + "]";
+            var answer = await AnswerAsync("actionsheet", null, sheet);
             var choice = buttons.Concat(new[] { destructive }).FirstOrDefault(b => b != null && string.Equals(b, answer, StringComparison.OrdinalIgnoreCase)) ?? cancel;
-            Write("actionsheet", null, title + " [" + string.Join(" | ", buttons) + "] -> " + choice);
+            Write("actionsheet", null, sheet + " -> " + choice);
             return choice;
         }
 
