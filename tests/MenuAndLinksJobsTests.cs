@@ -112,8 +112,9 @@ namespace Renrador.Mobile.Core.Tests
             await TestApp.Do("Delivery and payment");
             await TestApp.WaitFor(() => scripts.Contains(WebBrowserViewModel.CompactViewJS), "the compact view");
             Assert.Contains($"<{TestApp.Server}/ua/en/deliveries> Delivery /ua/en/deliveries [About us]", string.Join("\n", PagePrinter.Texts(TestApp.Top)));
+            // The other site's link carries the shop's address in its query; it still goes out.
             var console = await ConsoleOf(() => TestApp.Do("Photo tips"));
-            Assert.Contains("[browser] External https://www.example.org/prints", console);
+            Assert.Contains($"[browser] External https://www.example.org/prints?ref={TestApp.Server}", console);
             await TestApp.WaitForPage<CategorySelectorPage, CategorySelectorViewModel>();
 
             var result = Mvx.Resolve<IMvxNavigationService>().Navigate<WebBrowserViewModel, ViewModelNavigation.WebBrowserViewModelParams, ViewModelNavigation.WebBrowserViewModelResult>(

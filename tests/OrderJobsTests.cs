@@ -218,6 +218,27 @@ namespace Renrador.Mobile.Core.Tests
         }
 
         [Fact]
+        public async Task J15_FileUpload_SendsTheOriginalOfAPrintThatAsksForIt_AndNotOfTheNextItem()
+        {
+            var folder = TestApp.NewFolder();
+            TestApp.Photo(folder, "big.jpg", 3600, 2400);
+            TestApp.Photo(folder, "small.jpg", 1500, 1000);
+            await PhotoJobsTests.OpenPhotoListAsync(folder, "Photo printing", "20x30 - 18,00");
+            await PhotoJobsTests.SelectAsync("big.jpg");
+            await TestApp.Do("Add", "Add another item");
+            var list = await PhotoJobsTests.OpenProductAsync("Photo printing", "10x15 - 4,50");
+            await PhotoJobsTests.SelectAsync("small.jpg");
+            await TestApp.Do("Add");
+            await TestApp.WaitFor(() => list.TotalPrice == 22.5, "both prints");
+            await TestApp.Do("Review order");
+            var upload = await UploadAsync(await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>());
+            await TestApp.WaitFor(() => !upload.IsRunning && upload.FilesUploadedCount.UploadedFilesCount == 2, "upload");
+
+            var files = Mvx.Resolve<IOrderManager>().GetOrderItems().SelectMany(i => i.Files).ToDictionary(f => f.FileInfo.FileName);
+            Assert.Equal(new[] { files["small.jpg"].FileInfo.FileId }, await ShortfallAsync(files["big.jpg"].CompositeId, files["big.jpg"].FileInfo.FileId, files["small.jpg"].FileInfo.FileId));
+        }
+
+        [Fact]
         public async Task J3_AppStartedAgainDuringAnUpload_OffersToFinishTheOrder_AndShowsTheReview()
         {
             var folder = TestApp.NewFolder();

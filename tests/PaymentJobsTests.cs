@@ -109,9 +109,57 @@ namespace Renrador.Mobile.Core.Tests
         }
 
         [Fact]
-        public async Task LiqPay_UnpaidCardPageAndBrowserLeaveThePaymentPending_AndTheEmailInvoiceDefersIt()
+        public async Task CashOnDelivery_ForAnOrderTheOperatorCancelled_FailsInsteadOfCompletingIt()
         {
             var payment = await OrderToPaymentAsync(12);
+            TestApp.Answer("false");
+            await TestApp.Do("Cash on delivery");
+            await Shown("Continue? -> Cancel");
+            var orderId = payment.CurrentOrderId.Value;
+            await Mvx.Resolve<IOrdersSwaggerClient>().UpdateOrderStatusPutAsync(new UpdateOrderStatusViewModel
+            {
+                OrderId = orderId,
+                OrderStatus = UpdateOrderStatusViewModelOrderStatus.Canceled,
+                UserId = Settings.UserId
+            });
+
+            await TestApp.Do("Cash on delivery");
+            await Shown("[alert] The payment failed because of an unexpected error. Please try again later.");
+            Assert.Contains($"[alert] Order {orderId} was cancelled by the operator.", TestApp.Dialogs.ToString());
+            Assert.IsType<PaymentMethodSelectorPage>(TestApp.Top);
+            Assert.Equal(OrderPreviewResultViewModelStatus.Canceled, await StatusAsync(orderId));
+        }
+
+        [Fact]
+        public async Task CashOnDelivery_FeeOfTwoSuppliers_IsWorkedOutOnEachSuppliersShareOfTheOrder()
+        {
+            // 300 prints (1350 UAH) and 20 magnets (700 UAH) of the other supplier: 2% of each
+            // supplier's 1025 UAH share is 20,50, over the base fee of 20.
+            var photos = TestApp.NewFolder();
+            TestApp.Photo(photos, "photo.jpg", 1800, 1200);
+            await PhotoJobsTests.OpenPhotoListAsync(photos, "Photo printing", "10x15 - 4,50");
+            await PhotoJobsTests.SelectAsync("photo.jpg");
+            await TestApp.Do("set Quantity=300", "Add", "Add another item");
+            var list = await PhotoJobsTests.OpenProductAsync("Magnets", "Magnet 10x15");
+            await PhotoJobsTests.SelectAsync("photo.jpg");
+            TestApp.Answer("Matte");
+            await TestApp.Do("set Quantity=20", "Extras", "switch Finish", "Add");
+            await TestApp.WaitFor(() => list.TotalPrice == 2050, "the magnets");
+            await TestApp.Do("Review order");
+            var upload = await OrderJobsTests.UploadAsync(await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>());
+            await TestApp.WaitFor(() => !upload.IsRunning, "upload");
+            await TestApp.Do("Next");
+            var payment = await TestApp.WaitForPage<PaymentMethodSelectorPage, PaymentMethodSelectorViewModel>();
+            await TestApp.WaitFor(() => payment.PaymentTypes != null, "payment types");
+
+            Assert.Contains(PagePrinter.Texts(TestApp.Top), t => t.StartsWith($"- Cash on delivery | Pay when you receive the parcel | Fee: {Money(41)}"));
+        }
+
+        [Fact]
+        public async Task LiqPay_UnpaidCardPageAndBrowserLeaveThePaymentPending_AndTheEmailInvoiceDefersIt()
+        {
+            var data = TestApp.NewFolder();
+            var payment = await OrderToPaymentAsync(12, data);
             var card = payment.PaymentTypes.Single(t => t.PaymentModule.PaymentType.Name == "Bank card (LiqPay)");
 
             // In the app's web page the user goes back.
@@ -144,6 +192,14 @@ namespace Renrador.Mobile.Core.Tests
             Assert.Equal(OrderPreviewResultViewModelStatus.WaitingForPayment, await StatusAsync(orderId));
             Assert.Equal(3, Settings.PaymentState.PaymentTypeId);
             Assert.True(categories.HasNotApprovedPayment);
+
+            // A next order, paid through the operator, leaves the invoiced order its items.
+            await OrderToPaymentAsync(12, data);
+            await TestApp.Do("Pay through the operator");
+            await TestApp.WaitForPage<OperatorPaymentPage, OperatorPaymentViewModel>();
+            await TestApp.Do("OK");
+            await TestApp.WaitForPage<OrderCompletedPage, OrderCompletedViewModel>();
+            Assert.Single(Mvx.Resolve<IOrderManager>().GetOrderItems(orderId));
         }
 
         [Fact]

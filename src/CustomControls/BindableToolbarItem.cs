@@ -5,7 +5,7 @@ namespace Renrador.Mobile.Core.CustomControls
     public class BindableToolbarItem : ToolbarItem
     {
         public static readonly BindableProperty IsVisibleProperty =
-        BindableProperty.Create(nameof(BindableToolbarItem), typeof(bool), typeof(ToolbarItem), true, BindingMode.OneWay);
+        BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(BindableToolbarItem), true, BindingMode.OneWay);
 
         public bool IsVisible
         {

@@ -334,7 +334,17 @@ namespace Renrador.Mobile.Core.CustomControls
             var cropWidth = CropWidth;
             var cropHeight = CropHeight;
 
-            var imageSize = await FileInfo.GetImageSizeAsync();
+            ImageSize imageSize;
+            try
+            {
+                imageSize = await FileInfo.GetImageSizeAsync();
+            }
+            catch (Exception)
+            {
+                // A photo whose size can't be read leaves the frame as it was.
+                BatchCommit();
+                return;
+            }
 
             // Turns the print format to match the photo's orientation, so a landscape photo gets a
             // landscape frame. A square photo or a square format never swaps.

@@ -89,7 +89,7 @@ namespace Renrador.Mobile.Core.Helpers
 
         public static double GetBaseRate(this DeliveryTypeViewModel deliveryType)
         {
-            return deliveryType.Rates.Where(w => w.Price != null && w.Price > 0).Select(ss => ss.Price.Value).Min();
+            return deliveryType.Rates.Where(w => w.Price != null && w.Price > 0).Select(ss => ss.Price.Value).DefaultIfEmpty().Min();
         }
 
         public static bool ProductOptionsListEquals(this Dictionary<ProductOptionViewModel, string> sourceOptions,

@@ -92,7 +92,7 @@ namespace Renrador.Mobile.Core.Helpers
                 {
                     if (c.IsFaulted)
                     {
-                        tcs.SetException(c.Exception);
+                        tcs.SetException(c.Exception.InnerExceptions);
                     }
                     else if (c.IsCanceled)
                     {

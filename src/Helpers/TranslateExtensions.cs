@@ -7,7 +7,7 @@ namespace Renrador.Mobile.Core.Helpers
 {
     public static class TranslateExtensions
     {
-        static readonly string[] RuLangRegion = { "RU", "UA", "BY", "KY", "KZ", "MD", "RO", "TJ", "UZ", "LV", "AZ", "AM", "GE", "TM", "EE", "LT" };
+        static readonly string[] RuLangRegion = { "RU", "UA", "BY", "KG", "KZ", "MD", "RO", "TJ", "UZ", "LV", "AZ", "AM", "GE", "TM", "EE", "LT" };
 
         public static string Translate(this ILocalizeService localizeService, string str)
         {

@@ -41,11 +41,11 @@ namespace Renrador.Mobile.Core.PaymentModules
         {
             double additionalRate = 0;
 
-            // The base surcharge is spread over the suppliers, and the COD fee is worked out per
-            // supplier and then multiplied back. Example: print 100, base surcharge 10, 2
-            // suppliers, 2% and base 3 give gross 105, fee max(2.1, 3) = 3, result 6. A
-            // SuppliersCount of zero gives an infinite or NaN gross cost.
-            double rateGrossCost = paymentTypeOrderModel.TotalPrintCost + base.CalculateAdditionalRate(paymentTypeOrderModel) / paymentTypeOrderModel.SuppliersCount;
+            // The print cost and the base surcharge are spread over the suppliers, and the COD fee
+            // is worked out per supplier and then multiplied back. Example: print 100, base
+            // surcharge 10, 2 suppliers, 2% and base 3 give gross 55, fee max(1.1, 3) = 3, result
+            // 6. A SuppliersCount of zero gives an infinite or NaN gross cost.
+            double rateGrossCost = (paymentTypeOrderModel.TotalPrintCost + base.CalculateAdditionalRate(paymentTypeOrderModel)) / paymentTypeOrderModel.SuppliersCount;
 
             if (DeliveryType.CodRatePercentage.HasValue)
             {
@@ -95,9 +95,16 @@ namespace Renrador.Mobile.Core.PaymentModules
 
             try
             {
-                // A false result from this call, meaning the order was cancelled by the operator,
-                // is ignored, and the payment is still reported as successful.
-                await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.WaitingForPayment);
+                // A false result from this call means the order was cancelled by the operator, and
+                // the payment fails.
+                if (!await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.WaitingForPayment))
+                {
+                    return new PaymentResult()
+                    {
+                        Status = PaymentStatus.Error
+                    };
+                }
+
                 _appSettings.PaymentState = null;
                 return new PaymentResult()
                 {

@@ -165,9 +165,8 @@ namespace Renrador.Mobile.Core.Services
             }
             set
             {
-                // Assigning null throws InvalidOperationException from the cast, so this property
-                // cannot be cleared back to unset.
-                Preferences.Set(PreferedCommunicationChannelKey, (int)value);
+                // Null is stored as -1, which reads back as unset.
+                Preferences.Set(PreferedCommunicationChannelKey, value == null ? -1 : (int)value);
             }
         }
 
@@ -326,10 +325,8 @@ namespace Renrador.Mobile.Core.Services
             }
             set
             {
-                // Formats with the current culture, while the getter parses with the invariant
-                // one; under a culture with other calendar or digits the read fails and falls back
-                // to MinValue.
-                var s = value.ToString(DateTimeFormat);
+                // Formats with the invariant culture, as the getter parses.
+                var s = value.ToString(DateTimeFormat, DateTimeFormatInfo.InvariantInfo);
                 Preferences.Set(LastestDeepLinksUpdateKey, s);
             }
         }

@@ -132,8 +132,9 @@ namespace Renrador.Mobile.Core.Services
             {
                 using (MultipartFormDataContent multipartFormDataContent = new MultipartFormDataContent())
                 {
-                    // The stream is sent as it stands, so a retry posts from the current position;
-                    // Length also needs a seekable stream.
+                    // The stream is sent from its start, so a retry posts the whole file again;
+                    // this and Length need a seekable stream.
+                    fileStream.Position = 0;
                     multipartFormDataContent.Add(new StreamContent(fileStream), "UploadedFile", fileName);
                     AddStringContent(multipartFormDataContent, "Id", fileId);
                     AddStringContent(multipartFormDataContent, "Name", fileName);
@@ -184,8 +185,8 @@ namespace Renrador.Mobile.Core.Services
                     }
                     catch (SwaggerException<UploadFileExceptionResponseViewModel> swEx)
                     {
-                        // When the no-user flag is false, or the retry limit is passed, the error
-                        // is swallowed and the call completes as if it had succeeded.
+                        // When the no-user flag is false, or the retry limit is passed, the file is
+                        // not uploaded.
                         if (swEx.Result.IsNoUserException)
                         {
                             retryCountCreateUserOnFileRegistraion++;
@@ -200,8 +201,11 @@ namespace Renrador.Mobile.Core.Services
                                     await _serverDataHolder.CreateUpdateUserAsync(user);
                                 }
                                 await this.PostFileAsync(fileId, fileName, parentId, fileStream, cancellationToken);
+                                return;
                             }
                         }
+
+                        throw new FileNotUploadedException(swEx.Message, swEx);
                     }
                     catch (Exception ex)
                     {

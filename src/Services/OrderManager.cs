@@ -158,8 +158,8 @@ namespace Renrador.Mobile.Core.Services
 
 		public void SetOrderId(int orderId)
 		{
-			// Binds every item, including ones already under another order id.
-			foreach (var orderItem in OrderItems)
+			// Binds the items not yet under an order id; those of earlier orders keep theirs.
+			foreach (var orderItem in OrderItems.Where(w => w.OrderId == null))
 				orderItem.OrderId = orderId;
 		}
 	}

@@ -169,7 +169,20 @@ namespace Renrador.Mobile.Core.ViewModels
             // new country.
             _serverDataHolder.SwitchCountry(country);
 
-            var categories = await _serverDataHolder.GetCategoriesAsync();
+            List<CategoryViewModel> categories;
+            try
+            {
+                categories = await _serverDataHolder.GetCategoriesAsync();
+            }
+            catch (Exception ex)
+            {
+                // The list shown stays as it was, and the user is told the server failed.
+                _mvxTrace.Trace(MvxTraceLevel.Error, "CategorySelector", ex.Message, ex);
+                IsBusy = false;
+                await _userDialogs.AlertAsync(_localizeService.Translate("ServerNotAccessible_Message"));
+                return;
+            }
+
             Categories = categories.OrderBy(o => o.Sorting).ToList();
             // Stored in settings so Start can show this list on the next launch before the server
             // has answered.

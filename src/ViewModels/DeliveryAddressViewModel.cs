@@ -245,9 +245,18 @@ namespace Renrador.Mobile.Core.ViewModels
                 model.MiddleName = DeliveryAddressItem.MiddleName;
                 model.PreferedCommunicationChannel = DeliveryAddressItem.PreferedCommunicationChannel;
 
-                // The server update is awaited before navigating. If it throws, IsBusy stays true
-                // and the user does not move on.
-                await _serverDataHolder.CreateUpdateUserAsync(model);
+                // The server update is awaited before navigating. If it throws, the user is told
+                // the server cannot be reached and stays on this screen.
+                try
+                {
+                    await _serverDataHolder.CreateUpdateUserAsync(model);
+                }
+                catch (Exception)
+                {
+                    IsBusy = false;
+                    await _userDialogs.AlertAsync(_localizeService.Translate("ServerNotAccessible_Message"));
+                    return;
+                }
 
                 _notificationManager.RequestAuthorization();
 

@@ -96,14 +96,12 @@ namespace Renrador.Mobile.Core.ViewModels
         }
 
         /// <summary>
-        /// async void means navigation does not wait for this method. The country and the supplier
-        /// data get set whenever the server call finishes.
+        /// async void means navigation does not wait for this method. The supplier data are set
+        /// before the server call, so PostStart has them; the country is set whenever the call
+        /// finishes.
         /// </summary>
         public override async void Prepare(List<OrderItemModel> parameter)
         {
-            var deliveryC = await _serverDataHolder.GetDeliveryCountryAsync();
-            Country = deliveryC.NameInNativeLanguage;
-
             _selectedPhotos = parameter;
 
             // Suppliers whose list of delivery type ids is empty are skipped here, so they narrow
@@ -115,6 +113,9 @@ namespace Renrador.Mobile.Core.ViewModels
             _supportedDeliveryTypes = GetSupportedDeliveryTypes(supportedTypes);
 
             _weights = PhotoRowCollectionHelper.GetDeliveryWeightBySupplier(_selectedPhotos);
+
+            var deliveryC = await _serverDataHolder.GetDeliveryCountryAsync();
+            Country = deliveryC.NameInNativeLanguage;
         }
 
         public override async void PostStart()
@@ -125,8 +126,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
             _deliveryTypes = await _serverDataHolder.GetDeliveryTypesAsync();
 
-            // Max throws on an empty selection, so this screen needs at least one item. It also
-            // expects Prepare to have already set _selectedPhotos.
+            // Max throws on an empty selection, so this screen needs at least one item.
             int longestSupplierETA = _selectedPhotos.Max(m => m.Product.Supplier.ProductionTimeHours);
 
             // The list is only filled when the server returned types and at least one weight was
@@ -137,8 +137,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 var orderCost = PhotoRowCollectionHelper.GetTotalPrintCost(_selectedPhotos);
 
                 DeliveryTypes = _deliveryTypes
-                    .Where(w => _supportedDeliveryTypes == null || !_supportedDeliveryTypes.Any() ||
-                                _supportedDeliveryTypes.Contains(w.Id))
+                    .Where(w => _supportedDeliveryTypes == null || _supportedDeliveryTypes.Contains(w.Id))
                     .OrderBy(o => o.Sorting)
                     .Select(s => new DeliveryTypeOrderModel{ DeliveryTypeViewModel = s, Weights = _weights, SupplierETA = longestSupplierETA, OrderCost = orderCost })
                     .ToList();
@@ -172,6 +171,12 @@ namespace Renrador.Mobile.Core.ViewModels
             {
                 return new MvxCommand(() =>
                 {
+                    // Nothing to describe until the delivery types have loaded.
+                    if (DeliveryTypes == null)
+                    {
+                        return;
+                    }
+
                     string message = _localizeService.Translate($"DeliveryMethod_TrackNumerDescription") +
                                      Environment.NewLine + Environment.NewLine;
                     // Only types with a non-empty description are listed, each as its name
@@ -196,8 +201,9 @@ namespace Renrador.Mobile.Core.ViewModels
         /// <summary>
         /// Returns the ids that every group contains, which is the intersection of the groups. For
         /// [1,2,3] and [2,3,4] this yields 2 and 3. An id found in several groups is added once per
-        /// group, so Distinct removes the repeats. With no groups the result is empty, and
-        /// PostStart then shows every delivery type.
+        /// group, so Distinct removes the repeats. With no groups the result is null, and
+        /// PostStart then shows every delivery type; groups with no id in common give an empty
+        /// result, and no type is shown.
         /// </summary>
         private IEnumerable<int> GetSupportedDeliveryTypes(IEnumerable<List<int>> groups)
         {
@@ -216,7 +222,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 }
             }
 
-            return commonSupportedTypes.Distinct();
+            return groups.Any() ? commonSupportedTypes.Distinct() : null;
         }
     }
 }

@@ -321,6 +321,9 @@ namespace Renrador.Mobile.Core.ViewModels
 
                 IsFastMode = true;
                 await StartUploadAsync();
+
+                if (!IsRunning)
+                    return;
 			}
 			
 		    await _orderManager.SaveOrderMangerStateAsync();
@@ -441,12 +444,9 @@ namespace Renrador.Mobile.Core.ViewModels
                             {
                                 await Task.Delay(100);
 
-                                var uploadResult = await _fileUploadManager.UploadAsync(sortedFileInfo, CurrentOrderItem.Product.IsOriginalFileRequired, _currentCancellationTokenSource.Token);
+                                var uploadResult = await _fileUploadManager.UploadAsync(sortedFileInfo, item.Product.IsOriginalFileRequired, _currentCancellationTokenSource.Token);
 
-                                if (uploadResult)
-                                {
-                                    sortedFileInfo.UploadStatus = TransformedFileUploadStatus.Uploaded;
-                                }
+                                sortedFileInfo.UploadStatus = uploadResult ? TransformedFileUploadStatus.Uploaded : TransformedFileUploadStatus.Error;
                             }
                             catch (TaskCanceledException)
                             {
@@ -464,18 +464,15 @@ namespace Renrador.Mobile.Core.ViewModels
                                 GC.Collect(GC.MaxGeneration, GCCollectionMode.Forced);
 
                                 // After a failure the cache is cleared and a 2.5 s pause precedes
-                                // the single retry; only a failure of that retry marks the file as
-                                // Error.
+                                // the single retry; only a failure of that retry, or a false
+                                // result, marks the file as Error.
                                 await Task.Delay(2500);
 
                                 try
                                 {
-                                    var uploadResult = await _fileUploadManager.UploadAsync(sortedFileInfo, CurrentOrderItem.Product.IsOriginalFileRequired, _currentCancellationTokenSource.Token);
+                                    var uploadResult = await _fileUploadManager.UploadAsync(sortedFileInfo, item.Product.IsOriginalFileRequired, _currentCancellationTokenSource.Token);
 
-                                    if (uploadResult)
-                                    {
-                                        sortedFileInfo.UploadStatus = TransformedFileUploadStatus.Uploaded;
-                                    }
+                                    sortedFileInfo.UploadStatus = uploadResult ? TransformedFileUploadStatus.Uploaded : TransformedFileUploadStatus.Error;
                                 }
                                 catch (TaskCanceledException)
                                 {
@@ -544,9 +541,9 @@ namespace Renrador.Mobile.Core.ViewModels
             if (IsFinishedUploadingProccess())
                 manualReset.Set();
 
-            // If uploads are cancelled before every file reaches Uploaded or Error, this wait only
-            // ends when later work sets the event.
-            await manualReset.WaitAsync();
+            // If uploads are cancelled before every file reaches Uploaded or Error, the
+            // cancellation ends this wait.
+            await Task.WhenAny(manualReset.WaitAsync(), Task.Delay(Timeout.Infinite, _currentCancellationTokenSource.Token));
 		}
 
 		/// <summary>

@@ -109,12 +109,12 @@ namespace Renrador.Mobile.Core.ViewModels
                  .GroupBy(g => g.Product.Id);
 
             // Each group takes its product and its first category from the first item in the
-            // group. A product with no categories makes First throw.
+            // group; a product with no categories leaves the category empty.
             Items = temp
                      .Select(s => new OrderItemsProductGroup
                      {
                          Product = s.First().Product,
-                         Category = s.First().Product.Categories.First(),
+                         Category = s.First().Product.Categories.FirstOrDefault(),
                          OrderItems = s.ToList(),
                          GroupCost = s.GetTotalPrintCost(),
                          WithOption = s.Any(aa => aa.FileOptions.Any())

@@ -202,10 +202,14 @@ namespace Renrador.Mobile.Core.ViewModels
                         }
                         catch (Exception ex)
                         {
-                            // On failure the previous _orderResult is kept, so the flow goes on
-                            // with the order as it was before this tap.
+                            // On failure the previous _orderResult is kept and the attempt ends, so
+                            // the order is not paid with a payment type it does not carry.
                             _mvxTrace.Trace(MvxTraceLevel.Error, "UpdatePaymentTypePutAsync", ex.Message, ex);
+                            _userDialogs.HideLoading();
                             await _userDialogs.AlertAsync(_localizeService.Translate("ServerNotAccessible_Message"));
+                            IsBusy = false;
+                            _screenIdleTimerManager.ReleaseDisplay();
+                            return;
                         }
                     }
 
@@ -281,8 +285,8 @@ namespace Renrador.Mobile.Core.ViewModels
         /// <summary>
         /// Asks the server to move the order forward and re-uploads any files it reports as
         /// missing, recursing with a higher retryCount each time. The first two calls send
-        /// WaitingForFiles and the third sends OrderHasAllFiles. Example: shortfall on calls 0 and
-        /// 1, so the call with retryCount 2 sends OrderHasAllFiles.
+        /// WaitingForFiles and the third, the last, sends OrderHasAllFiles. Example: shortfall on
+        /// calls 0 and 1, so the call with retryCount 2 sends OrderHasAllFiles.
         /// </summary>
         private async Task UpdateOrderStatusToFileUploadedAsync(int orderId, int retryCount = 0)
         {
@@ -302,9 +306,9 @@ namespace Renrador.Mobile.Core.ViewModels
                 return;
 
             retryCount++;
-            // Only a FilesShortfall error triggers a re-upload and another status call; there is
-            // no upper bound on how many times this recurses.
-            if (!updateStatusResult.IsOk && updateStatusResult.ErrorType == UpdateOrderStatusResultViewModelErrorType.FilesShortfall)
+            // Only a FilesShortfall error triggers a re-upload and another status call, and only
+            // until the OrderHasAllFiles call has been made.
+            if (!updateStatusResult.IsOk && updateStatusResult.ErrorType == UpdateOrderStatusResultViewModelErrorType.FilesShortfall && retryCount <= 2)
             {
                 await ReUploadShortfallFilesAsync(updateStatusResult.FilesIdShortfall);
                 await UpdateOrderStatusToFileUploadedAsync(orderId, retryCount);

@@ -234,6 +234,7 @@ namespace Renrador.Mobile.Core.ViewModels
 				// The list is cleared only when access is granted, so a denial keeps any rows
 				// already shown.
 				CheckablePhotoList.Clear();
+				_insertedRowCount = 0;
 				var photos = await GetPhotosAsync(true, 0, PhotoPageSize);
 				SetListDataSource(photos);
 			}
@@ -261,6 +262,8 @@ namespace Renrador.Mobile.Core.ViewModels
 		}
 
 		bool _alreadyHaveGot;
+		// Rows of files added from another source, inserted above the gallery's rows.
+		int _insertedRowCount;
 		public IMvxAsyncCommand<ItemVisibilityEventArgs> OnLoadMoreCommandAsync
 		{
 			get => new MvxAsyncCommand<ItemVisibilityEventArgs>(
@@ -288,8 +291,8 @@ namespace Renrador.Mobile.Core.ViewModels
 					{
 						_alreadyHaveGot = true;
 
-						// calc skip count
-						var skipCount = (rowCount - 1) * 3;
+						// calc skip count: the gallery's photos shown, not counting the inserted rows
+						var skipCount = (rowCount - 1 - _insertedRowCount) * 3;
 						skipCount += checkablePhotoList[rowCount - 1].CountPhoto;
 
 						var photos = await GetPhotosAsync(false, skipCount, PhotoPageSize);
@@ -623,6 +626,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			{
 				if (insertFirst)
 				{
+					_insertedRowCount += listSource.Count;
 					foreach (var photoRow in listSource)
 					{
 						// Inserting each row at index 0 puts the added rows at the top in reverse

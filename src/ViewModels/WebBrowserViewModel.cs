@@ -55,10 +55,10 @@ namespace Renrador.Mobile.Core.ViewModels
         private List<string> _inAppUrlSegments;
 
         /// <summary>
-        /// Regex alternation of both base URLs. They are inserted unescaped, so any dots in them
-        /// match any character.
+        /// Regex alternation of both base URLs, each escaped and anchored at the start, so only
+        /// addresses that begin with one of them match.
         /// </summary>
-        public string DefaultInAppUrl => _appSettings.WebUrl + ".*$|" + _appSettings.BackendApiUrl + ".*$";
+        public string DefaultInAppUrl => "^" + Regex.Escape(_appSettings.WebUrl) + ".*$|^" + Regex.Escape(_appSettings.BackendApiUrl) + ".*$";
 
         private string _inAppUrl;
 
@@ -172,9 +172,11 @@ namespace Renrador.Mobile.Core.ViewModels
             // Busy is reset only by NavigatedCommand.
             IsBusy = true;
 
-            // Any URL not matching the in-app pattern leaves the app, and this screen closes.
+            // Any URL not matching the in-app pattern leaves the app instead of loading here, and
+            // this screen closes.
             if (!Regex.IsMatch(args.Url, _inAppUrl))
             {
+                args.Cancel = true;
                 await Browser.OpenAsync(args.Url, BrowserLaunchType.External);
                 await Close();
             }

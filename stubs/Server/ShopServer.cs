@@ -256,7 +256,7 @@ namespace Renrador.ShopServer
             if (site.Success)
             {
                 bodyHtml += $"<p><a href=\"{site.Value}about\">About us</a> <a href=\"{site.Value}deliveries\">Delivery and payment</a> "
-                    + "<a href=\"https://www.example.org/prints\">Photo tips</a></p>";
+                    + $"<a href=\"https://www.example.org/prints?ref={BaseUrl(context)}\">Photo tips</a></p>";
             }
 
             var html = $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{WebUtility.HtmlEncode(title)}</title></head>"

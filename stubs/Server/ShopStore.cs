@@ -405,7 +405,7 @@ namespace Renrador.ShopServer
                 }
 
                 var suppliers = lines.Select(s => s.Supplier.Id).Distinct().Count();
-                var codBase = printCost + extraFee / suppliers;
+                var codBase = (printCost + extraFee) / suppliers;
                 extraFee = Math.Max(codBase * deliveryType.CodRatePercentage.Value / 100.0, deliveryType.BaseCODRate.Value) * suppliers;
             }
 
