@@ -116,12 +116,7 @@ namespace Renrador.Mobile.Core.Tests
             await TestApp.Do("Cash on delivery");
             await Shown("Continue? -> Cancel");
             var orderId = payment.CurrentOrderId.Value;
-            await Mvx.Resolve<IOrdersSwaggerClient>().UpdateOrderStatusPutAsync(new UpdateOrderStatusViewModel
-            {
-                OrderId = orderId,
-                OrderStatus = UpdateOrderStatusViewModelOrderStatus.Canceled,
-                UserId = Settings.UserId
-            });
+            await CancelByOperatorAsync(orderId);
 
             await TestApp.Do("Cash on delivery");
             await Shown("[alert] The payment failed because of an unexpected error. Please try again later.");
@@ -191,6 +186,15 @@ namespace Renrador.Mobile.Core.Tests
             Assert.Contains("[notification] #100", _console.ToString());
             Assert.Equal(OrderPreviewResultViewModelStatus.WaitingForPayment, await StatusAsync(orderId));
             Assert.Equal(3, Settings.PaymentState.PaymentTypeId);
+            Assert.True(categories.HasNotApprovedPayment);
+
+            // The operator cancels the invoiced order: the user's word that it is paid fails, and
+            // the payment stays offered.
+            await CancelByOperatorAsync(orderId);
+            TestApp.Answer("Yes");
+            await TestApp.Do("Confirm payment");
+            await Shown("[alert] The payment failed because of an unexpected error. Please try again later.");
+            await TestApp.WaitFor(() => !categories.IsBusy, "category screen");
             Assert.True(categories.HasNotApprovedPayment);
 
             // A next order, paid through the operator, leaves the invoiced order its items.
@@ -287,12 +291,7 @@ namespace Renrador.Mobile.Core.Tests
             var payment = await OrderToPaymentAsync(12);
             var categories = await HoldOverTransferAsync();
             var orderId = payment.CurrentOrderId.Value;
-            await Mvx.Resolve<IOrdersSwaggerClient>().UpdateOrderStatusPutAsync(new UpdateOrderStatusViewModel
-            {
-                OrderId = orderId,
-                OrderStatus = UpdateOrderStatusViewModelOrderStatus.Canceled,
-                UserId = Settings.UserId
-            });
+            await CancelByOperatorAsync(orderId);
 
             await TestApp.Do("Confirm payment");
             var transfer = await TestApp.WaitForPage<ManualBankCardTransferPage, ManualBankCardTransferViewModel>();
@@ -373,6 +372,19 @@ namespace Renrador.Mobile.Core.Tests
         {
             var file = Mvx.Resolve<IOrderManager>().GetOrderItems(orderId).Single().Files.Single();
             await Mvx.Resolve<IFileUploadManager>().DeleteAsync(file.CompositeId, CancellationToken.None);
+        }
+
+        /// <summary>
+        /// The shop's operator cancels the order on the server.
+        /// </summary>
+        private static Task CancelByOperatorAsync(int orderId)
+        {
+            return Mvx.Resolve<IOrdersSwaggerClient>().UpdateOrderStatusPutAsync(new UpdateOrderStatusViewModel
+            {
+                OrderId = orderId,
+                OrderStatus = UpdateOrderStatusViewModelOrderStatus.Canceled,
+                UserId = Settings.UserId
+            });
         }
 
         private static async Task<OrderPreviewResultViewModelStatus> StatusAsync(int orderId)

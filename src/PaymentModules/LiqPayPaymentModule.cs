@@ -176,7 +176,14 @@ namespace Renrador.Mobile.Core.PaymentModules
                         // State is cleared before the status update, so if the update throws, the
                         // catch marks PaymentError and no resumable state is left.
                         _appSettings.PaymentState = null;
-                        await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation);
+                        // A false result means the operator has cancelled the order.
+                        if (!await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation))
+                        {
+                            return new PaymentResult()
+                            {
+                                Status = PaymentStatus.Error
+                            };
+                        }
 
                         return new PaymentResult()
                         {
@@ -221,9 +228,17 @@ namespace Renrador.Mobile.Core.PaymentModules
                 // saved state remains for ApprovePaymentAsync.
                 if (await _userDialogs.ConfirmAsync(dialogTitle, null, dialogYes, dialogNo))
                 {
-                    // Here the status is updated before the state is cleared, so a failed update
-                    // leaves the state in place. The BankCard path uses the reverse order.
-                    await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation);
+                    // Here the status is updated before the state is cleared, so a failed update,
+                    // or an order the operator has cancelled, leaves the state in place. The
+                    // BankCard path uses the reverse order.
+                    if (!await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation))
+                    {
+                        return new PaymentResult()
+                        {
+                            Status = PaymentStatus.Error
+                        };
+                    }
+
                     _appSettings.PaymentState = null;
                     return new PaymentResult()
                     {
@@ -283,7 +298,15 @@ namespace Renrador.Mobile.Core.PaymentModules
 
                 if (action == dialogYes)
                 {
-                    await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation);
+                    // An order the operator has cancelled keeps its state and fails.
+                    if (!await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation))
+                    {
+                        return new PaymentResult()
+                        {
+                            Status = PaymentStatus.Error
+                        };
+                    }
+
                     _appSettings.PaymentState = null;
                     return new PaymentResult()
                     {

@@ -114,7 +114,15 @@ namespace Renrador.Mobile.Core.PaymentModules
                 // Confirmation rests on the user's answer only. On "No" the saved state remains.
                 if (await _userDialogs.ConfirmAsync(dialogTitle, null, dialogYes, dialogNo))
                 {
-                    await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation);
+                    // An order the operator has cancelled keeps its state and fails.
+                    if (!await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation))
+                    {
+                        return new PaymentResult
+                        {
+                            Status = PaymentStatus.Error
+                        };
+                    }
+
                     _appSettings.PaymentState = null;
 
                     return new PaymentResult
@@ -170,7 +178,15 @@ namespace Renrador.Mobile.Core.PaymentModules
 
                 if (action == dialogYes)
                 {
-                    await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation);
+                    // An order the operator has cancelled keeps its state and fails.
+                    if (!await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentValidation))
+                    {
+                        return new PaymentResult()
+                        {
+                            Status = PaymentStatus.Error
+                        };
+                    }
+
                     _appSettings.PaymentState = null;
 
                     return new PaymentResult()
