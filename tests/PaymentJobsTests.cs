@@ -140,12 +140,7 @@ namespace Renrador.Mobile.Core.Tests
             TestApp.Answer("Matte");
             await TestApp.Do("set Quantity=20", "Extras", "switch Finish", "Add");
             await TestApp.WaitFor(() => list.TotalPrice == 2050, "the magnets");
-            await TestApp.Do("Review order");
-            var upload = await OrderJobsTests.UploadAsync(await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>());
-            await TestApp.WaitFor(() => !upload.IsRunning, "upload");
-            await TestApp.Do("Next");
-            var payment = await TestApp.WaitForPage<PaymentMethodSelectorPage, PaymentMethodSelectorViewModel>();
-            await TestApp.WaitFor(() => payment.PaymentTypes != null, "payment types");
+            await ReviewToPaymentAsync(2);
 
             Assert.Contains(PagePrinter.Texts(TestApp.Top), t => t.StartsWith($"- Cash on delivery | Pay when you receive the parcel | Fee: {Money(41)}"));
         }
@@ -341,9 +336,18 @@ namespace Renrador.Mobile.Core.Tests
             await PhotoJobsTests.SelectAsync("photo.jpg");
             await TestApp.Do($"set Quantity={count}", "Add");
             await TestApp.WaitFor(() => list.TotalPrice > 0, "photo checked");
+            return await ReviewToPaymentAsync(1);
+        }
+
+        /// <summary>
+        /// From the photo list: the order review, Nova Poshta, Olena's address, the upload of that
+        /// many files; returns the payment method screen's view model once its list is shown.
+        /// </summary>
+        private static async Task<PaymentMethodSelectorViewModel> ReviewToPaymentAsync(int files)
+        {
             await TestApp.Do("Review order");
             var upload = await OrderJobsTests.UploadAsync(await TestApp.WaitForPage<OrderReviewPage, OrderReviewViewModel>(), "olena@example.com", "+380501234567", "Olena", "Shevchenko", "Viber");
-            await TestApp.WaitFor(() => !upload.IsRunning && upload.FilesUploadedCount.UploadedFilesCount == 1, "upload");
+            await TestApp.WaitFor(() => !upload.IsRunning && upload.FilesUploadedCount.UploadedFilesCount == files, "upload");
             await TestApp.Do("Next");
 
             var payment = await TestApp.WaitForPage<PaymentMethodSelectorPage, PaymentMethodSelectorViewModel>();
