@@ -5,7 +5,6 @@ using Renrador.Mobile.Core.Converters;
 using Renrador.Mobile.Core.Pages.Base;
 using Renrador.Mobile.Core.Resources;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace Renrador.Mobile.Core.Pages
 {
@@ -305,7 +304,7 @@ namespace Renrador.Mobile.Core.Pages
         {
             // This uses the same translation lookup as the XAML markup extension, so keys match
             // the resource file.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         /// <summary>
