@@ -46,7 +46,7 @@ namespace Renrador.Mobile.Core.ViewModels
         }
 
         public bool AllowRotation =>
-            _parameter.AllowRotaion;
+            _parameter.AllowRotation;
 
         public bool AllowWithFields =>
             _parameter.AllowWithFields;

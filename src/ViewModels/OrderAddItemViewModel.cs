@@ -939,7 +939,7 @@ namespace Renrador.Mobile.Core.ViewModels
                         CropWithFields = CropWithFields,
                         CropXOffset = CropXOffset,
                         CropYOffset = CropYOffset,
-                        AllowRotaion = true,
+                        AllowRotation = true,
                         AllowWithFields = isSelectedWithFieldsOption,
                         MaxScale = MaxScale,
                     });

@@ -27,7 +27,7 @@ namespace Renrador.Mobile.Core.ViewModels.Navigation
 
             public double MaxScale { get; set; }
 
-            public bool AllowRotaion { get; set; }
+            public bool AllowRotation { get; set; }
 
             public bool AllowWithFields { get; set; }
         }
