@@ -57,7 +57,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 _deliveryTypesOrder = value;
                 // The description command reads DeliveryTypes, so bound views are told to refresh
                 // it along with the list.
-                RaisePropertyChanged(() => DeliveryDescroptionCommand);
+                RaisePropertyChanged(() => DeliveryDescriptionCommand);
 	            RaisePropertyChanged(() => DeliveryTypes);
             }
         }
@@ -165,7 +165,7 @@ namespace Renrador.Mobile.Core.ViewModels
         }
 
 
-        public ICommand DeliveryDescroptionCommand
+        public ICommand DeliveryDescriptionCommand
         {
             get
             {
