@@ -427,16 +427,16 @@ namespace Renrador.Mobile.Core.ViewModels
                     var data = val as CommandParameterEventArgs;
                     if (data == null) return;
 
-                    var seletedOption = data.CommandParameter as SecletedOption;
+                    var selectedOption = data.CommandParameter as SecletedOption;
                     var eventArgs = data.EventArgs as ToggledEventArgs;
-                    if (seletedOption == null || eventArgs == null) return;
+                    if (selectedOption == null || eventArgs == null) return;
 
                     // Switching an option off clears its value; for "WithFields" the crop mode is
                     // also reset.
                     if (!eventArgs.Value)
                     {
-                        seletedOption.Value = null;
-                        switch (seletedOption.Option.ImplementationType)
+                        selectedOption.Value = null;
+                        switch (selectedOption.Option.ImplementationType)
                         {
                             case "WithFields":
                                 SetWithFields(false);
@@ -448,28 +448,28 @@ namespace Renrador.Mobile.Core.ViewModels
 
                     // Options with an implementation type run their own module and return its
                     // value; the Boolean and String handling below is skipped for them.
-                    if (!string.IsNullOrEmpty(seletedOption.Option.ImplementationType))
+                    if (!string.IsNullOrEmpty(selectedOption.Option.ImplementationType))
                     {
-                        var optionModule = _optionModuleManager.Create(seletedOption.Option.ImplementationType);
+                        var optionModule = _optionModuleManager.Create(selectedOption.Option.ImplementationType);
                         IsBusy = true;
-                        seletedOption.Value = await optionModule.RunAsync(seletedOption.Option);
+                        selectedOption.Value = await optionModule.RunAsync(selectedOption.Option);
                         IsBusy = false;
-                        seletedOption.RaisePropertyChanged(() => seletedOption.IsSelected);
+                        selectedOption.RaisePropertyChanged(() => selectedOption.IsSelected);
 
-                        switch (seletedOption.Option.ImplementationType)
+                        switch (selectedOption.Option.ImplementationType)
                         {
                             case "WithFields":
                                 // The "WithFields" module is expected to return a bool; a null
                                 // value would throw on this cast.
-                                SetWithFields((bool)seletedOption.Value);
+                                SetWithFields((bool)selectedOption.Value);
                                 break;
                             case "RequestSizeCanvas":
-                                if (seletedOption.Value != null)
+                                if (selectedOption.Value != null)
                                 {
                                     // A canvas size from the module overwrites the product's print
                                     // size, then the image size and DPI are recomputed.
-                                    var width = RequestSizeCanvasOptionModule.GetWidthMm(seletedOption.Value);
-                                    var height = RequestSizeCanvasOptionModule.GetHightMm(seletedOption.Value);
+                                    var width = RequestSizeCanvasOptionModule.GetWidthMm(selectedOption.Value);
+                                    var height = RequestSizeCanvasOptionModule.GetHightMm(selectedOption.Value);
                                     await SetImageSizeAsync(width, height);
                                 }
 
@@ -480,31 +480,31 @@ namespace Renrador.Mobile.Core.ViewModels
                     }
 
                     // Boolean options show their description as an alert before being switched on.
-                    if (seletedOption.Option.Type == ProductOptionViewModelType.Boolean)
+                    if (selectedOption.Option.Type == ProductOptionViewModelType.Boolean)
                     {
-                        if (!string.IsNullOrEmpty(seletedOption.Option.Description))
+                        if (!string.IsNullOrEmpty(selectedOption.Option.Description))
                         {
-                            await _userDialogs.AlertAsync(seletedOption.Option.Description);
+                            await _userDialogs.AlertAsync(selectedOption.Option.Description);
                         }
 
-                        seletedOption.Value = eventArgs.Value;
+                        selectedOption.Value = eventArgs.Value;
                         return;
                     }
 
-                    if (seletedOption.Option.Type == ProductOptionViewModelType.String)
+                    if (selectedOption.Option.Type == ProductOptionViewModelType.String)
                     {
-                        var result = await _userDialogs.PromptAsync(seletedOption.Option.Description ?? _localizeService.Translate("SelectedPhoto_StringOptionDefaultDescription"), inputType: InputType.Default);
+                        var result = await _userDialogs.PromptAsync(selectedOption.Option.Description ?? _localizeService.Translate("SelectedPhoto_StringOptionDefaultDescription"), inputType: InputType.Default);
                         // Cancelling the prompt or entering nothing leaves the option unselected.
                         if (!result.Ok || string.IsNullOrEmpty(result.Value))
                         {
-                            seletedOption.Value = null;
+                            selectedOption.Value = null;
                         }
                         else
                         {
-                            seletedOption.Value = result.Value;
+                            selectedOption.Value = result.Value;
                         }
 
-                        seletedOption.RaisePropertyChanged(() => seletedOption.IsSelected);
+                        selectedOption.RaisePropertyChanged(() => selectedOption.IsSelected);
                     }
 
                 });
