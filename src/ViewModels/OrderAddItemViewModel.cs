@@ -656,10 +656,10 @@ namespace Renrador.Mobile.Core.ViewModels
                 {
                     // Every required option must be selected before the item is accepted; the
                     // options panel is opened to show it.
-                    var requiredSelectedOption = Options.FirstOrDefault(a => a.Option.IsRequired && !a.IsSelected);
-                    if (requiredSelectedOption != null)
+                    var unselectedRequiredOption = Options.FirstOrDefault(a => a.Option.IsRequired && !a.IsSelected);
+                    if (unselectedRequiredOption != null)
                     {
-                        await _userDialogs.AlertAsync(string.Format(_localizeService.Translate("OrderAddItem_OptionIsRequiredAlert"), requiredSelectedOption.Option.Name));
+                        await _userDialogs.AlertAsync(string.Format(_localizeService.Translate("OrderAddItem_OptionIsRequiredAlert"), unselectedRequiredOption.Option.Name));
                         IsShowOptions = true;
                         return;
                     }
@@ -863,10 +863,10 @@ namespace Renrador.Mobile.Core.ViewModels
         /// </summary>
         private async void SetTransformations()
         {
-            var isSelectedWithFieldsOption = Options.Any(a => a.Option.ImplementationType == "WithFields");
+            var hasWithFieldsOption = Options.Any(a => a.Option.ImplementationType == "WithFields");
             // With fields selected in the crop screen and a "WithFields" option present, the image
             // is shown fitted and the option switched on instead of building crop transformations.
-            if (CropWithFields && isSelectedWithFieldsOption)
+            if (CropWithFields && hasWithFieldsOption)
             {
                 SetWithFields(CropWithFields);
                 SetWithFieldsOption(true);
@@ -875,7 +875,7 @@ namespace Renrador.Mobile.Core.ViewModels
             {
                 var beforeTransformations = string.Join("+", Transformations.Select(s => s.Key));
                 ImageAspect = Aspect.AspectFill;
-                if (isSelectedWithFieldsOption)
+                if (hasWithFieldsOption)
                 {
                     SetWithFieldsOption(false);
                 }
@@ -928,7 +928,7 @@ namespace Renrador.Mobile.Core.ViewModels
             {
                 return new MvxAsyncCommand(async () =>
                 {
-                    bool isSelectedWithFieldsOption = Options.Any(a => a.Option.ImplementationType == "WithFields");
+                    bool hasWithFieldsOption = Options.Any(a => a.Option.ImplementationType == "WithFields");
                     var resultOfCropParam = await _navigationService.Navigate<CropImageViewModel, ViewModelNavigation.CropImageParam, ViewModelNavigation.CropImageParam>(new ViewModelNavigation.CropImageParam
                     {
                         Image = Image,
@@ -940,7 +940,7 @@ namespace Renrador.Mobile.Core.ViewModels
                         CropXOffset = CropXOffset,
                         CropYOffset = CropYOffset,
                         AllowRotation = true,
-                        AllowWithFields = isSelectedWithFieldsOption,
+                        AllowWithFields = hasWithFieldsOption,
                         MaxScale = MaxScale,
                     });
                     if (resultOfCropParam == null) return;
