@@ -666,7 +666,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
                     // Below 160 DPI the user must confirm printing unless a selected option has
                     // the "ManualQualityImprovement" implementation type.
-                    if (Dpi < 160)
+                    if (Dpi < LowDpi)
                     {
                         if (!Options.Any(a => a.IsSelected && a.Option.ImplementationType == "ManualQualityImprovement"))
                         {
