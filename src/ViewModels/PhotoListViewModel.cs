@@ -134,12 +134,12 @@ namespace Renrador.Mobile.Core.ViewModels
 				{
 					// Set number in progress, at least 1. Example: QuantitySet 10 with 23 selected
 					// files gives ceiling(2.3) = 3.
-					var currentGoroup = Math.Max(1, Math.Ceiling((double)currentOrderItemFiles.Count / _parameter.Product.QuantitySet));
+					var currentGroup = Math.Max(1, Math.Ceiling((double)currentOrderItemFiles.Count / _parameter.Product.QuantitySet));
 
 					// Total shown equals set size times the number of order items of this product.
-					var formatedTotalCount = _parameter.Product.QuantitySet * _orderManager.GetOrderItems().Count(c => (c.Product.Id == _parameter.Product.Id));
+					var formattedTotalCount = _parameter.Product.QuantitySet * _orderManager.GetOrderItems().Count(c => (c.Product.Id == _parameter.Product.Id));
 
-					return string.Format(_localizeService.Translate("PhotoList_CountsSet"), currentOrderItemFiles.Count, formatedTotalCount, currentGoroup);
+					return string.Format(_localizeService.Translate("PhotoList_CountsSet"), currentOrderItemFiles.Count, formattedTotalCount, currentGroup);
 				}
 			}
 		}
