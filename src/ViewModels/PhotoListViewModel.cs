@@ -261,7 +261,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			_parameter = parameter;
 		}
 
-		bool _alreadyHaveGot;
+		bool _isLoadingMore;
 		// Rows of files added from another source, inserted above the gallery's rows.
 		int _insertedRowCount;
 		public IMvxAsyncCommand<ItemVisibilityEventArgs> OnLoadMoreCommandAsync
@@ -278,18 +278,18 @@ namespace Renrador.Mobile.Core.ViewModels
 				// The flag keeps a second load from starting while one is awaited; without it
 				// several visible rows could fetch the same page twice. Fewer than 20 rows never
 				// triggers a load.
-				var checkRows = !_alreadyHaveGot && rowCount >= TwentyPercRowPageSize;
+				var checkRows = !_isLoadingMore && rowCount >= TwentyPercRowPageSize;
 
 				if (checkRows)
 				{
 					// Paging trigger: fires when the row 20 from the end or the last row becomes
 					// visible. Example: with 100 rows, showing row index 80 or 99 loads the next
 					// page.
-					var hit2007OrNewAppear = checkablePhotoList[rowCount - TwentyPercRowPageSize] == photoRow || checkablePhotoList[rowCount - 1] == photoRow;
+					var pagingRowAppeared = checkablePhotoList[rowCount - TwentyPercRowPageSize] == photoRow || checkablePhotoList[rowCount - 1] == photoRow;
 
-					if (hit2007OrNewAppear)
+					if (pagingRowAppeared)
 					{
-						_alreadyHaveGot = true;
+						_isLoadingMore = true;
 
 						// calc skip count: the gallery's photos shown, not counting the inserted rows
 						var skipCount = (rowCount - 1 - _insertedRowCount) * 3;
@@ -298,7 +298,7 @@ namespace Renrador.Mobile.Core.ViewModels
 						var photos = await GetPhotosAsync(false, skipCount, PhotoPageSize);
 						SetListDataSource(photos);
 
-						_alreadyHaveGot = false;
+						_isLoadingMore = false;
 					}
 				}
 			});
