@@ -308,9 +308,7 @@ namespace Renrador.Mobile.Core.ViewModels
 		{
 			if (!_parameter.IsEditMode)
 			{
-				var photos = await _photoEnumerator.GetAllAsync(refresh, skip, take);
-
-				return photos;
+				return await _photoEnumerator.GetAllAsync(refresh, skip, take);
 			}
 
 			// In edit mode the list comes from the order being edited; a file used by several
