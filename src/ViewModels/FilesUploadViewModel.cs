@@ -233,7 +233,7 @@ namespace Renrador.Mobile.Core.ViewModels
 		    Transformations = new List<ITransformation>();
 		    FilesUploadedCount = new FilesUploadedCount();
 
-		    _fileUploadManager.OnProgressChnaged += _fileUploadManager_OnProgressChnaged;
+		    _fileUploadManager.OnProgressChnaged += _fileUploadManager_OnProgressChanged;
 		    _connectivity.ConnectivityChanged += _connectivity_ConnectivityChanged;
 
 		    // The preview box is a square one third of the window height.
@@ -265,7 +265,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			}
 		}
 
-		private void _fileUploadManager_OnProgressChnaged(object sender, FileUploadProgress e)
+		private void _fileUploadManager_OnProgressChanged(object sender, FileUploadProgress e)
 		{
 			// Manager progress is in percent; the bound value is 0..1.
 			Progress = e.Progress / 100d;
@@ -486,7 +486,7 @@ namespace Renrador.Mobile.Core.ViewModels
                                 {
                                     _mvxTrace.Trace(MvvmCross.Platform.Platform.MvxTraceLevel.Error, "FilesUpload FileNotUploadedException", ex2.Message, ex2);
 
-                                    // Error counts as finished in IsFinishedUploadingProccess, so
+                                    // Error counts as finished in IsFinishedUploadingProcess, so
                                     // one failed file does not keep StartUploadAsync waiting
                                     // forever.
                                     sortedFileInfo.UploadStatus = TransformedFileUploadStatus.Error;
@@ -517,7 +517,7 @@ namespace Renrador.Mobile.Core.ViewModels
                                 FilesUploadedCount.UploadedFilesCount = _parameter.SelectedPhotos.Sum(c => c.Files.Where(w => w.UploadStatus == TransformedFileUploadStatus.Uploaded).Count());
                                 RaisePropertyChanged(() => FilesUploadedCount);
 
-                                if (IsFinishedUploadingProccess())
+                                if (IsFinishedUploadingProcess())
                                     manualReset.Set();
                             }, true);
                         }
@@ -538,7 +538,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
             // Covers the case where nothing was started (no NotUploaded files) or all tasks
             // finished before this point; without it the wait below would never return.
-            if (IsFinishedUploadingProccess())
+            if (IsFinishedUploadingProcess())
                 manualReset.Set();
 
             // If uploads are cancelled before every file reaches Uploaded or Error, the
@@ -549,7 +549,7 @@ namespace Renrador.Mobile.Core.ViewModels
 		/// <summary>
 		/// True when no file is left NotUploaded; Error counts as done.
 		/// </summary>
-		private bool IsFinishedUploadingProccess()
+		private bool IsFinishedUploadingProcess()
 		{
 			return
 				_parameter.SelectedPhotos.All(
