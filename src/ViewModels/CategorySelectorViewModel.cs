@@ -145,10 +145,10 @@ namespace Renrador.Mobile.Core.ViewModels
             {
                 if (_orderManager.GetOrderItems().Any())
                 {
-                    var task = await _userDialogs.ConfirmAsync(_localizeService.Translate("Category_ChangingCountryWillClearOrder"), okText: _localizeService.Translate("Ok"),
+                    var confirmed = await _userDialogs.ConfirmAsync(_localizeService.Translate("Category_ChangingCountryWillClearOrder"), okText: _localizeService.Translate("Ok"),
                         cancelText: _localizeService.Translate("Cancel"));
 
-                    if (!task)
+                    if (!confirmed)
                     {
                         return;
                     }
@@ -269,9 +269,9 @@ namespace Renrador.Mobile.Core.ViewModels
                 // The flag is reset before asking, so the prompt about an interrupted upload
                 // appears at most once, whatever the user answers.
                 _appSettings.IsInUploadingProcess = false;
-                var chTask = await _userDialogs.ConfirmAsync(_localizeService.Translate("CategorySelector_GoToFinishOrder"), okText: _localizeService.Translate("Ok"), cancelText: _localizeService.Translate("Cancel"));
+                var finishOrder = await _userDialogs.ConfirmAsync(_localizeService.Translate("CategorySelector_GoToFinishOrder"), okText: _localizeService.Translate("Ok"), cancelText: _localizeService.Translate("Cancel"));
 
-                if (chTask)
+                if (finishOrder)
                 {
                     CommonNavigation.MakeOrderCommand.Execute(null);
                 }
