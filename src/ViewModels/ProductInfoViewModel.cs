@@ -334,7 +334,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 deliveryTypes = deliveryTypes.Where(w => Product.Supplier.SupportedDeliveryTypeIds.Contains(w.Id)).ToList();
             }
 
-            var deliveriesString = deliveryTypes.Select(s => s.Name);
+            var deliveryNames = deliveryTypes.Select(s => s.Name);
             // Negative delivery prices are skipped when looking for the lowest cost. For example,
             // prices 5, -1 and 3 give 3. Min() throws if no price is zero or above.
             var deliveriesPriceString = deliveryTypes.Select(s => s.GetDeliveryPrice(Product.SizeType.GetWeight())).Where(w => w >= 0).Min().FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
@@ -359,7 +359,7 @@ namespace Renrador.Mobile.Core.ViewModels
             Discounts = "     - " + string.Join(Environment.NewLine + "     - ",
                               Product?.Options.Where(w => w.Price < 0).Select(s => $"{s.Name} ({s.Price.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol)})"));
             HasDiscounts = Product?.Options.Any(w => w.Price < 0) == true;
-            Deliveries = string.Format(_localizeService.Translate("ProductInfo_DeliveriesList"), string.Join(", ", deliveriesString), deliveriesPriceString);
+            Deliveries = string.Format(_localizeService.Translate("ProductInfo_DeliveriesList"), string.Join(", ", deliveryNames), deliveriesPriceString);
 
             IsBusy = false;
         }
