@@ -114,8 +114,8 @@ namespace Renrador.Mobile.Core.ViewModels
 
             _weights = PhotoRowCollectionHelper.GetDeliveryWeightBySupplier(_selectedPhotos);
 
-            var deliveryC = await _serverDataHolder.GetDeliveryCountryAsync();
-            Country = deliveryC.NameInNativeLanguage;
+            var deliveryCountry = await _serverDataHolder.GetDeliveryCountryAsync();
+            Country = deliveryCountry.NameInNativeLanguage;
         }
 
         public override async void PostStart()
