@@ -160,9 +160,9 @@ namespace Renrador.Mobile.Core.ViewModels.Modules.Payments
                 return;
             }
 
-            var parameter = _mvxJsonConverter.DeserializeObject<ManualBankCardTransferImplParams>(PaymentType.ImplementationTypeParams);
-            CardNumber = parameter.CardNumber;
-            CardHolder = parameter.CardHolder;
+            var implParams = _mvxJsonConverter.DeserializeObject<ManualBankCardTransferImplParams>(PaymentType.ImplementationTypeParams);
+            CardNumber = implParams.CardNumber;
+            CardHolder = implParams.CardHolder;
             TotalCost = _parameter.TotalCost;
             // The reference the customer must put in the transfer, built from the order id. For
             // example, order 512 gives "renrador-512".
