@@ -35,7 +35,7 @@ namespace Renrador.Mobile.Core.ViewModels
 		private ViewModelNavigation.PriceSelectorParam _parameter;
 		private List<ProductViewModel> _prices;
 		private string _countryCode;
-		private string _language;
+		private string _languageCode;
 		private List<CategoryPrice> _categoryPrices;
 		private string _categoryBarTitle;
 		#endregion
@@ -47,10 +47,10 @@ namespace Renrador.Mobile.Core.ViewModels
 			private set => SetProperty(ref _commonNavigation, value);
 		}
 		
-		public string _languageCode
+		public string LanguageCode
 		{
-			get => _language;
-			private set => SetProperty(ref _language, value);
+			get => _languageCode;
+			private set => SetProperty(ref _languageCode, value);
 		}
 		
 		public List<CategoryPrice> CategoryPrices
@@ -92,7 +92,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			CommonNavigation = commonNavigation;
 			// The web page fallback's locale; a deep link's Init replaces it with the link's.
 			_countryCode = localizeService.CurrentRegionInfo.TwoLetterISORegionName.ToLower();
-			_languageCode = localizeService.CurrentCultureInfo.TwoLetterISOLanguageName.ToLower();
+			LanguageCode = localizeService.CurrentCultureInfo.TwoLetterISOLanguageName.ToLower();
 		}
 
 		/// <summary>
@@ -129,7 +129,7 @@ namespace Renrador.Mobile.Core.ViewModels
 					var title = _localizeService.Translate("Prices_DetailsBrowserTitle");
 					var parameter = new ViewModelNavigation.WebBrowserViewModelParams
 					{
-						Url = $"{_appSettings.WebUrl}/{_countryCode}/{_languageCode}/prices/{_parameter.CategoryId}/printtypes/{_parameter.PrintTypeId}",
+						Url = $"{_appSettings.WebUrl}/{_countryCode}/{LanguageCode}/prices/{_parameter.CategoryId}/printtypes/{_parameter.PrintTypeId}",
 						Title = title
 					};
 					await _navigationService.Navigate<WebBrowserViewModel, ViewModelNavigation.WebBrowserViewModelParams>(parameter);
@@ -159,7 +159,7 @@ namespace Renrador.Mobile.Core.ViewModels
 				return;
 			}
 			_countryCode = countryCode;
-			_languageCode = languageCode;
+			LanguageCode = languageCode;
 			var categoryResult = int.Parse(categoryId);
 			var printResult = int.Parse(printTypeId);
 			// Routes through Prepare so both entry paths fill _parameter the same way.
