@@ -77,7 +77,6 @@ namespace Renrador.Mobile.Core.ViewModels
         /// </summary>
         public ICommand GoToDeliveryMethodSelectorCommand => new MvxAsyncCommand(async () =>
         {
-            var items = Items.ToList();
             await _navigationService.Navigate<DeliveryMethodSelectorViewModel, List<OrderItemModel>>(_orderManager.GetOrderItems());
         });
 
@@ -105,12 +104,12 @@ namespace Renrador.Mobile.Core.ViewModels
             // Items are rebuilt each time the view appears, so edits made on the photo list screen
             // show up on return. For example, five order items spread over two product ids give
             // two groups.
-            var temp = _orderManager.GetOrderItems()
+            var productGroups = _orderManager.GetOrderItems()
                  .GroupBy(g => g.Product.Id);
 
             // Each group takes its product and its first category from the first item in the
             // group; a product with no categories leaves the category empty.
-            Items = temp
+            Items = productGroups
                      .Select(s => new OrderItemsProductGroup
                      {
                          Product = s.First().Product,
