@@ -215,11 +215,11 @@ namespace Renrador.Mobile.Core.ViewModels
                 return new Dictionary<string, string>();
             }
 
-            foreach (string reqex in inAppUrlSegments)
+            foreach (string pattern in inAppUrlSegments)
             {
-                if (!string.IsNullOrEmpty(reqex))
+                if (!string.IsNullOrEmpty(pattern))
                 {
-                    Dictionary<string, string> match = MatchNamedCaptures(reqex, url);
+                    Dictionary<string, string> match = MatchNamedCaptures(pattern, url);
                     if (match.Any())
                     {
                         return match;
@@ -234,9 +234,9 @@ namespace Renrador.Mobile.Core.ViewModels
         /// Group "0" always exists, so a successful match also returns key "0" holding the whole
         /// match. A failed match gives an empty dictionary.
         /// </summary>
-        public static Dictionary<string, string> MatchNamedCaptures(string reqex, string input)
+        public static Dictionary<string, string> MatchNamedCaptures(string pattern, string input)
         {
-            var reg = new Regex(reqex);
+            var reg = new Regex(pattern);
             var namedCaptures = new Dictionary<string, string>();
             GroupCollection gc = reg.Match(input).Groups;
             foreach (string groupName in reg.GetGroupNames())
