@@ -134,12 +134,12 @@ namespace Renrador.Mobile.Core.ViewModels
 				{
 					// Set number in progress, at least 1. Example: QuantitySet 10 with 23 selected
 					// files gives ceiling(2.3) = 3.
-					var currentGoroup = Math.Max(1, Math.Ceiling((double)currentOrderItemFiles.Count / _parameter.Product.QuantitySet));
+					var currentGroup = Math.Max(1, Math.Ceiling((double)currentOrderItemFiles.Count / _parameter.Product.QuantitySet));
 
 					// Total shown equals set size times the number of order items of this product.
-					var formatedTotalCount = _parameter.Product.QuantitySet * _orderManager.GetOrderItems().Count(c => (c.Product.Id == _parameter.Product.Id));
+					var formattedTotalCount = _parameter.Product.QuantitySet * _orderManager.GetOrderItems().Count(c => (c.Product.Id == _parameter.Product.Id));
 
-					return string.Format(_localizeService.Translate("PhotoList_CountsSet"), currentOrderItemFiles.Count, formatedTotalCount, currentGoroup);
+					return string.Format(_localizeService.Translate("PhotoList_CountsSet"), currentOrderItemFiles.Count, formattedTotalCount, currentGroup);
 				}
 			}
 		}
@@ -198,7 +198,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
 			await SetPhotos();
 
-			await Task.Delay(RowPageSize);
+			await Task.Delay(100);
 
 			Device.BeginInvokeOnMainThread(() =>
 			{
@@ -240,7 +240,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			}
 			else
 			{
-				await Task.Delay(RowPageSize);
+				await Task.Delay(100);
 
 				await _userDialogs.AlertAsync(_localizeService.Translate("Main_AccessToPhotoGaleryIsDenied"));
 
@@ -261,7 +261,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			_parameter = parameter;
 		}
 
-		bool _alreadyHaveGot;
+		bool _isLoadingMore;
 		// Rows of files added from another source, inserted above the gallery's rows.
 		int _insertedRowCount;
 		public IMvxAsyncCommand<ItemVisibilityEventArgs> OnLoadMoreCommandAsync
@@ -278,18 +278,18 @@ namespace Renrador.Mobile.Core.ViewModels
 				// The flag keeps a second load from starting while one is awaited; without it
 				// several visible rows could fetch the same page twice. Fewer than 20 rows never
 				// triggers a load.
-				var checkRows = !_alreadyHaveGot && rowCount >= TwentyPercRowPageSize;
+				var checkRows = !_isLoadingMore && rowCount >= TwentyPercRowPageSize;
 
 				if (checkRows)
 				{
 					// Paging trigger: fires when the row 20 from the end or the last row becomes
 					// visible. Example: with 100 rows, showing row index 80 or 99 loads the next
 					// page.
-					var hit2007OrNewAppear = checkablePhotoList[rowCount - TwentyPercRowPageSize] == photoRow || checkablePhotoList[rowCount - 1] == photoRow;
+					var pagingRowAppeared = checkablePhotoList[rowCount - TwentyPercRowPageSize] == photoRow || checkablePhotoList[rowCount - 1] == photoRow;
 
-					if (hit2007OrNewAppear)
+					if (pagingRowAppeared)
 					{
-						_alreadyHaveGot = true;
+						_isLoadingMore = true;
 
 						// calc skip count: the gallery's photos shown, not counting the inserted rows
 						var skipCount = (rowCount - 1 - _insertedRowCount) * 3;
@@ -298,7 +298,7 @@ namespace Renrador.Mobile.Core.ViewModels
 						var photos = await GetPhotosAsync(false, skipCount, PhotoPageSize);
 						SetListDataSource(photos);
 
-						_alreadyHaveGot = false;
+						_isLoadingMore = false;
 					}
 				}
 			});
@@ -308,9 +308,7 @@ namespace Renrador.Mobile.Core.ViewModels
 		{
 			if (!_parameter.IsEditMode)
 			{
-				var photos = await _photoEnumerator.GetAllAsync(refresh, skip, take);
-
-				return photos;
+				return await _photoEnumerator.GetAllAsync(refresh, skip, take);
 			}
 
 			// In edit mode the list comes from the order being edited; a file used by several
@@ -456,7 +454,7 @@ namespace Renrador.Mobile.Core.ViewModels
 				if (_parameter.IsEditMode && !_orderManager.GetOrderItems().Any(a => a.Product.Id == _parameter.Product.Id))
 				{
 					// Need wait before closing
-					await Task.Delay(RowPageSize);
+					await Task.Delay(100);
 
 					Close();
 				}
