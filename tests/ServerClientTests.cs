@@ -91,11 +91,11 @@ namespace Renrador.Mobile.Core.Tests
             await files.ByFileIdByUserIdDeleteAsync("photo-2", userId);
             var again = await Assert.ThrowsAsync<SwaggerException>(() => files.ByFileIdByUserIdDeleteAsync("photo-2", userId));
             Assert.Equal(404, again.StatusCode);
-            await TaskRetryExtesions.ToFunc(() => files.ByFileIdByUserIdDeleteAsync("photo-2", userId)).OperationWithBasicRetryAsync();
+            await TaskRetryExtensions.ToFunc(() => files.ByFileIdByUserIdDeleteAsync("photo-2", userId)).OperationWithBasicRetryAsync();
 
             var unknownProduct = new OrderViewModel { UserId = userId, DeliveryCountryId = 1, DeliveryTypeId = 1, PaymentTypeId = 2, Details = new List<OrderDetailsViewModel> { new OrderDetailsViewModel { ProductId = 999, Count = 1 } } };
             var error = await Assert.ThrowsAnyAsync<SwaggerException>(() =>
-                TaskRetryExtesions.ToFunc(() => Mvx.Resolve<IOrdersSwaggerClient>().PostAsync(unknownProduct)).OperationWithBasicRetryAsync());
+                TaskRetryExtensions.ToFunc(() => Mvx.Resolve<IOrdersSwaggerClient>().PostAsync(unknownProduct)).OperationWithBasicRetryAsync());
             Assert.Equal(400, error.StatusCode);
         }
     }

@@ -114,7 +114,7 @@ namespace Renrador.Mobile.Core.PaymentModules
         {
             _mvxTrace.Trace(MvxTraceLevel.Diagnostic, nameof(BasePaymentModule), $"UpdateOrderStatusAsync {orderId} {status}");
 
-            var result = await TaskRetryExtesions
+            var result = await TaskRetryExtensions
                     .ToFunc(() =>
                     {
                         return _orderSwaggerClient.UpdateOrderStatusPutAsync(new UpdateOrderStatusViewModel()

@@ -176,7 +176,7 @@ namespace Renrador.Mobile.Core.PaymentModules
         {
             try
             {
-                await TaskRetryExtesions
+                await TaskRetryExtensions
                     .OperationWithBasicRetryAsync(new Func<Task>(() =>
                         _orderSwaggerClient.UpdatePaymentReferencePutAsync(new UpdatePaymentReferenceViewModel()
                         {

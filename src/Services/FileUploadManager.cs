@@ -54,7 +54,7 @@ namespace Renrador.Mobile.Core.Services
         {
             try
             {
-                await TaskRetryExtesions.OperationWithBasicRetryAsync(TaskRetryExtesions.ToFunc(() =>
+                await TaskRetryExtensions.OperationWithBasicRetryAsync(TaskRetryExtensions.ToFunc(() =>
                     _filesSwaggerClient.ByFileIdByUserIdDeleteAsync(fileId, _appSettings.UserId)));
             }
             catch (Exception ex)
@@ -84,7 +84,7 @@ namespace Renrador.Mobile.Core.Services
                 OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 50 });
                 _mvxTrace.Trace(MvvmCross.Platform.Platform.MvxTraceLevel.Diagnostic, 
                     nameof(FileUploadManager), $"RegisterPostAsync FileId {fi.CompositeId}");
-                await TaskRetryExtesions.OperationWithBasicRetryAsync(TaskRetryExtesions.ToFunc(() =>
+                await TaskRetryExtensions.OperationWithBasicRetryAsync(TaskRetryExtensions.ToFunc(() =>
                             PostFileAsync(fi.CompositeId, fi.FileName, parentId, fileStream, cancellationToken)));
             }
             OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 85 });
@@ -114,7 +114,7 @@ namespace Renrador.Mobile.Core.Services
                 
                 OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 50 });
                 _mvxTrace.Trace(MvvmCross.Platform.Platform.MvxTraceLevel.Diagnostic, nameof(FileUploadManager), $"RegisterPostAsync FileId {fi.FileId}");
-                await TaskRetryExtesions.OperationWithBasicRetryAsync(TaskRetryExtesions.ToFunc(() =>
+                await TaskRetryExtensions.OperationWithBasicRetryAsync(TaskRetryExtensions.ToFunc(() =>
                             PostFileAsync(fi.FileId, fi.FileName, null, fileStream, cancellationToken)));
                 OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 100 });
                 return true;

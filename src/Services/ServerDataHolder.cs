@@ -109,7 +109,7 @@ namespace Renrador.Mobile.Core.Services
                     _versionInfoTcs = new TaskCompletionSource<VersionInfoViewModel>();
                 }
 
-                var info = await TaskRetryExtesions
+                var info = await TaskRetryExtensions
                     .ToFunc<Task<VersionInfoViewModel>>(_versionSwaggerClient.GetAsync)
                     .OperationWithBasicRetryAsync();
 
@@ -158,7 +158,7 @@ namespace Renrador.Mobile.Core.Services
 
                 // Not awaited: InitAsync returns before the countries arrive, and
                 // GetDeliveryCountriesAsync waits on the source.
-                TaskRetryExtesions
+                TaskRetryExtensions
                     .ToFunc<Task<List<CountryViewModel>>>(_deliverySwaggerClient.CountriesGetAsync)
                     .OperationWithBasicRetryAsync()
                     .ContinueInComplitionSource(_countriesTcs);
@@ -169,7 +169,7 @@ namespace Renrador.Mobile.Core.Services
         {
             // Fire-and-forget; the uncached call is made only for its effect, and its result and
             // errors are dropped.
-            TaskRetryExtesions
+            TaskRetryExtensions
                 .ToFunc<Task<VersionInfoViewModel>>(_versionSwaggerClient.NotCachedGetAsync)
                 .OperationWithBasicRetryAsync();
         }
@@ -230,15 +230,15 @@ namespace Renrador.Mobile.Core.Services
             _initCountry = country;
             _appSettings.SelectedCountryCode = country.Code;
 
-            var taskPrices = TaskRetryExtesions
+            var taskPrices = TaskRetryExtensions
                 .ToFunc(() => _productSwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
-            var taskDeliveries = TaskRetryExtesions
+            var taskDeliveries = TaskRetryExtensions
                 .ToFunc(() => _deliverySwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
-            var taskPaymentTypes = TaskRetryExtesions
+            var taskPaymentTypes = TaskRetryExtensions
                 .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
@@ -414,7 +414,7 @@ namespace Renrador.Mobile.Core.Services
             {
                 // A new source is created so later callers also get the fallback list.
                 _paymentTypesTcs = new TaskCompletionSource<List<PaymentTypeViewModel>>();
-                TaskRetryExtesions
+                TaskRetryExtensions
                     .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_appSettings.DefaultCountryCode))
                     .OperationWithBasicRetryAsync()
                     .ContinueInComplitionSource(_paymentTypesTcs);
@@ -462,7 +462,7 @@ namespace Renrador.Mobile.Core.Services
             // fails.
             _cachedUser = user;
 
-            await TaskRetryExtesions
+            await TaskRetryExtensions
                 .ToFunc<Task>(() => _usersSwaggerClient.PostAsync(user))
                 .OperationWithBasicRetryAsync();
         }

@@ -143,7 +143,7 @@ namespace Renrador.Mobile.Core.ViewModels
                             // The first tap creates the order on the server; if posting fails
                             // without a shortfall list, _orderResult stays null and the null check
                             // below ends the attempt.
-                            _orderResult = await TaskRetryExtesions.OperationWithBasicRetryAsync(() =>
+                            _orderResult = await TaskRetryExtensions.OperationWithBasicRetryAsync(() =>
                             _orderSwaggerClient.PostAsync(order).ToFunc());
                         }
                         catch (SwaggerException<OrderExceptionResultViewModel> ex)
@@ -155,7 +155,7 @@ namespace Renrador.Mobile.Core.ViewModels
                                 await ReUploadShortfallFilesAsync(ex.Result.ShortfallFileIds);
                                 try
                                 {
-                                    _orderResult = await TaskRetryExtesions.OperationWithBasicRetryAsync(() =>
+                                    _orderResult = await TaskRetryExtensions.OperationWithBasicRetryAsync(() =>
                                     _orderSwaggerClient.PostAsync(order).ToFunc());
                                 }
                                 catch (Exception exs2)
@@ -192,7 +192,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
                         try
                         {
-                            _orderResult = await TaskRetryExtesions.OperationWithBasicRetryAsync(() =>
+                            _orderResult = await TaskRetryExtensions.OperationWithBasicRetryAsync(() =>
                             _orderSwaggerClient.UpdatePaymentTypePutAsync(new UpdatePaymentTypeViewModel
                             {
                                 OrderId = _orderResult.OrderId,
@@ -291,7 +291,7 @@ namespace Renrador.Mobile.Core.ViewModels
         private async Task UpdateOrderStatusToFileUploadedAsync(int orderId, int retryCount = 0)
         {
             _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "PaymentMethodSelector", $"UpdateOrderStatusToFileUploadedAsync {orderId}");
-            var updateStatusResult = await TaskRetryExtesions.OperationWithBasicRetryAsync(() =>
+            var updateStatusResult = await TaskRetryExtensions.OperationWithBasicRetryAsync(() =>
                 _orderSwaggerClient.UpdateOrderStatusPutAsync(new UpdateOrderStatusViewModel
                 {
                     OrderId = orderId,

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace Renrador.Mobile.Core.Helpers
 {
-    public static class TaskRetryExtesions
+    public static class TaskRetryExtensions
     {
         private static IMvxTrace _mvxTrace = Mvx.Resolve<IMvxTrace>();
 
@@ -45,7 +45,7 @@ namespace Renrador.Mobile.Core.Helpers
                 .Or<SocketException>()
                 .WaitAndRetryForeverAsync(i => i > RetryTimeout ? TimeSpan.FromSeconds(RetryTimeout) : TimeSpan.FromSeconds(i), (exception, timeSpan) =>
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtesion", ((Exception)exception).ToStringWithStack());
+                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtension", ((Exception)exception).ToStringWithStack());
                 })
                 .WrapAsync(fallbackPolicy);
         }
@@ -64,7 +64,7 @@ namespace Renrador.Mobile.Core.Helpers
                 .Or<SocketException>()
                 .WaitAndRetryForeverAsync(i => i > RetryTimeout ? TimeSpan.FromSeconds(RetryTimeout) : TimeSpan.FromSeconds(i), (delegateResult, timeSpan) =>
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtesion", delegateResult.Exception.ToStringWithStack());
+                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtension", delegateResult.Exception.ToStringWithStack());
                 })
                 .WrapAsync(fallbackPolicy);
         }
