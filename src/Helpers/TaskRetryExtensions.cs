@@ -85,7 +85,7 @@ namespace Renrador.Mobile.Core.Helpers
         /// <typeparam name="T">Return type from task</typeparam>
         /// <param name="task">Task begining of continutation</param>
         /// <param name="tcs">TaskCompliaionSource</param>
-        public static void ContinueInComplitionSource<T>(this Task<T> task, TaskCompletionSource<T> tcs)
+        public static void ContinueInCompletionSource<T>(this Task<T> task, TaskCompletionSource<T> tcs)
         {
             task.ContinueWith(
                 c =>

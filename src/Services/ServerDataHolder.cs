@@ -161,7 +161,7 @@ namespace Renrador.Mobile.Core.Services
                 TaskRetryExtensions
                     .ToFunc<Task<List<CountryViewModel>>>(_deliverySwaggerClient.CountriesGetAsync)
                     .OperationWithBasicRetryAsync()
-                    .ContinueInComplitionSource(_countriesTcs);
+                    .ContinueInCompletionSource(_countriesTcs);
             }
         }
 
@@ -242,9 +242,9 @@ namespace Renrador.Mobile.Core.Services
                 .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
-            taskPrices.ContinueInComplitionSource(_pricesTcs);
-            taskDeliveries.ContinueInComplitionSource(_deliveriesTcs);
-            taskPaymentTypes.ContinueInComplitionSource(_paymentTypesTcs);
+            taskPrices.ContinueInCompletionSource(_pricesTcs);
+            taskDeliveries.ContinueInCompletionSource(_deliveriesTcs);
+            taskPaymentTypes.ContinueInCompletionSource(_paymentTypesTcs);
 
             PopulateDeepLinkSearch();
         }
@@ -417,7 +417,7 @@ namespace Renrador.Mobile.Core.Services
                 TaskRetryExtensions
                     .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_appSettings.DefaultCountryCode))
                     .OperationWithBasicRetryAsync()
-                    .ContinueInComplitionSource(_paymentTypesTcs);
+                    .ContinueInCompletionSource(_paymentTypesTcs);
 
                 list = await _paymentTypesTcs.Task;
             }
