@@ -27,7 +27,7 @@ namespace Renrador.Mobile.Core.OptionModules
 
         /// <summary>
         /// Asks for the width and then the height as integers. The result has the form "60x80",
-        /// which GetWidthMm and GetHightMm read back.
+        /// which GetWidthMm and GetHeightMm read back.
         /// </summary>
         public async Task<object> RunAsync(ProductOptionViewModel option)
         {
@@ -48,7 +48,7 @@ namespace Renrador.Mobile.Core.OptionModules
                 return null;
             }
 
-            // Separator must match the character split on in GetWidthMm and GetHightMm.
+            // Separator must match the character split on in GetWidthMm and GetHeightMm.
             return width.ToString() + Separator + height.ToString();
         }
 
@@ -64,7 +64,7 @@ namespace Renrador.Mobile.Core.OptionModules
         /// <summary>
         /// Получить высоту в миллиметрах.
         /// </summary>
-        public static int GetHightMm(object value)
+        public static int GetHeightMm(object value)
         {
             //value передаётся всегда, иначе этот метод вызываться не будет
             return int.Parse(((string)value).Split(Separator)[1]) * 10;

@@ -469,7 +469,7 @@ namespace Renrador.Mobile.Core.ViewModels
                                     // A canvas size from the module overwrites the product's print
                                     // size, then the image size and DPI are recomputed.
                                     var width = RequestSizeCanvasOptionModule.GetWidthMm(seletedOption.Value);
-                                    var height = RequestSizeCanvasOptionModule.GetHightMm(seletedOption.Value);
+                                    var height = RequestSizeCanvasOptionModule.GetHeightMm(seletedOption.Value);
                                     await SetImageSizeAsync(width, height);
                                 }
 
