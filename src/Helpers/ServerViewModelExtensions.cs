@@ -93,19 +93,19 @@ namespace Renrador.Mobile.Core.Helpers
         }
 
         public static bool ProductOptionsListEquals(this Dictionary<ProductOptionViewModel, string> sourceOptions,
-            Dictionary<ProductOptionViewModel, string> targeOptionss)
+            Dictionary<ProductOptionViewModel, string> targetOptions)
         {
-            if (sourceOptions.Count == 0 && targeOptionss.Count == 0)
+            if (sourceOptions.Count == 0 && targetOptions.Count == 0)
             {
                 return true;
             }
 
-            if (sourceOptions.Count != targeOptionss.Count)
+            if (sourceOptions.Count != targetOptions.Count)
             {
                 return false;
             }
 
-            return sourceOptions.All(all => targeOptionss.Any(any => any.Key.Id == all.Key.Id && any.Value == all.Value));
+            return sourceOptions.All(all => targetOptions.Any(any => any.Key.Id == all.Key.Id && any.Value == all.Value));
         }
 
         public static bool IsFreeDelivery(this DeliveryTypeViewModel deliveryType, double orderTotalCost)
