@@ -263,9 +263,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", innerEx.Message, innerEx);
                 }
 
                 return new PaymentResult()
@@ -357,9 +357,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", innerEx.Message, innerEx);
                 }
 
                 return new PaymentResult()

@@ -146,9 +146,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     isStatusUpdated = await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "ManualBankCardTransferPaymentModule", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "ManualBankCardTransferPaymentModule", innerEx.Message, innerEx);
                 }
 
                 _userDialogs.HideLoading();

@@ -146,9 +146,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "MoneyMobileAccountPaymentModule", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "MoneyMobileAccountPaymentModule", innerEx.Message, innerEx);
                 }
 
                 return new PaymentResult
@@ -227,9 +227,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "MoneyMobileAccountPaymentModule", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "MoneyMobileAccountPaymentModule", innerEx.Message, innerEx);
                 }
 
                 return new PaymentResult
