@@ -66,12 +66,12 @@ namespace Renrador.Mobile.Core.PaymentModules
             string deliveryCost = orderResult.DeliveryCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
             // The packing cost fills the third placeholder of the COD message.
             string prepaymentCost = orderResult.PackingCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
-            var formatedText = string.Format(confirmCODMessage, totalCost, deliveryCost, prepaymentCost);
+            var formattedText = string.Format(confirmCODMessage, totalCost, deliveryCost, prepaymentCost);
 
             string okCaption = _localizeService.Translate("Ok");
             string cancelCaption = _localizeService.Translate("Cancel");
 
-            var result = await _userDialogs.ConfirmAsync(formatedText, null, okCaption, cancelCaption);
+            var result = await _userDialogs.ConfirmAsync(formattedText, null, okCaption, cancelCaption);
 
             if (!result)
             {
