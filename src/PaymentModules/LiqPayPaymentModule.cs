@@ -77,7 +77,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                     // symbol and not with an order currency.
                     var orderCost = orderResult.TotalCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
                     var deliveryCost = orderResult.DeliveryCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
-                    var printingCost = orderResult.PackingCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
+                    var packingCost = orderResult.PackingCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
 
                     var ok = _localizeService.Translate("Ok");
                     var cancel = _localizeService.Translate("Cancel");
@@ -85,7 +85,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                     // The translated text must hold placeholders {0}, {1} and {2} for order,
                     // delivery and packing cost, in that order.
                     if (await _userDialogs.ConfirmAsync(
-                        String.Format(dialogText, orderCost, deliveryCost, printingCost),
+                        String.Format(dialogText, orderCost, deliveryCost, packingCost),
                         okText: ok,
                         cancelText: cancel))
                     {
