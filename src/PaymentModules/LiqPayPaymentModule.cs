@@ -103,7 +103,7 @@ namespace Renrador.Mobile.Core.PaymentModules
 
                         // Local reminder with id 100, shown 10 seconds from now, telling the user
                         // to check their email.
-                        _notificationManager.ShowNotification(_localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailTitle"), _localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailBody"), 100, DateTime.Now.AddSeconds(10));
+                        _notificationManager.ShowNotification(_localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailTitle"), _localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailBody"), NotificationIds.PaymentInvoiceSentId, DateTime.Now.AddSeconds(10));
 
                         return new PaymentResult()
                         {
