@@ -87,7 +87,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                         Status = PaymentStatus.Cancelled
                     };
                 }
-                else if (result.Status == default(PaymentStatus))
+                else if (result.Status == PaymentStatus.Success)
                 {
                     // The loading indicator is hidden on success here and again in the catch, so a
                     // throw between show and hide does not leave it on screen.
