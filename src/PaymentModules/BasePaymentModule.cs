@@ -156,8 +156,7 @@ namespace Renrador.Mobile.Core.PaymentModules
             string yesCaption = _localizeService.Translate("Yes");
             string noCaption = _localizeService.Translate("No");
 
-            bool isOrderCancelConfirmed = false;
-            isOrderCancelConfirmed = await _userDialogs.ConfirmAsync(confirmOrderCancelationMessage, null, yesCaption, noCaption);
+            bool isOrderCancelConfirmed = await _userDialogs.ConfirmAsync(confirmOrderCancelationMessage, null, yesCaption, noCaption);
             
             if (isOrderCancelConfirmed)
             {
