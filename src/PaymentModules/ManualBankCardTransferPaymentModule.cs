@@ -183,7 +183,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                             UserId = _appSettings.UserId,
                             OrderId = orderId,
                             PaymentReference = paymentRef
-                        })).ToFunc());
+                        })));
             }
             catch (Exception e)
             {
