@@ -45,7 +45,7 @@ namespace Renrador.Mobile.Core.Helpers
                 .Or<SocketException>()
                 .WaitAndRetryForeverAsync(i => i > RetryTimeout ? TimeSpan.FromSeconds(RetryTimeout) : TimeSpan.FromSeconds(i), (exception, timeSpan) =>
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtension", ((Exception)exception).ToStringWithStack());
+                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtension", exception.ToStringWithStack());
                 })
                 .WrapAsync(fallbackPolicy);
         }
