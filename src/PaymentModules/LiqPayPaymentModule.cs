@@ -77,7 +77,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                     // symbol and not with an order currency.
                     var orderCost = orderResult.TotalCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
                     var deliveryCost = orderResult.DeliveryCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
-                    var printingCost = orderResult.PackingCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
+                    var packingCost = orderResult.PackingCost.FormatCurrency(_localizeService.CurrentRegionInfo.ISOCurrencySymbol);
 
                     var ok = _localizeService.Translate("Ok");
                     var cancel = _localizeService.Translate("Cancel");
@@ -85,7 +85,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                     // The translated text must hold placeholders {0}, {1} and {2} for order,
                     // delivery and packing cost, in that order.
                     if (await _userDialogs.ConfirmAsync(
-                        String.Format(dialogText, orderCost, deliveryCost, printingCost),
+                        String.Format(dialogText, orderCost, deliveryCost, packingCost),
                         okText: ok,
                         cancelText: cancel))
                     {
@@ -103,7 +103,7 @@ namespace Renrador.Mobile.Core.PaymentModules
 
                         // Local reminder with id 100, shown 10 seconds from now, telling the user
                         // to check their email.
-                        _notificationManager.ShowNotification(_localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailTitle"), _localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailBody"), 100, DateTime.Now.AddSeconds(10));
+                        _notificationManager.ShowNotification(_localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailTitle"), _localizeService.Translate("PaymentMethod_LiqPayInvoicerCheckEmailBody"), NotificationIds.PaymentInvoiceSentId, DateTime.Now.AddSeconds(10));
 
                         return new PaymentResult()
                         {
@@ -263,9 +263,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", innerEx.Message, innerEx);
                 }
 
                 return new PaymentResult()
@@ -357,9 +357,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "LiqPayInvoicer", innerEx.Message, innerEx);
                 }
 
                 return new PaymentResult()

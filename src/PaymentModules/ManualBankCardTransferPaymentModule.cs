@@ -87,7 +87,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                         Status = PaymentStatus.Cancelled
                     };
                 }
-                else if (result.Status == default(PaymentStatus))
+                else if (result.Status == PaymentStatus.Success)
                 {
                     // The loading indicator is hidden on success here and again in the catch, so a
                     // throw between show and hide does not leave it on screen.
@@ -146,9 +146,9 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     isStatusUpdated = await UpdateOrderStatusAsync(orderResult.OrderId, UpdateOrderStatusViewModelOrderStatus.PaymentError);
                 }
-                catch (Exception existp)
+                catch (Exception innerEx)
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Error, "ManualBankCardTransferPaymentModule", existp.Message, existp);
+                    _mvxTrace.Trace(MvxTraceLevel.Error, "ManualBankCardTransferPaymentModule", innerEx.Message, innerEx);
                 }
 
                 _userDialogs.HideLoading();
@@ -176,14 +176,14 @@ namespace Renrador.Mobile.Core.PaymentModules
         {
             try
             {
-                await TaskRetryExtesions
+                await TaskRetryExtensions
                     .OperationWithBasicRetryAsync(new Func<Task>(() =>
                         _orderSwaggerClient.UpdatePaymentReferencePutAsync(new UpdatePaymentReferenceViewModel()
                         {
                             UserId = _appSettings.UserId,
                             OrderId = orderId,
                             PaymentReference = paymentRef
-                        })).ToFunc());
+                        })));
             }
             catch (Exception e)
             {

@@ -14,7 +14,7 @@ using System.Threading.Tasks;
 
 namespace Renrador.Mobile.Core.Helpers
 {
-    public static class TaskRetryExtesions
+    public static class TaskRetryExtensions
     {
         private static IMvxTrace _mvxTrace = Mvx.Resolve<IMvxTrace>();
 
@@ -45,7 +45,7 @@ namespace Renrador.Mobile.Core.Helpers
                 .Or<SocketException>()
                 .WaitAndRetryForeverAsync(i => i > RetryTimeout ? TimeSpan.FromSeconds(RetryTimeout) : TimeSpan.FromSeconds(i), (exception, timeSpan) =>
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtesion", ((Exception)exception).ToStringWithStack());
+                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtension", exception.ToStringWithStack());
                 })
                 .WrapAsync(fallbackPolicy);
         }
@@ -64,7 +64,7 @@ namespace Renrador.Mobile.Core.Helpers
                 .Or<SocketException>()
                 .WaitAndRetryForeverAsync(i => i > RetryTimeout ? TimeSpan.FromSeconds(RetryTimeout) : TimeSpan.FromSeconds(i), (delegateResult, timeSpan) =>
                 {
-                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtesion", delegateResult.Exception.ToStringWithStack());
+                    _mvxTrace.Trace(MvxTraceLevel.Diagnostic, "TaskRetryExtension", delegateResult.Exception.ToStringWithStack());
                 })
                 .WrapAsync(fallbackPolicy);
         }
@@ -85,7 +85,7 @@ namespace Renrador.Mobile.Core.Helpers
         /// <typeparam name="T">Return type from task</typeparam>
         /// <param name="task">Task begining of continutation</param>
         /// <param name="tcs">TaskCompliaionSource</param>
-        public static void ContinueInComplitionSource<T>(this Task<T> task, TaskCompletionSource<T> tcs)
+        public static void ContinueInCompletionSource<T>(this Task<T> task, TaskCompletionSource<T> tcs)
         {
             task.ContinueWith(
                 c =>
