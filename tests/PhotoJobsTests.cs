@@ -272,7 +272,7 @@ namespace Renrador.Mobile.Core.Tests
         /// <summary>
         /// Switches an option on as the page's EventToCommandBehavior does.
         /// </summary>
-        internal static Task Toggle(OrderAddItemViewModel item, SecletedOption option, bool on = true)
+        internal static Task Toggle(OrderAddItemViewModel item, SelectedOption option, bool on = true)
         {
             return ((IMvxAsyncCommand<object>)item.OnOptionToggledCommandAsync).ExecuteAsync(
                 new CommandParameterEventArgs { CommandParameter = option, EventArgs = new ToggledEventArgs(on) });

@@ -33,7 +33,7 @@ namespace Renrador.Mobile.Core.ViewModels
         private readonly IOptionModuleManager _optionModuleManager;
         private CommonNavigation _commonNavigation;
         private ViewModelNavigation.SelectedPhotoViewModelParam _parameter;
-        private MvxObservableCollection<SecletedOption> _options = new MvxObservableCollection<SecletedOption>();
+        private MvxObservableCollection<SelectedOption> _options = new MvxObservableCollection<SelectedOption>();
         private IFileInfo _image;
         private int _count;
         private int _minCount;
@@ -344,7 +344,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
 
 
-        public MvxObservableCollection<SecletedOption> Options
+        public MvxObservableCollection<SelectedOption> Options
         {
             get => _options;
             // Handlers are moved from the old options to the new ones so price updates follow only
@@ -354,7 +354,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 if (Equals(_options, value)) return;
                 if (_options != null)
                 {
-                    foreach (SecletedOption option in _options)
+                    foreach (SelectedOption option in _options)
                     {
                         option.PropertyChanged -= Option_PropertyChanged;
                     }
@@ -369,7 +369,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 RaisePropertyChanged(() => OptionsPrice);
                 RaisePropertyChanged(() => TotalPrice);
                 RaisePropertyChanged(() => Options);
-                foreach (SecletedOption option in _options)
+                foreach (SelectedOption option in _options)
                 {
                     option.PropertyChanged += Option_PropertyChanged;
                 }
@@ -381,8 +381,8 @@ namespace Renrador.Mobile.Core.ViewModels
         /// Options with a negative price are treated as discounts, the rest (including zero) as
         /// paid options.
         /// </summary>
-        public MvxObservableCollection<SecletedOption> OnlyOptions => new MvxObservableCollection<SecletedOption>(Options.Where(w => w.Option.Price >= 0).ToList());
-        public MvxObservableCollection<SecletedOption> OnlyDiscounts => new MvxObservableCollection<SecletedOption>(Options.Where(w => w.Option.Price < 0).ToList());
+        public MvxObservableCollection<SelectedOption> OnlyOptions => new MvxObservableCollection<SelectedOption>(Options.Where(w => w.Option.Price >= 0).ToList());
+        public MvxObservableCollection<SelectedOption> OnlyDiscounts => new MvxObservableCollection<SelectedOption>(Options.Where(w => w.Option.Price < 0).ToList());
         #endregion
 
         public event EventHandler ScrollToOptionEvent;
@@ -427,7 +427,7 @@ namespace Renrador.Mobile.Core.ViewModels
                     var data = val as CommandParameterEventArgs;
                     if (data == null) return;
 
-                    var seletedOption = data.CommandParameter as SecletedOption;
+                    var seletedOption = data.CommandParameter as SelectedOption;
                     var eventArgs = data.EventArgs as ToggledEventArgs;
                     if (seletedOption == null || eventArgs == null) return;
 
@@ -567,12 +567,12 @@ namespace Renrador.Mobile.Core.ViewModels
                 Count = _parameter.CurrentOrderItem.Count;
                 var fileOptions = _parameter.CurrentOrderItem.FileOptions.Where(w => w.FileId == _parameter.FileInfo.FileId);
 
-                var selectedOptions = _parameter.Product.Options.OrderBy(o => o.Sorting).Select(s => new SecletedOption
+                var selectedOptions = _parameter.Product.Options.OrderBy(o => o.Sorting).Select(s => new SelectedOption
                 {
                     Option = s,
                     Value = s.ConvertOptionValue(fileOptions.SingleOrDefault(ss => ss.ProductOptionId == s.Id)?.Value)
                 });
-                Options = new MvxObservableCollection<SecletedOption>(selectedOptions);
+                Options = new MvxObservableCollection<SelectedOption>(selectedOptions);
             }
             else
             {
@@ -586,11 +586,11 @@ namespace Renrador.Mobile.Core.ViewModels
 
                 // New items start with only Boolean and String options, none selected.
                 var selectedOptions = _parameter.Product.Options.Where(w => w.Type == ProductOptionViewModelType.Boolean || w.Type == ProductOptionViewModelType.String).OrderBy(o => o.Sorting)
-                    .Select(s => new SecletedOption
+                    .Select(s => new SelectedOption
                     {
                         Option = s,
                     });
-                Options = new MvxObservableCollection<SecletedOption>(selectedOptions);
+                Options = new MvxObservableCollection<SelectedOption>(selectedOptions);
             }
 
             IsShowOptions = OnlyOptions.Any(a => a.IsSelected);

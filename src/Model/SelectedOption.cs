@@ -7,7 +7,7 @@ namespace Renrador.Mobile.Core.Model
     /// Pairs a product option with the value the user chose for it; IsSelected tells whether that
     /// choice counts as set.
     /// </summary>
-    public class SecletedOption : MvxNotifyPropertyChanged
+    public class SelectedOption : MvxNotifyPropertyChanged
     {
         private ProductOptionViewModel _option;
         private object _value;
