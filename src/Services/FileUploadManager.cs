@@ -29,7 +29,7 @@ namespace Renrador.Mobile.Core.Services
         /// the later no-user failures are not retried.
         /// </summary>
         private int retryCountCreateUserOnFileRegistraion;
-        public event EventHandler<FileUploadProgress> OnProgressChnaged;
+        public event EventHandler<FileUploadProgress> OnProgressChanged;
 
         public FileUploadManager(IAppSettings appSettings,
             IServerDataHolder serverDataHolder,
@@ -69,7 +69,7 @@ namespace Renrador.Mobile.Core.Services
         /// </summary>
         public async Task<bool> UploadAsync(TransformedFileInfo fi, bool withParent, CancellationToken cancellationToken)
         {
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 1 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 1 });
             using (var fileStream = await fi.GetImageStreamAsync())
             {
                 if (fileStream == null)
@@ -77,17 +77,17 @@ namespace Renrador.Mobile.Core.Services
                     // A missing stream gives false without reaching 100 percent.
                     return false;
                 }
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 25 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 25 });
                 // With a parent, the transformed file is posted under its composite id and linked
                 // to the original file id, and the original is then uploaded too.
                 string parentId = withParent ? fi.FileInfo.FileId : null;
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 50 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 50 });
                 _mvxTrace.Trace(MvvmCross.Platform.Platform.MvxTraceLevel.Diagnostic, 
                     nameof(FileUploadManager), $"RegisterPostAsync FileId {fi.CompositeId}");
                 await TaskRetryExtesions.OperationWithBasicRetryAsync(TaskRetryExtesions.ToFunc(() =>
                             PostFileAsync(fi.CompositeId, fi.FileName, parentId, fileStream, cancellationToken)));
             }
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 85 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 85 });
             if (withParent)
             {
                 // The original is uploaded after the transformed stream is disposed, so it opens a
@@ -97,26 +97,26 @@ namespace Renrador.Mobile.Core.Services
                     return false;
                 }
             }
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 100 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 100 });
             return true;
         }
 
         public async Task<bool> UploadAsync(IFileInfo fi, CancellationToken cancellationToken)
         {
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 1 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 1 });
             using (var fileStream = await fi.GetImageStreamAsync())
             {
                 if (fileStream == null)
                 {
                     return false;
                 }
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 25 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 25 });
                 
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 50 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 50 });
                 _mvxTrace.Trace(MvvmCross.Platform.Platform.MvxTraceLevel.Diagnostic, nameof(FileUploadManager), $"RegisterPostAsync FileId {fi.FileId}");
                 await TaskRetryExtesions.OperationWithBasicRetryAsync(TaskRetryExtesions.ToFunc(() =>
                             PostFileAsync(fi.FileId, fi.FileName, null, fileStream, cancellationToken)));
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 100 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 100 });
                 return true;
             }
         }

@@ -233,7 +233,7 @@ namespace Renrador.Mobile.Core.ViewModels
 		    Transformations = new List<ITransformation>();
 		    FilesUploadedCount = new FilesUploadedCount();
 
-		    _fileUploadManager.OnProgressChnaged += _fileUploadManager_OnProgressChnaged;
+		    _fileUploadManager.OnProgressChanged += _fileUploadManager_OnProgressChnaged;
 		    _connectivity.ConnectivityChanged += _connectivity_ConnectivityChanged;
 
 		    // The preview box is a square one third of the window height.

@@ -15,10 +15,10 @@ namespace Renrador.Mobile.Core.Services.Interfaces
         Task<bool> UploadAsync(TransformedFileInfo fi, bool withParent, CancellationToken cancellationToken);
 
         /// <summary>
-        /// Both uploads return false on failure; progress comes through OnProgressChnaged.
+        /// Both uploads return false on failure; progress comes through OnProgressChanged.
         /// </summary>
         Task<bool> UploadAsync(IFileInfo fi, CancellationToken cancellationToken);
 
-        event EventHandler<FileUploadProgress> OnProgressChnaged;
+        event EventHandler<FileUploadProgress> OnProgressChanged;
     }
 }
