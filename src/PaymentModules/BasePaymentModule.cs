@@ -166,7 +166,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                 {
                     orderItem.OrderId = null;
                 }
-                await _orderManager.SaveOrderMangerStateAsync();
+                await _orderManager.SaveOrderManagerStateAsync();
 
                 // The result is ignored, so an order already cancelled by the operator still ends
                 // in the regret message and a true return.

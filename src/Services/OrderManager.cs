@@ -40,7 +40,7 @@ namespace Renrador.Mobile.Core.Services
 		/// </summary>
 		private async void Init()
 		{
-			await LoadOrderMangerStateAsync();
+			await LoadOrderManagerStateAsync();
 		}
 
 		private List<OrderItemModel> OrderItems { get; set; }
@@ -73,7 +73,7 @@ namespace Renrador.Mobile.Core.Services
 			return fileInfos.ToList();
 		}
 
-		public async Task SaveOrderMangerStateAsync()
+		public async Task SaveOrderManagerStateAsync()
 		{
 			// Serialized outside the lock, so the snapshot reflects the list at call time.
 			string serialized = _mvxJsonConverter.SerializeObject(OrderItems);
@@ -86,11 +86,11 @@ namespace Renrador.Mobile.Core.Services
 			}
 			catch (Exception exception)
 			{
-				_mvxTrace.Trace(MvxTraceLevel.Error, nameof(LoadOrderMangerStateAsync), exception.Message, exception);
+				_mvxTrace.Trace(MvxTraceLevel.Error, nameof(LoadOrderManagerStateAsync), exception.Message, exception);
 			}
 		}
 
-		public async Task LoadOrderMangerStateAsync()
+		public async Task LoadOrderManagerStateAsync()
 		{
 			string jsonString = null;
 			try
@@ -108,7 +108,7 @@ namespace Renrador.Mobile.Core.Services
 					{
 						// A read failure leaves jsonString null, so the in-memory list is kept
 						// unchanged.
-						_mvxTrace.Trace(MvxTraceLevel.Error, "LoadOrderMangerStateAsync1", exception.Message, exception);
+						_mvxTrace.Trace(MvxTraceLevel.Error, "LoadOrderManagerStateAsync1", exception.Message, exception);
 					}
 				}
 
@@ -121,7 +121,7 @@ namespace Renrador.Mobile.Core.Services
 			}
 			catch (Exception exception)
 			{
-				_mvxTrace.Trace(MvxTraceLevel.Error, "LoadOrderMangerStateAsync2", exception.Message, exception);
+				_mvxTrace.Trace(MvxTraceLevel.Error, "LoadOrderManagerStateAsync2", exception.Message, exception);
 			}
 		}
 

@@ -154,7 +154,7 @@ namespace Renrador.Mobile.Core.ViewModels
                     }
 
                     _orderManager.ClearOrderItems();
-                    await _orderManager.SaveOrderMangerStateAsync();
+                    await _orderManager.SaveOrderManagerStateAsync();
                     RaiseCurrentOrderPropertiesChanged();
                 }
             }
@@ -311,7 +311,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 if (products.FirstOrDefault(r => r.Id == item.Product.Id) == null)
                 {
                     _orderManager.ClearOrderItems();
-                    await _orderManager.SaveOrderMangerStateAsync();
+                    await _orderManager.SaveOrderManagerStateAsync();
                     _userDialogs.Toast(_localizeService.Translate("CategorySelector_PriceWasChangedOrderCleaned"));
                     return;
                 }
@@ -324,7 +324,7 @@ namespace Renrador.Mobile.Core.ViewModels
             if (ordersWithoutFiles.Any())
             {
                 _orderManager.RemoveOrderItems(r => ordersWithoutFiles.Contains(r));
-                await _orderManager.SaveOrderMangerStateAsync();
+                await _orderManager.SaveOrderManagerStateAsync();
                 await _userDialogs.AlertAsync(_localizeService.Translate("CategorySelector_FilesWasDeleted"));
             }
         }
@@ -377,7 +377,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 case PaymentStatus.Success:
                     // On success, only the items of the paid order are cleared, by its OrderId.
                     _orderManager.ClearOrderItems(orderResult.OrderId);
-                    await _orderManager.SaveOrderMangerStateAsync();
+                    await _orderManager.SaveOrderManagerStateAsync();
                     await _navigationService.Navigate<OrderCompletedViewModel>();
                     break;
                 case PaymentStatus.Error:

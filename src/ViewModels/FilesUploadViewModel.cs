@@ -326,7 +326,7 @@ namespace Renrador.Mobile.Core.ViewModels
                     return;
 			}
 			
-		    await _orderManager.SaveOrderMangerStateAsync();
+		    await _orderManager.SaveOrderManagerStateAsync();
 
 			_appSettings.IsInUploadingProcess = false;
             IsRunning = false;
@@ -529,7 +529,7 @@ namespace Renrador.Mobile.Core.ViewModels
 				var idx = _parameter.SelectedPhotos.IndexOf(item);
 				if (idx % 10 == 0 && idx > 0)
 				{
-					await _orderManager.SaveOrderMangerStateAsync();
+					await _orderManager.SaveOrderManagerStateAsync();
 			    }
 
                 FilesUploadedCount.UploadedFilesCount = _parameter.SelectedPhotos.Sum(c => c.Files.Where(w => w.UploadStatus == TransformedFileUploadStatus.Uploaded).Count());

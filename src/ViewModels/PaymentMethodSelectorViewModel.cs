@@ -230,7 +230,7 @@ namespace Renrador.Mobile.Core.ViewModels
                     // survives if the app stops during payment.
                     CurrentOrderId = _orderResult.OrderId;
                     _orderManager.SetOrderId(_orderResult.OrderId);
-                    await _orderManager.SaveOrderMangerStateAsync();
+                    await _orderManager.SaveOrderManagerStateAsync();
 
                     _appSettings.LastOrderId = _orderResult.OrderId;
 
@@ -248,7 +248,7 @@ namespace Renrador.Mobile.Core.ViewModels
                     if (result.Status == PaymentModules.PaymentStatus.Success)
                     {
                         _orderManager.ClearOrderItems(_orderResult.OrderId);
-                        await _orderManager.SaveOrderMangerStateAsync();
+                        await _orderManager.SaveOrderManagerStateAsync();
                         await _navigationService.Navigate<OrderCompletedViewModel>(null);
                     }
                     else if (result.Status == PaymentModules.PaymentStatus.Deferred)

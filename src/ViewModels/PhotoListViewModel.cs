@@ -401,7 +401,7 @@ namespace Renrador.Mobile.Core.ViewModels
 					RaisePropertyChanged(() => TotalPrice);
 					RaisePropertyChanged(() => CategoryBarCounts);
 
-					await _orderManager.SaveOrderMangerStateAsync();
+					await _orderManager.SaveOrderManagerStateAsync();
 				}
 			}
 			);
@@ -449,7 +449,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
 				RaisePropertyChanged(() => TotalPrice);
 				RaisePropertyChanged(() => CategoryBarCounts);
-				await _orderManager.SaveOrderMangerStateAsync();
+				await _orderManager.SaveOrderManagerStateAsync();
 
 				// In edit mode, removing the last item of this product leaves nothing to edit, so
 				// the screen closes after a short wait.

@@ -41,8 +41,8 @@ namespace Renrador.Mobile.Core.Services.Interfaces
         /// <summary>
         /// The save and load pair keeps the cart across restarts.
         /// </summary>
-        Task SaveOrderMangerStateAsync();
+        Task SaveOrderManagerStateAsync();
 
-        Task LoadOrderMangerStateAsync();
+        Task LoadOrderManagerStateAsync();
     }
 }
