@@ -43,7 +43,7 @@ namespace Renrador.Mobile.Core.Services
         private const string LastOrderIdKey = "LastOrderIdKey";
         private const string LastDeepLinkKey = "LastDeepLinkKey";
         private const string DeepLinksKey = "DeepLinksKey";
-        private const string LastestDeepLinksUpdateKey = "LastestDeepLinksUpdateKey";
+        private const string LatestDeepLinksUpdateKey = "LastestDeepLinksUpdateKey";
         private const string CategoriesKey = "CategoriesKey";
         private const string PaymentStateKey = "PaymentStateKey";
         private const string BackendApiUrlKey = "BackendApiUrlKey";
@@ -300,7 +300,7 @@ namespace Renrador.Mobile.Core.Services
             }
         }
 
-        public DateTime LastestDeepLinksUpdate
+        public DateTime LatestDeepLinksUpdate
         {
             get
             {
@@ -310,7 +310,7 @@ namespace Renrador.Mobile.Core.Services
                     // The default is MinValue written in the same format, so a missing key parses
                     // instead of throwing.
                     var def = DateTime.MinValue.ToString(DateTimeFormat, DateTimeFormatInfo.InvariantInfo);
-                    val = Preferences.Get(LastestDeepLinksUpdateKey, def);
+                    val = Preferences.Get(LatestDeepLinksUpdateKey, def);
                     var date = DateTime.ParseExact(val, DateTimeFormat, DateTimeFormatInfo.InvariantInfo);
                     return date;
                 }
@@ -327,7 +327,7 @@ namespace Renrador.Mobile.Core.Services
             {
                 // Formats with the invariant culture, as the getter parses.
                 var s = value.ToString(DateTimeFormat, DateTimeFormatInfo.InvariantInfo);
-                Preferences.Set(LastestDeepLinksUpdateKey, s);
+                Preferences.Set(LatestDeepLinksUpdateKey, s);
             }
         }
 

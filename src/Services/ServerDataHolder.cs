@@ -213,7 +213,7 @@ namespace Renrador.Mobile.Core.Services
             if (_initCountry != null)
             {
                 // Resetting the expiry forces deep links to be rebuilt for the new country.
-                _appSettings.LastestDeepLinksUpdate = DateTime.MinValue;
+                _appSettings.LatestDeepLinksUpdate = DateTime.MinValue;
             }
 
             // The region is set first because all three requests below read their country code
@@ -260,7 +260,7 @@ namespace Renrador.Mobile.Core.Services
             }
 
             // The stored time is an expiry, set 30 days ahead after a successful run.
-            if (_appSettings.LastestDeepLinksUpdate > DateTime.Now)
+            if (_appSettings.LatestDeepLinksUpdate > DateTime.Now)
             {
                 return;
             }
@@ -354,7 +354,7 @@ namespace Renrador.Mobile.Core.Services
                 // Saved only after every link registered; a failure leaves the old list and expiry
                 // in place.
                 _appSettings.DeepLinks = updatedLinks;
-                _appSettings.LastestDeepLinksUpdate = DateTime.Now.AddDays(30);
+                _appSettings.LatestDeepLinksUpdate = DateTime.Now.AddDays(30);
             }
             catch (Exception ex)
             {

@@ -29,7 +29,7 @@ namespace Renrador.Mobile.Core.Services.Interfaces
         /// <summary>
         /// Time of the last DeepLinks refresh, used to decide when the list is stale.
         /// </summary>
-        DateTime LastestDeepLinksUpdate { get; set; }
+        DateTime LatestDeepLinksUpdate { get; set; }
         List<CategoryViewModel> Categories { get; set; }
         string Email { get; set; }
         string Phone { get; set; }
