@@ -28,7 +28,7 @@ namespace Renrador.Mobile.Core.Services
         /// Counted per manager instance and never reset, so after three no-user retries in total
         /// the later no-user failures are not retried.
         /// </summary>
-        private int retryCountCreateUserOnFileRegistraion;
+        private int _retryCountCreateUserOnFileRegistration;
         public event EventHandler<FileUploadProgress> OnProgressChanged;
 
         public FileUploadManager(IAppSettings appSettings,
@@ -189,8 +189,8 @@ namespace Renrador.Mobile.Core.Services
                         // not uploaded.
                         if (swEx.Result.IsNoUserException)
                         {
-                            retryCountCreateUserOnFileRegistraion++;
-                            if (retryCountCreateUserOnFileRegistraion < 4)
+                            _retryCountCreateUserOnFileRegistration++;
+                            if (_retryCountCreateUserOnFileRegistration < 4)
                             {
                                 // Waits a second before retrying so the server can register the
                                 // user.
