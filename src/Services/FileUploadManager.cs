@@ -151,17 +151,17 @@ namespace Renrador.Mobile.Core.Services
                         {
                             if (!response.IsSuccessStatusCode)
                             {
-                                var ujs = await response.Content.ReadAsStringAsync();
+                                var responseText = await response.Content.ReadAsStringAsync();
                                 // Only a body containing this marker is parsed as the structured
                                 // no-user error; any other failure becomes
                                 // FileNotUploadedException with the reason phrase.
-                                if (ujs.Contains("isNoUserException"))
+                                if (responseText.Contains("isNoUserException"))
                                 {
-                                    var ues = _mvxJsonConverter.DeserializeObject<UploadFileExceptionResponseViewModel>(ujs);
+                                    var exceptionResponse = _mvxJsonConverter.DeserializeObject<UploadFileExceptionResponseViewModel>(responseText);
                                     // Built only to carry the parsed body to the handler below,
                                     // which reads Result.
                                     throw new SwaggerException<UploadFileExceptionResponseViewModel>(
-                                        "", 0, "", null, ues, null);
+                                        "", 0, "", null, exceptionResponse, null);
                                 }
                                 throw new FileNotUploadedException(response.ReasonPhrase);
                             }
