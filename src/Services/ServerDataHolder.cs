@@ -25,11 +25,11 @@ namespace Renrador.Mobile.Core.Services
         private readonly IDeviceInfo _deviceInfo;
         private readonly IMvxTrace _mvxTrace;
         private readonly ILocalizeService _localizeService;
-        private readonly IProductsCachedRepository _productSwaggerClient;
-        private readonly IDeliveriesCachedRepository _deliverySwaggerClient;
+        private readonly IProductsCachedRepository _productsCachedRepository;
+        private readonly IDeliveriesCachedRepository _deliveriesCachedRepository;
         private readonly ITemporaryUsersSwaggerClient _usersSwaggerClient;
-        private readonly IPaymentTypesSwaggerClient _paymentTypesSwaggerClient;
-        private readonly IVersionCachedRepository _versionSwaggerClient;
+        private readonly IPaymentTypesSwaggerClient _paymentTypesCachedRepository;
+        private readonly IVersionCachedRepository _versionCachedRepository;
 
         private CountryViewModel _initCountry;
         private readonly string _langInfo;
@@ -67,10 +67,10 @@ namespace Renrador.Mobile.Core.Services
             IDeviceInfo deviceInfo,
             IMvxTrace mvxTrace,
             ITemporaryUsersSwaggerClient usersSwaggerClient,
-            IProductsCachedRepository productSwaggerClient,
-            IDeliveriesCachedRepository deliverySwaggerClient,
-            IPaymentTypesCachedRepository paymentTypesCachedClient,
-            IVersionCachedRepository versionSwaggerClient)
+            IProductsCachedRepository productsCachedRepository,
+            IDeliveriesCachedRepository deliveriesCachedRepository,
+            IPaymentTypesCachedRepository paymentTypesCachedRepository,
+            IVersionCachedRepository versionCachedRepository)
         {
             _appSettings = appSettings;
             _appManager = appManager;
@@ -80,11 +80,11 @@ namespace Renrador.Mobile.Core.Services
 
             _mvxTrace = mvxTrace;
 
-            _productSwaggerClient = productSwaggerClient;
-            _deliverySwaggerClient = deliverySwaggerClient;
+            _productsCachedRepository = productsCachedRepository;
+            _deliveriesCachedRepository = deliveriesCachedRepository;
             _usersSwaggerClient = usersSwaggerClient;
-            _paymentTypesSwaggerClient = paymentTypesCachedClient;
-            _versionSwaggerClient = versionSwaggerClient;
+            _paymentTypesCachedRepository = paymentTypesCachedRepository;
+            _versionCachedRepository = versionCachedRepository;
 
             // Read once here, so later culture changes never reach the user record sent by
             // CreateUpdateUserAsync.
@@ -110,7 +110,7 @@ namespace Renrador.Mobile.Core.Services
                 }
 
                 var info = await TaskRetryExtesions
-                    .ToFunc<Task<VersionInfoViewModel>>(_versionSwaggerClient.GetAsync)
+                    .ToFunc<Task<VersionInfoViewModel>>(_versionCachedRepository.GetAsync)
                     .OperationWithBasicRetryAsync();
 
                 // A null result after retries is treated as no connection rather than as an
@@ -159,7 +159,7 @@ namespace Renrador.Mobile.Core.Services
                 // Not awaited: InitAsync returns before the countries arrive, and
                 // GetDeliveryCountriesAsync waits on the source.
                 TaskRetryExtesions
-                    .ToFunc<Task<List<CountryViewModel>>>(_deliverySwaggerClient.CountriesGetAsync)
+                    .ToFunc<Task<List<CountryViewModel>>>(_deliveriesCachedRepository.CountriesGetAsync)
                     .OperationWithBasicRetryAsync()
                     .ContinueInComplitionSource(_countriesTcs);
             }
@@ -170,7 +170,7 @@ namespace Renrador.Mobile.Core.Services
             // Fire-and-forget; the uncached call is made only for its effect, and its result and
             // errors are dropped.
             TaskRetryExtesions
-                .ToFunc<Task<VersionInfoViewModel>>(_versionSwaggerClient.NotCachedGetAsync)
+                .ToFunc<Task<VersionInfoViewModel>>(_versionCachedRepository.NotCachedGetAsync)
                 .OperationWithBasicRetryAsync();
         }
 
@@ -231,15 +231,15 @@ namespace Renrador.Mobile.Core.Services
             _appSettings.SelectedCountryCode = country.Code;
 
             var taskPrices = TaskRetryExtesions
-                .ToFunc(() => _productSwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
+                .ToFunc(() => _productsCachedRepository.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
             var taskDeliveries = TaskRetryExtesions
-                .ToFunc(() => _deliverySwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
+                .ToFunc(() => _deliveriesCachedRepository.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
             var taskPaymentTypes = TaskRetryExtesions
-                .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
+                .ToFunc(() => _paymentTypesCachedRepository.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
             taskPrices.ContinueInComplitionSource(_pricesTcs);
@@ -415,7 +415,7 @@ namespace Renrador.Mobile.Core.Services
                 // A new source is created so later callers also get the fallback list.
                 _paymentTypesTcs = new TaskCompletionSource<List<PaymentTypeViewModel>>();
                 TaskRetryExtesions
-                    .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_appSettings.DefaultCountryCode))
+                    .ToFunc(() => _paymentTypesCachedRepository.ByCountryCodeGetAsync(_appSettings.DefaultCountryCode))
                     .OperationWithBasicRetryAsync()
                     .ContinueInComplitionSource(_paymentTypesTcs);
 
