@@ -36,7 +36,7 @@ namespace Renrador.Mobile.Core.Services
 
         private UpdateUserViewModel _cachedUser;
 
-        private readonly AsyncLock _mutex4Init = new AsyncLock();
+        private readonly AsyncLock _initMutex = new AsyncLock();
 
         /// <summary>
         /// Replaced by each SwitchCountry; callers awaiting the old task keep the old country's
@@ -95,7 +95,7 @@ namespace Renrador.Mobile.Core.Services
         {
             // Serializes InitAsync so two concurrent calls cannot both replace and complete the
             // same sources.
-            using (await _mutex4Init.LockAsync())
+            using (await _initMutex.LockAsync())
             {
                 // A source that is still pending is kept, so callers already awaiting it get the
                 // new result; a completed or faulted one is replaced before it is filled again.
