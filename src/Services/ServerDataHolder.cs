@@ -195,9 +195,9 @@ namespace Renrador.Mobile.Core.Services
             var countries = await GetDeliveryCountriesAsync();
 
             var userCountry = _appSettings.SelectedCountryCode ?? _localizeService.CurrentRegionInfo.TwoLetterISORegionName;
-            var currectCountry = countries.FirstOrDefault(f => f.Code.ToUpper() == userCountry.ToUpper());
+            var currentCountry = countries.FirstOrDefault(f => f.Code.ToUpper() == userCountry.ToUpper());
 
-            return currectCountry ?? countries.Single(s => s.Code.ToUpper() == _appSettings.DefaultCountryCode.ToUpper());
+            return currentCountry ?? countries.Single(s => s.Code.ToUpper() == _appSettings.DefaultCountryCode.ToUpper());
         }
 
         public void SwitchCountry(CountryViewModel country)
@@ -376,21 +376,21 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<ProductViewModel>> GetProductsAsync()
         {
-            var normilizedProducts = await GetNormalizedProductsAsync();
+            var normalizedProducts = await GetNormalizedProductsAsync();
 
             var result = new List<ProductViewModel>();
 
-            foreach (var product in normilizedProducts.Products)
+            foreach (var product in normalizedProducts.Products)
             {
                 // Links each product to its related objects by id; products missing any of them
                 // are left out of the result.
                 product.Categories =
-                    normilizedProducts.Categories.Where(f => product.CategoryIds.Contains(f.Id)).ToList();
+                    normalizedProducts.Categories.Where(f => product.CategoryIds.Contains(f.Id)).ToList();
 
                 product.PrintType =
-                    normilizedProducts.PrintTypes.FirstOrDefault(f => f.Id == product.PrintTypeId);
-                product.Country = normilizedProducts.Countries.FirstOrDefault(f => f.Id == product.CountryId);
-                product.Supplier = normilizedProducts.Suppliers.FirstOrDefault(f => f.Id == product.SupplierId);
+                    normalizedProducts.PrintTypes.FirstOrDefault(f => f.Id == product.PrintTypeId);
+                product.Country = normalizedProducts.Countries.FirstOrDefault(f => f.Id == product.CountryId);
+                product.Supplier = normalizedProducts.Suppliers.FirstOrDefault(f => f.Id == product.SupplierId);
 
                 if (product.Categories.Any()
                     && product.PrintType != null
@@ -427,9 +427,9 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<CategoryViewModel>> GetCategoriesAsync()
         {
-            var normilizedProducts = await GetNormalizedProductsAsync();
+            var normalizedProducts = await GetNormalizedProductsAsync();
 
-            return normilizedProducts.Categories.OrderBy(o => o.Sorting).ToList();
+            return normalizedProducts.Categories.OrderBy(o => o.Sorting).ToList();
         }
 
         /// <summary>
