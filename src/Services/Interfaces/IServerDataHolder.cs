@@ -25,7 +25,7 @@ namespace Renrador.Mobile.Core.Services.Interfaces
         /// <summary>
         /// Changing the country changes which server data applies.
         /// </summary>
-        void SwitchCountry(CountryViewModel countryCode);
+        void SwitchCountry(CountryViewModel country);
 
 		Task<VersionInfoViewModel> GetVersionInfoAsync();
     }
