@@ -311,8 +311,7 @@ namespace Renrador.Mobile.Core.Services
                     // instead of throwing.
                     var def = DateTime.MinValue.ToString(DateTimeFormat, DateTimeFormatInfo.InvariantInfo);
                     val = Preferences.Get(LatestDeepLinksUpdateKey, def);
-                    var date = DateTime.ParseExact(val, DateTimeFormat, DateTimeFormatInfo.InvariantInfo);
-                    return date;
+                    return DateTime.ParseExact(val, DateTimeFormat, DateTimeFormatInfo.InvariantInfo);
                 }
                 catch (Exception ex)
                 {

@@ -364,9 +364,7 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<DeliveryTypeViewModel>> GetDeliveryTypesAsync()
         {
-            var lst = await _deliveriesTcs.Task;
-
-            return lst;
+            return await _deliveriesTcs.Task;
         }
 
         private Task<NormalizedProductsViewModel> GetNormalizedProductsAsync()
@@ -482,9 +480,7 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<CountryViewModel>> GetDeliveryCountriesAsync()
         {
-            var lst = await _countriesTcs.Task;
-
-            return lst;
+            return await _countriesTcs.Task;
         }
     }
 }
