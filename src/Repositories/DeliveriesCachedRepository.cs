@@ -42,7 +42,7 @@ namespace Renrador.Mobile.Core.Repositories
                 // here before any request is made.
                 return await _cacheRestClient.GetAsync<List<DeliveryTypeViewModel>>($"deliveries/{countryCode.ToLower()}", cancellationToken);
             }
-            catch (BadRequestException ex)
+            catch (BadRequestException)
             {
                 // Only BadRequestException triggers the fallback; network failures and
                 // cancellation propagate to the caller.
@@ -86,7 +86,7 @@ namespace Renrador.Mobile.Core.Repositories
                 // does not depend on a country code.
                 return await _cacheRestClient.GetAsync<List<CountryViewModel>>($"deliveries/countries", cancellationToken);
             }
-            catch (BadRequestException ex)
+            catch (BadRequestException)
             {
                 return await _deliveriesSwaggerClient.CountriesGetAsync(cancellationToken);
             }

@@ -42,7 +42,7 @@ namespace Renrador.Mobile.Core.Repositories
                 // live client unchanged.
                 return await _cacheRestClient.GetAsync<List<PaymentTypeViewModel>>($"paymenttypes/{countryCode.ToLower()}", cancellationToken);
             }
-            catch (BadRequestException ex)
+            catch (BadRequestException)
             {
                 return await _paymentTypesSwaggerClient.ByCountryCodeGetAsync(countryCode, cancellationToken);
             }

@@ -73,7 +73,7 @@ namespace Renrador.Mobile.Core.Repositories
             {
                 return await _cacheRestClient.GetAsync<List<CategoryViewModel>>("products/categories", cancellationToken);
             }
-            catch (BadRequestException ex)
+            catch (BadRequestException)
             {
                 // Unlike the per-country catalogue, a 404 here falls back to the live service
                 // rather than returning an empty list.

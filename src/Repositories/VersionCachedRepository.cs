@@ -37,7 +37,7 @@ namespace Renrador.Mobile.Core.Repositories
             {
                return await _cacheRestClient.GetAsync<VersionInfoViewModel>("version", cancellationToken);
             }
-            catch (BadRequestException ex)
+            catch (BadRequestException)
             {
                 return await _versionSwaggerClient.GetAsync(cancellationToken);
             }
