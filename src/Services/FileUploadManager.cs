@@ -28,8 +28,8 @@ namespace Renrador.Mobile.Core.Services
         /// Counted per manager instance and never reset, so after three no-user retries in total
         /// the later no-user failures are not retried.
         /// </summary>
-        private int retryCountCreateUserOnFileRegistraion;
-        public event EventHandler<FileUploadProgress> OnProgressChnaged;
+        private int _retryCountCreateUserOnFileRegistration;
+        public event EventHandler<FileUploadProgress> OnProgressChanged;
 
         public FileUploadManager(IAppSettings appSettings,
             IServerDataHolder serverDataHolder,
@@ -69,7 +69,7 @@ namespace Renrador.Mobile.Core.Services
         /// </summary>
         public async Task<bool> UploadAsync(TransformedFileInfo fi, bool withParent, CancellationToken cancellationToken)
         {
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 1 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 1 });
             using (var fileStream = await fi.GetImageStreamAsync())
             {
                 if (fileStream == null)
@@ -77,17 +77,17 @@ namespace Renrador.Mobile.Core.Services
                     // A missing stream gives false without reaching 100 percent.
                     return false;
                 }
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 25 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 25 });
                 // With a parent, the transformed file is posted under its composite id and linked
                 // to the original file id, and the original is then uploaded too.
                 string parentId = withParent ? fi.FileInfo.FileId : null;
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 50 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 50 });
                 _mvxTrace.Trace(MvvmCross.Platform.Platform.MvxTraceLevel.Diagnostic, 
                     nameof(FileUploadManager), $"RegisterPostAsync FileId {fi.CompositeId}");
                 await TaskRetryExtensions.OperationWithBasicRetryAsync(TaskRetryExtensions.ToFunc(() =>
                             PostFileAsync(fi.CompositeId, fi.FileName, parentId, fileStream, cancellationToken)));
             }
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 85 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 85 });
             if (withParent)
             {
                 // The original is uploaded after the transformed stream is disposed, so it opens a
@@ -97,26 +97,26 @@ namespace Renrador.Mobile.Core.Services
                     return false;
                 }
             }
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 100 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 100 });
             return true;
         }
 
         public async Task<bool> UploadAsync(IFileInfo fi, CancellationToken cancellationToken)
         {
-            OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 1 });
+            OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 1 });
             using (var fileStream = await fi.GetImageStreamAsync())
             {
                 if (fileStream == null)
                 {
                     return false;
                 }
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 25 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 25 });
                 
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 50 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 50 });
                 _mvxTrace.Trace(MvvmCross.Platform.Platform.MvxTraceLevel.Diagnostic, nameof(FileUploadManager), $"RegisterPostAsync FileId {fi.FileId}");
                 await TaskRetryExtensions.OperationWithBasicRetryAsync(TaskRetryExtensions.ToFunc(() =>
                             PostFileAsync(fi.FileId, fi.FileName, null, fileStream, cancellationToken)));
-                OnProgressChnaged?.Invoke(this, new FileUploadProgress { Progress = 100 });
+                OnProgressChanged?.Invoke(this, new FileUploadProgress { Progress = 100 });
                 return true;
             }
         }
@@ -151,17 +151,17 @@ namespace Renrador.Mobile.Core.Services
                         {
                             if (!response.IsSuccessStatusCode)
                             {
-                                var ujs = await response.Content.ReadAsStringAsync();
+                                var responseText = await response.Content.ReadAsStringAsync();
                                 // Only a body containing this marker is parsed as the structured
                                 // no-user error; any other failure becomes
                                 // FileNotUploadedException with the reason phrase.
-                                if (ujs.Contains("isNoUserException"))
+                                if (responseText.Contains("isNoUserException"))
                                 {
-                                    var ues = _mvxJsonConverter.DeserializeObject<UploadFileExceptionResponseViewModel>(ujs);
+                                    var exceptionResponse = _mvxJsonConverter.DeserializeObject<UploadFileExceptionResponseViewModel>(responseText);
                                     // Built only to carry the parsed body to the handler below,
                                     // which reads Result.
                                     throw new SwaggerException<UploadFileExceptionResponseViewModel>(
-                                        "", 0, "", null, ues, null);
+                                        "", 0, "", null, exceptionResponse, null);
                                 }
                                 throw new FileNotUploadedException(response.ReasonPhrase);
                             }
@@ -189,8 +189,8 @@ namespace Renrador.Mobile.Core.Services
                         // not uploaded.
                         if (swEx.Result.IsNoUserException)
                         {
-                            retryCountCreateUserOnFileRegistraion++;
-                            if (retryCountCreateUserOnFileRegistraion < 4)
+                            _retryCountCreateUserOnFileRegistration++;
+                            if (_retryCountCreateUserOnFileRegistration < 4)
                             {
                                 // Waits a second before retrying so the server can register the
                                 // user.

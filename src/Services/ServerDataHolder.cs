@@ -25,18 +25,18 @@ namespace Renrador.Mobile.Core.Services
         private readonly IDeviceInfo _deviceInfo;
         private readonly IMvxTrace _mvxTrace;
         private readonly ILocalizeService _localizeService;
-        private readonly IProductsCachedRepository _productSwaggerClient;
-        private readonly IDeliveriesCachedRepository _deliverySwaggerClient;
+        private readonly IProductsCachedRepository _productsCachedRepository;
+        private readonly IDeliveriesCachedRepository _deliveriesCachedRepository;
         private readonly ITemporaryUsersSwaggerClient _usersSwaggerClient;
-        private readonly IPaymentTypesSwaggerClient _paymentTypesSwaggerClient;
-        private readonly IVersionCachedRepository _versionSwaggerClient;
+        private readonly IPaymentTypesSwaggerClient _paymentTypesCachedRepository;
+        private readonly IVersionCachedRepository _versionCachedRepository;
 
         private CountryViewModel _initCountry;
         private readonly string _langInfo;
 
         private UpdateUserViewModel _cachedUser;
 
-        private readonly AsyncLock _mutex4Init = new AsyncLock();
+        private readonly AsyncLock _initMutex = new AsyncLock();
 
         /// <summary>
         /// Replaced by each SwitchCountry; callers awaiting the old task keep the old country's
@@ -67,10 +67,10 @@ namespace Renrador.Mobile.Core.Services
             IDeviceInfo deviceInfo,
             IMvxTrace mvxTrace,
             ITemporaryUsersSwaggerClient usersSwaggerClient,
-            IProductsCachedRepository productSwaggerClient,
-            IDeliveriesCachedRepository deliverySwaggerClient,
-            IPaymentTypesCachedRepository paymentTypesCachedClient,
-            IVersionCachedRepository versionSwaggerClient)
+            IProductsCachedRepository productsCachedRepository,
+            IDeliveriesCachedRepository deliveriesCachedRepository,
+            IPaymentTypesCachedRepository paymentTypesCachedRepository,
+            IVersionCachedRepository versionCachedRepository)
         {
             _appSettings = appSettings;
             _appManager = appManager;
@@ -80,11 +80,11 @@ namespace Renrador.Mobile.Core.Services
 
             _mvxTrace = mvxTrace;
 
-            _productSwaggerClient = productSwaggerClient;
-            _deliverySwaggerClient = deliverySwaggerClient;
+            _productsCachedRepository = productsCachedRepository;
+            _deliveriesCachedRepository = deliveriesCachedRepository;
             _usersSwaggerClient = usersSwaggerClient;
-            _paymentTypesSwaggerClient = paymentTypesCachedClient;
-            _versionSwaggerClient = versionSwaggerClient;
+            _paymentTypesCachedRepository = paymentTypesCachedRepository;
+            _versionCachedRepository = versionCachedRepository;
 
             // Read once here, so later culture changes never reach the user record sent by
             // CreateUpdateUserAsync.
@@ -95,7 +95,7 @@ namespace Renrador.Mobile.Core.Services
         {
             // Serializes InitAsync so two concurrent calls cannot both replace and complete the
             // same sources.
-            using (await _mutex4Init.LockAsync())
+            using (await _initMutex.LockAsync())
             {
                 // A source that is still pending is kept, so callers already awaiting it get the
                 // new result; a completed or faulted one is replaced before it is filled again.
@@ -110,7 +110,7 @@ namespace Renrador.Mobile.Core.Services
                 }
 
                 var info = await TaskRetryExtensions
-                    .ToFunc<Task<VersionInfoViewModel>>(_versionSwaggerClient.GetAsync)
+                    .ToFunc<Task<VersionInfoViewModel>>(_versionCachedRepository.GetAsync)
                     .OperationWithBasicRetryAsync();
 
                 // A null result after retries is treated as no connection rather than as an
@@ -159,7 +159,7 @@ namespace Renrador.Mobile.Core.Services
                 // Not awaited: InitAsync returns before the countries arrive, and
                 // GetDeliveryCountriesAsync waits on the source.
                 TaskRetryExtensions
-                    .ToFunc<Task<List<CountryViewModel>>>(_deliverySwaggerClient.CountriesGetAsync)
+                    .ToFunc<Task<List<CountryViewModel>>>(_deliveriesCachedRepository.CountriesGetAsync)
                     .OperationWithBasicRetryAsync()
                     .ContinueInCompletionSource(_countriesTcs);
             }
@@ -170,7 +170,7 @@ namespace Renrador.Mobile.Core.Services
             // Fire-and-forget; the uncached call is made only for its effect, and its result and
             // errors are dropped.
             TaskRetryExtensions
-                .ToFunc<Task<VersionInfoViewModel>>(_versionSwaggerClient.NotCachedGetAsync)
+                .ToFunc<Task<VersionInfoViewModel>>(_versionCachedRepository.NotCachedGetAsync)
                 .OperationWithBasicRetryAsync();
         }
 
@@ -195,9 +195,9 @@ namespace Renrador.Mobile.Core.Services
             var countries = await GetDeliveryCountriesAsync();
 
             var userCountry = _appSettings.SelectedCountryCode ?? _localizeService.CurrentRegionInfo.TwoLetterISORegionName;
-            var currectCountry = countries.FirstOrDefault(f => f.Code.ToUpper() == userCountry.ToUpper());
+            var currentCountry = countries.FirstOrDefault(f => f.Code.ToUpper() == userCountry.ToUpper());
 
-            return currectCountry ?? countries.Single(s => s.Code.ToUpper() == _appSettings.DefaultCountryCode.ToUpper());
+            return currentCountry ?? countries.Single(s => s.Code.ToUpper() == _appSettings.DefaultCountryCode.ToUpper());
         }
 
         public void SwitchCountry(CountryViewModel country)
@@ -213,7 +213,7 @@ namespace Renrador.Mobile.Core.Services
             if (_initCountry != null)
             {
                 // Resetting the expiry forces deep links to be rebuilt for the new country.
-                _appSettings.LastestDeepLinksUpdate = DateTime.MinValue;
+                _appSettings.LatestDeepLinksUpdate = DateTime.MinValue;
             }
 
             // The region is set first because all three requests below read their country code
@@ -231,15 +231,15 @@ namespace Renrador.Mobile.Core.Services
             _appSettings.SelectedCountryCode = country.Code;
 
             var taskPrices = TaskRetryExtensions
-                .ToFunc(() => _productSwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
+                .ToFunc(() => _productsCachedRepository.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
             var taskDeliveries = TaskRetryExtensions
-                .ToFunc(() => _deliverySwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
+                .ToFunc(() => _deliveriesCachedRepository.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
             var taskPaymentTypes = TaskRetryExtensions
-                .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
+                .ToFunc(() => _paymentTypesCachedRepository.ByCountryCodeGetAsync(_localizeService.CurrentRegionInfo.TwoLetterISORegionName))
                 .OperationWithBasicRetryAsync();
 
             taskPrices.ContinueInCompletionSource(_pricesTcs);
@@ -260,7 +260,7 @@ namespace Renrador.Mobile.Core.Services
             }
 
             // The stored time is an expiry, set 30 days ahead after a successful run.
-            if (_appSettings.LastestDeepLinksUpdate > DateTime.Now)
+            if (_appSettings.LatestDeepLinksUpdate > DateTime.Now)
             {
                 return;
             }
@@ -354,7 +354,7 @@ namespace Renrador.Mobile.Core.Services
                 // Saved only after every link registered; a failure leaves the old list and expiry
                 // in place.
                 _appSettings.DeepLinks = updatedLinks;
-                _appSettings.LastestDeepLinksUpdate = DateTime.Now.AddDays(30);
+                _appSettings.LatestDeepLinksUpdate = DateTime.Now.AddDays(30);
             }
             catch (Exception ex)
             {
@@ -364,9 +364,7 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<DeliveryTypeViewModel>> GetDeliveryTypesAsync()
         {
-            var lst = await _deliveriesTcs.Task;
-
-            return lst;
+            return await _deliveriesTcs.Task;
         }
 
         private Task<NormalizedProductsViewModel> GetNormalizedProductsAsync()
@@ -376,21 +374,21 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<ProductViewModel>> GetProductsAsync()
         {
-            var normilizedProducts = await GetNormalizedProductsAsync();
+            var normalizedProducts = await GetNormalizedProductsAsync();
 
             var result = new List<ProductViewModel>();
 
-            foreach (var product in normilizedProducts.Products)
+            foreach (var product in normalizedProducts.Products)
             {
                 // Links each product to its related objects by id; products missing any of them
                 // are left out of the result.
                 product.Categories =
-                    normilizedProducts.Categories.Where(f => product.CategoryIds.Contains(f.Id)).ToList();
+                    normalizedProducts.Categories.Where(f => product.CategoryIds.Contains(f.Id)).ToList();
 
                 product.PrintType =
-                    normilizedProducts.PrintTypes.FirstOrDefault(f => f.Id == product.PrintTypeId);
-                product.Country = normilizedProducts.Countries.FirstOrDefault(f => f.Id == product.CountryId);
-                product.Supplier = normilizedProducts.Suppliers.FirstOrDefault(f => f.Id == product.SupplierId);
+                    normalizedProducts.PrintTypes.FirstOrDefault(f => f.Id == product.PrintTypeId);
+                product.Country = normalizedProducts.Countries.FirstOrDefault(f => f.Id == product.CountryId);
+                product.Supplier = normalizedProducts.Suppliers.FirstOrDefault(f => f.Id == product.SupplierId);
 
                 if (product.Categories.Any()
                     && product.PrintType != null
@@ -415,7 +413,7 @@ namespace Renrador.Mobile.Core.Services
                 // A new source is created so later callers also get the fallback list.
                 _paymentTypesTcs = new TaskCompletionSource<List<PaymentTypeViewModel>>();
                 TaskRetryExtensions
-                    .ToFunc(() => _paymentTypesSwaggerClient.ByCountryCodeGetAsync(_appSettings.DefaultCountryCode))
+                    .ToFunc(() => _paymentTypesCachedRepository.ByCountryCodeGetAsync(_appSettings.DefaultCountryCode))
                     .OperationWithBasicRetryAsync()
                     .ContinueInCompletionSource(_paymentTypesTcs);
 
@@ -427,9 +425,9 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<CategoryViewModel>> GetCategoriesAsync()
         {
-            var normilizedProducts = await GetNormalizedProductsAsync();
+            var normalizedProducts = await GetNormalizedProductsAsync();
 
-            return normilizedProducts.Categories.OrderBy(o => o.Sorting).ToList();
+            return normalizedProducts.Categories.OrderBy(o => o.Sorting).ToList();
         }
 
         /// <summary>
@@ -482,9 +480,7 @@ namespace Renrador.Mobile.Core.Services
 
         public async Task<List<CountryViewModel>> GetDeliveryCountriesAsync()
         {
-            var lst = await _countriesTcs.Task;
-
-            return lst;
+            return await _countriesTcs.Task;
         }
     }
 }

@@ -399,7 +399,7 @@ namespace Renrador.Mobile.Core.ViewModels
 					RaisePropertyChanged(() => TotalPrice);
 					RaisePropertyChanged(() => CategoryBarCounts);
 
-					await _orderManager.SaveOrderMangerStateAsync();
+					await _orderManager.SaveOrderManagerStateAsync();
 				}
 			}
 			);
@@ -447,7 +447,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
 				RaisePropertyChanged(() => TotalPrice);
 				RaisePropertyChanged(() => CategoryBarCounts);
-				await _orderManager.SaveOrderMangerStateAsync();
+				await _orderManager.SaveOrderManagerStateAsync();
 
 				// In edit mode, removing the last item of this product leaves nothing to edit, so
 				// the screen closes after a short wait.
