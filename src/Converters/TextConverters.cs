@@ -8,7 +8,7 @@ namespace Renrador.Mobile.Core.Converters
     /// <summary>
     /// A country's name in its own language.
     /// </summary>
-    public class ContryNameConverter : OneWayConverter
+    public class CountryNameConverter : OneWayConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

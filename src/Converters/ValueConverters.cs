@@ -18,7 +18,7 @@ namespace Renrador.Mobile.Core.Converters
     /// <summary>
     /// True when there is a value, so views show only what is set.
     /// </summary>
-    public class NullToFalseConvertor : OneWayConverter
+    public class NullToFalseConverter : OneWayConverter
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -79,15 +79,15 @@ namespace Renrador.Mobile.Core.Pages
 
             var orderDetailsTopSeparator = CreateSeparator();
             orderDetailsTopSeparator.Margin = new Thickness(0, 25, 0, 0);
-            orderDetailsTopSeparator.SetBinding(IsVisibleProperty, new Binding("LastOrderId", converter: new NullToFalseConvertor()));
+            orderDetailsTopSeparator.SetBinding(IsVisibleProperty, new Binding("LastOrderId", converter: new NullToFalseConverter()));
             menu.Children.Add(orderDetailsTopSeparator);
 
             var orderDetailsItem = CreateMenuItem(CreateMenuLabel("Master_OrderDetails"), "ic_favorite_border.png", "Master_OpenOrderDetailsCommand");
-            orderDetailsItem.SetBinding(IsVisibleProperty, new Binding("LastOrderId", converter: new NullToFalseConvertor()));
+            orderDetailsItem.SetBinding(IsVisibleProperty, new Binding("LastOrderId", converter: new NullToFalseConverter()));
             menu.Children.Add(orderDetailsItem);
 
             var orderDetailsBottomSeparator = CreateSeparator();
-            orderDetailsBottomSeparator.SetBinding(IsVisibleProperty, new Binding("LastOrderId", converter: new NullToFalseConvertor()));
+            orderDetailsBottomSeparator.SetBinding(IsVisibleProperty, new Binding("LastOrderId", converter: new NullToFalseConverter()));
             menu.Children.Add(orderDetailsBottomSeparator);
 
             var supportGroupSeparator = CreateSeparator();
