@@ -23,7 +23,7 @@ namespace Renrador.Mobile.Core.Model
         private string _zipCode;
         private string _addressLine1;
         private string _addressLine2;
-        private string _addionalDetails;
+        private string _additionalDetails;
         private UpdateUserViewModelPreferedCommunicationChannel? _preferedCommunicationChannel;
 
         [Required(ErrorMessage = "DeliveryAddress_EmailIsEmpty")]
@@ -54,7 +54,7 @@ namespace Renrador.Mobile.Core.Model
 
         public string AddressLine2 { get => _addressLine2; set => Set(ref _addressLine2, value); }
 
-        public string AddionalDetails { get => _addionalDetails; set => Set(ref _addionalDetails, value); }
+        public string AdditionalDetails { get => _additionalDetails; set => Set(ref _additionalDetails, value); }
 
         [Required(ErrorMessage = "DeliveryAddress_PreferedCommunicationChannelIsEmpty")]
         public UpdateUserViewModelPreferedCommunicationChannel? PreferedCommunicationChannel
@@ -67,7 +67,7 @@ namespace Renrador.Mobile.Core.Model
         /// The customer's own details with the channel and phone to reach them, as the order's
         /// additional details.
         /// </summary>
-        public string ComplexAddionalDetails => $"{PreferedCommunicationChannel}: {Phone}. {AddionalDetails}".Trim();
+        public string ComplexAdditionalDetails => $"{PreferedCommunicationChannel}: {Phone}. {AdditionalDetails}".Trim();
 
         public bool IsSubmitEnabled => !HasErrors;
 

@@ -135,7 +135,7 @@ namespace Renrador.Mobile.Core.ViewModels
                             Details = details.ToList(),
                             DeliveryCountryId = deliveryCountry.Id,
                             UserCurrency = _localizeService.CurrentRegionInfo.ISOCurrencySymbol,
-                            AdditionalDetails = _parameter.DeliveryAddress.ComplexAddionalDetails
+                            AdditionalDetails = _parameter.DeliveryAddress.ComplexAdditionalDetails
                         };
 
                         try
