@@ -220,7 +220,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                 else
                     await Xamarin.Essentials.Browser.OpenAsync(url, BrowserLaunchType.External);
 
-                var dialogTitle = _localizeService.Translate("PaymentMethod_PayComfirmedQuestion");
+                var dialogTitle = _localizeService.Translate("PaymentMethod_PayConfirmedQuestion");
                 var dialogYes = _localizeService.Translate("Yes");
                 var dialogNo = _localizeService.Translate("No");
 
@@ -283,7 +283,7 @@ namespace Renrador.Mobile.Core.PaymentModules
         {
             try
             {
-                var title = _localizeService.Translate("PaymentMethod_PayComfirmedQuestion");
+                var title = _localizeService.Translate("PaymentMethod_PayConfirmedQuestion");
                 var dialogYes = _localizeService.Translate("Yes");
                 var changePaymentMethod = _localizeService.Translate("PaymentMethod_ChangePaymentMethod");
                 var cancelOrder = _localizeService.Translate("PaymentMethod_CancelOrder");

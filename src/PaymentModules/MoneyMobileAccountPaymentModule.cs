@@ -107,7 +107,7 @@ namespace Renrador.Mobile.Core.PaymentModules
                     String.Format(param.Text, orderResult.TotalCost - orderResult.ExtraFeeCost),
                     param.Number);
 
-                var dialogTitle = _localizeService.Translate("PaymentMethod_PayComfirmedQuestion");
+                var dialogTitle = _localizeService.Translate("PaymentMethod_PayConfirmedQuestion");
                 var dialogYes = _localizeService.Translate("Yes");
                 var dialogNo = _localizeService.Translate("No");
 
@@ -162,7 +162,7 @@ namespace Renrador.Mobile.Core.PaymentModules
         {
             try
             {
-                var title = _localizeService.Translate("PaymentMethod_PayComfirmedQuestion");
+                var title = _localizeService.Translate("PaymentMethod_PayConfirmedQuestion");
 
                 var dialogYes = _localizeService.Translate("Yes");
                 var dialogNo = _localizeService.Translate("No");

@@ -70,9 +70,9 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string Category_DefertedPayment {
+        internal static string Category_DeferredPayment {
             get {
-                return ResourceManager.GetString("Category_DefertedPayment", resourceCulture);
+                return ResourceManager.GetString("Category_DeferredPayment", resourceCulture);
             }
         }
         
@@ -184,15 +184,15 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string DeliveryAddress_AddionalDetails {
+        internal static string DeliveryAddress_AdditionalDetails {
             get {
-                return ResourceManager.GetString("DeliveryAddress_AddionalDetails", resourceCulture);
+                return ResourceManager.GetString("DeliveryAddress_AdditionalDetails", resourceCulture);
             }
         }
         
-        internal static string DeliveryAddress_AddionalDetailsInfo {
+        internal static string DeliveryAddress_AdditionalDetailsInfo {
             get {
-                return ResourceManager.GetString("DeliveryAddress_AddionalDetailsInfo", resourceCulture);
+                return ResourceManager.GetString("DeliveryAddress_AdditionalDetailsInfo", resourceCulture);
             }
         }
         
@@ -358,9 +358,9 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string DeliveryAddress_YouHaveToAgreeUserAgreemnt {
+        internal static string DeliveryAddress_YouHaveToAgreeUserAgreement {
             get {
-                return ResourceManager.GetString("DeliveryAddress_YouHaveToAgreeUserAgreemnt", resourceCulture);
+                return ResourceManager.GetString("DeliveryAddress_YouHaveToAgreeUserAgreement", resourceCulture);
             }
         }
         
@@ -430,9 +430,9 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string DeliveryMethod_TrackNumerDescription {
+        internal static string DeliveryMethod_TrackNumberDescription {
             get {
-                return ResourceManager.GetString("DeliveryMethod_TrackNumerDescription", resourceCulture);
+                return ResourceManager.GetString("DeliveryMethod_TrackNumberDescription", resourceCulture);
             }
         }
         
@@ -490,9 +490,9 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string FileUploadManager_NotificationFilesArentUploadedNody {
+        internal static string FileUploadManager_NotificationFilesArentUploadedBody {
             get {
-                return ResourceManager.GetString("FileUploadManager_NotificationFilesArentUploadedNody", resourceCulture);
+                return ResourceManager.GetString("FileUploadManager_NotificationFilesArentUploadedBody", resourceCulture);
             }
         }
         
@@ -502,15 +502,15 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string Main_AccessToPhotoGaleryIsDenied {
+        internal static string Main_AccessToPhotoGalleryIsDenied {
             get {
-                return ResourceManager.GetString("Main_AccessToPhotoGaleryIsDenied", resourceCulture);
+                return ResourceManager.GetString("Main_AccessToPhotoGalleryIsDenied", resourceCulture);
             }
         }
         
-        internal static string Main_AnotherSupplierHaveChoosen {
+        internal static string Main_AnotherSupplierHaveChosen {
             get {
-                return ResourceManager.GetString("Main_AnotherSupplierHaveChoosen", resourceCulture);
+                return ResourceManager.GetString("Main_AnotherSupplierHaveChosen", resourceCulture);
             }
         }
         
@@ -562,27 +562,27 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string ManialBankCardTransfer_CardDetails {
+        internal static string ManualBankCardTransfer_CardDetails {
             get {
-                return ResourceManager.GetString("ManialBankCardTransfer_CardDetails", resourceCulture);
+                return ResourceManager.GetString("ManualBankCardTransfer_CardDetails", resourceCulture);
             }
         }
         
-        internal static string ManialBankCardTransfer_HoldOver {
+        internal static string ManualBankCardTransfer_HoldOver {
             get {
-                return ResourceManager.GetString("ManialBankCardTransfer_HoldOver", resourceCulture);
+                return ResourceManager.GetString("ManualBankCardTransfer_HoldOver", resourceCulture);
             }
         }
         
-        internal static string ManialBankCardTransfer_PaymentPurpose {
+        internal static string ManualBankCardTransfer_PaymentPurpose {
             get {
-                return ResourceManager.GetString("ManialBankCardTransfer_PaymentPurpose", resourceCulture);
+                return ResourceManager.GetString("ManualBankCardTransfer_PaymentPurpose", resourceCulture);
             }
         }
         
-        internal static string ManialBankCardTransfer_Sum {
+        internal static string ManualBankCardTransfer_Sum {
             get {
-                return ResourceManager.GetString("ManialBankCardTransfer_Sum", resourceCulture);
+                return ResourceManager.GetString("ManualBankCardTransfer_Sum", resourceCulture);
             }
         }
         
@@ -718,9 +718,9 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string OperatorPayment_OpertatorContactsYou {
+        internal static string OperatorPayment_OperatorContactsYou {
             get {
-                return ResourceManager.GetString("OperatorPayment_OpertatorContactsYou", resourceCulture);
+                return ResourceManager.GetString("OperatorPayment_OperatorContactsYou", resourceCulture);
             }
         }
         
@@ -1024,9 +1024,9 @@ namespace Renrador.Mobile.Core.Resources {
             }
         }
         
-        internal static string PaymentMethod_PayComfirmedQuestion {
+        internal static string PaymentMethod_PayConfirmedQuestion {
             get {
-                return ResourceManager.GetString("PaymentMethod_PayComfirmedQuestion", resourceCulture);
+                return ResourceManager.GetString("PaymentMethod_PayConfirmedQuestion", resourceCulture);
             }
         }
         

@@ -216,7 +216,7 @@ namespace Renrador.Mobile.Core.ViewModels
                 if (!IsUserAgreementApproved)
                 {
                     var config = new AlertConfig();
-                    config.Message = _localizeService.Translate("DeliveryAddress_YouHaveToAgreeUserAgreemnt");
+                    config.Message = _localizeService.Translate("DeliveryAddress_YouHaveToAgreeUserAgreement");
                     await _userDialogs.AlertAsync(config);
                     return;
                 }

@@ -177,7 +177,7 @@ namespace Renrador.Mobile.Core.ViewModels
                         return;
                     }
 
-                    string message = _localizeService.Translate($"DeliveryMethod_TrackNumerDescription") +
+                    string message = _localizeService.Translate($"DeliveryMethod_TrackNumberDescription") +
                                      Environment.NewLine + Environment.NewLine;
                     // Only types with a non-empty description are listed, each as its name
                     // followed by its description. Entries are separated by a blank line, after

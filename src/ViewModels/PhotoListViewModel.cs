@@ -242,7 +242,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			{
 				await Task.Delay(100);
 
-				await _userDialogs.AlertAsync(_localizeService.Translate("Main_AccessToPhotoGaleryIsDenied"));
+				await _userDialogs.AlertAsync(_localizeService.Translate("Main_AccessToPhotoGalleryIsDenied"));
 
 				Microsoft.AppCenter.Analytics.Analytics.TrackEvent("PhotoListView: Photo gallery is denied");
 			}
@@ -363,7 +363,7 @@ namespace Renrador.Mobile.Core.ViewModels
 					string positiveButton = _localizeService.Translate("Ok");
 					string negativeButton = _localizeService.Translate("Cancel");
 
-					if (!await _userDialogs.ConfirmAsync(_localizeService.Translate("Main_AnotherSupplierHaveChoosen"), null, positiveButton, negativeButton))
+					if (!await _userDialogs.ConfirmAsync(_localizeService.Translate("Main_AnotherSupplierHaveChosen"), null, positiveButton, negativeButton))
 						return;
 				}
 
