@@ -198,7 +198,7 @@ namespace Renrador.Mobile.Core.ViewModels
 
 			await SetPhotos();
 
-			await Task.Delay(100);
+			await Task.Delay(RowPageSize);
 
 			Device.BeginInvokeOnMainThread(() =>
 			{
@@ -240,7 +240,7 @@ namespace Renrador.Mobile.Core.ViewModels
 			}
 			else
 			{
-				await Task.Delay(100);
+				await Task.Delay(RowPageSize);
 
 				await _userDialogs.AlertAsync(_localizeService.Translate("Main_AccessToPhotoGalleryIsDenied"));
 
@@ -454,7 +454,7 @@ namespace Renrador.Mobile.Core.ViewModels
 				if (_parameter.IsEditMode && !_orderManager.GetOrderItems().Any(a => a.Product.Id == _parameter.Product.Id))
 				{
 					// Need wait before closing
-					await Task.Delay(100);
+					await Task.Delay(RowPageSize);
 
 					Close();
 				}
